@@ -1,0 +1,348 @@
+using System;
+using System.Collections;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityEngine.UI;
+
+[System.Serializable]
+public class ExpressionsManager : MonoBehaviour
+{
+	public CHARACTERSEXPRESSIONS[] charactersExpressions;
+
+	public Image driverPortrait;
+
+	public Image passengerPortrait;
+
+	public int currentPassengerIndex;
+
+	public dialogueSystem ds;
+
+	private string currentPassenger;
+
+	public Vector2 portraitLeftP;
+
+	public Vector2 portraitRightP;
+
+	public Vector2 portraitLeftL;
+
+	public Vector2 portraitRightL;
+
+	private bool animatingSprite;
+
+	public bool spriteExited;
+
+	public float portraitX;
+
+	public ExpressionsManager()
+	{
+		// The array is indexed by the CHARACTERS enum value, so it must cover every value used.
+		charactersExpressions = new CHARACTERSEXPRESSIONS[15];
+		currentPassengerIndex = 1;
+		currentPassenger = "Olga";
+	}
+
+	public virtual new void Start()
+	{
+		currentPassenger = "Olga";
+		// Passenger setup runs in order, so a later switch topic overrides an earlier one, with
+		// Edoardo winning over Angelo.
+		ChangeCharacter("Olga");
+		if (ds.linecodeManager.m_gTopicManager.GetTopicValue("switchAngelo", false))
+		{
+			currentPassenger = "Angelo";
+			ChangeCharacter("Angelo");
+		}
+		if (ds.linecodeManager.m_gTopicManager.GetTopicValue("switchEdoardo", false))
+		{
+			currentPassenger = "Edoardo";
+			ChangeCharacter("Edoardo");
+		}
+		// Picks the portrait positions for one of two layouts, the P or the L set.
+		if (splash.fixPortrait)
+		{
+			((Graphic)driverPortrait).rectTransform.anchoredPosition = portraitLeftP;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = portraitRightP;
+		}
+		else
+		{
+			((Graphic)driverPortrait).rectTransform.anchoredPosition = portraitLeftL;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = portraitRightL;
+		}
+	}
+
+	public virtual string GetCurrentPassenger()
+	{
+		return currentPassenger;
+	}
+
+	public virtual void SetCurrentPassenger(string passenger)
+	{
+		currentPassenger = passenger;
+		ChangeCharacter(currentPassenger);
+	}
+
+	public virtual void ChangeExpression(bool isPassenger)
+	{
+		// The driver always uses character index 0.
+		int num = 0;
+		if (isPassenger)
+		{
+			num = currentPassengerIndex;
+			passengerPortrait.sprite = GetSprite(num, "idle");
+		}
+		else
+			driverPortrait.sprite = GetSprite(num, "idle");
+	}
+
+	public virtual void ChangeExpression(string expName, bool isPassenger)
+	{
+		int num = 0;
+		if (isPassenger)
+		{
+			num = currentPassengerIndex;
+			passengerPortrait.sprite = GetSprite(num, expName);
+		}
+		else
+			driverPortrait.sprite = GetSprite(num, expName);
+	}
+
+	public virtual void ChangeCharacter(string charName)
+	{
+		((MonoBehaviour)this).StartCoroutine(ChangeCharacter(charName, "idle"));
+	}
+
+	public virtual IEnumerator ChangeCharacter(string charName, string expName)
+	{
+		// The slide-out starts only when the character actually changes and no other slide is
+		// running; the name is updated halfway, at the 0.25 second turning point.
+		if (charName != currentPassenger && !animatingSprite)
+		{
+			((MonoBehaviour)this).StartCoroutine(AnimateSprite());
+			yield return (object)new WaitForSeconds(0.25f);
+			currentPassenger = charName;
+		}
+		// Enum.Parse throws if charName is not a CHARACTERS member.
+		int characterIndex = Convert.ToInt32(Enum.Parse(typeof(CHARACTERS), charName));
+		currentPassengerIndex = characterIndex;
+		passengerPortrait.sprite = GetSprite(characterIndex, expName);
+	}
+
+	public virtual Sprite GetSprite(int characterIndex, string expName)
+	{
+		Sprite result = null;
+		// An unknown expression falls back to element 0, which needs at least one expression per
+		// character.
+		CHARACTERSEXPRESSIONS cHARACTERSEXPRESSIONS = charactersExpressions[characterIndex];
+		for (int i = 0; i < ((Array)cHARACTERSEXPRESSIONS.expressions).Length; i++)
+			if (cHARACTERSEXPRESSIONS.expressions[i].expressionName == expName)
+			{
+				result = cHARACTERSEXPRESSIONS.expressions[i].expressionTexture;
+				break;
+			}
+		if ((UnityEngine.Object)result == (UnityEngine.Object)null)
+			result = cHARACTERSEXPRESSIONS.expressions[0].expressionTexture;
+		return result;
+	}
+
+	public virtual IEnumerator AnimateSprite()
+	{
+		// Slides the portrait to its mirrored x and back, taking 0.25 seconds each way;
+		// animatingSprite blocks overlapping slides.
+		animatingSprite = true;
+		float t = 0f;
+		float animationT = 0.25f;
+		float currentX = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		while (t < animationT)
+		{
+			t = t + Time.deltaTime;
+			float num;
+			float x;
+			Vector2 val;
+			Vector2 anchoredPosition;
+			// t / animationT can pass 1 on the last frame, and Lerp clamps it, so the end position
+			// is exact.
+			num = (x = Mathf.Lerp(currentX, 0f - currentX, t / animationT));
+			val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			x = x;
+			anchoredPosition = anchoredPosition;
+			val.x = x;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+			yield return null;
+		}
+		t = 0f;
+		while (t < animationT)
+		{
+			t = t + Time.deltaTime;
+			float num2;
+			float x2;
+			Vector2 val2;
+			Vector2 anchoredPosition2;
+			num2 = (x2 = Mathf.Lerp(0f - currentX, currentX, t / animationT));
+			val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			x2 = x2;
+			anchoredPosition2 = anchoredPosition2;
+			val2.x = x2;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+			yield return null;
+		}
+		animatingSprite = false;
+	}
+
+	public virtual IEnumerator SpriteExit()
+	{
+		// Ignored while another slide runs or when the portrait is already off screen.
+		if (animatingSprite || spriteExited)
+			yield break;
+		animatingSprite = true;
+		float t = 0f;
+		float animationT = 0.25f;
+		// The on-screen x is stored so SpriteEnter can slide back to it.
+		portraitX = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		while (t < animationT)
+		{
+			t = t + Time.deltaTime;
+			float num;
+			float x;
+			Vector2 val;
+			Vector2 anchoredPosition;
+			num = (x = Mathf.Lerp(portraitX, 0f - portraitX, t / animationT));
+			val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			x = x;
+			anchoredPosition = anchoredPosition;
+			val.x = x;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+			yield return null;
+		}
+		animatingSprite = false;
+		spriteExited = true;
+	}
+
+	public virtual IEnumerator SpriteEnter()
+	{
+		// Only an exited portrait slides back; spriteExited is cleared either way.
+		if (spriteExited)
+		{
+			animatingSprite = true;
+			float t = 0f;
+			float animationT = 0.25f;
+			while (t < animationT)
+			{
+				t = t + Time.deltaTime;
+				float num;
+				float x;
+				Vector2 val;
+				Vector2 anchoredPosition;
+				num = (x = Mathf.Lerp(0f - portraitX, portraitX, t / animationT));
+				val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				x = x;
+				anchoredPosition = anchoredPosition;
+				val.x = x;
+				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+				yield return null;
+			}
+			animatingSprite = false;
+			float num2;
+			float x2;
+			Vector2 val2;
+			Vector2 anchoredPosition2;
+			// The stored x is set exactly at the end.
+			num2 = (x2 = portraitX);
+			val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			x2 = x2;
+			anchoredPosition2 = anchoredPosition2;
+			val2.x = x2;
+			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+		}
+		spriteExited = false;
+	}
+
+	public virtual IEnumerator AnimateCutscene(bool end)
+	{
+		// Waits for any running slide, so the two do not move the portraits at once.
+		while (animatingSprite)
+			yield return null;
+		animatingSprite = true;
+		float t = 0f;
+		float animationT = 0.25f;
+		float currentX1p = ((Graphic)driverPortrait).rectTransform.anchoredPosition.x;
+		float currentX2p = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		while (t < animationT)
+		{
+			t = t + Time.deltaTime;
+			if (end)
+			{
+				float num;
+				float x;
+				Vector2 val;
+				Vector2 anchoredPosition;
+				// Ending moves each portrait one eighth of the way toward x = 0, for example 400
+				// becomes 350; starting reverses this.
+				num = (x = Mathf.Lerp(currentX1p, currentX1p - currentX1p / 8f, t / animationT));
+				val = (anchoredPosition = ((Graphic)driverPortrait).rectTransform.anchoredPosition);
+				x = x;
+				anchoredPosition = anchoredPosition;
+				val.x = x;
+				((Graphic)driverPortrait).rectTransform.anchoredPosition = val;
+				float num2;
+				float x2;
+				Vector2 val2;
+				Vector2 anchoredPosition2;
+				num2 = (x2 = Mathf.Lerp(currentX2p, currentX2p - currentX2p / 8f, t / animationT));
+				val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				x2 = x2;
+				anchoredPosition2 = anchoredPosition2;
+				val2.x = x2;
+				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+			}
+			else
+			{
+				float num3;
+				float x3;
+				Vector2 val3;
+				Vector2 anchoredPosition3;
+				num3 = (x3 = Mathf.Lerp(currentX1p - currentX1p / 8f, currentX1p, t / animationT));
+				val3 = (anchoredPosition3 = ((Graphic)driverPortrait).rectTransform.anchoredPosition);
+				x3 = x3;
+				anchoredPosition3 = anchoredPosition3;
+				val3.x = x3;
+				((Graphic)driverPortrait).rectTransform.anchoredPosition = val3;
+				float num4;
+				float x4;
+				Vector2 val4;
+				Vector2 anchoredPosition4;
+				num4 = (x4 = Mathf.Lerp(currentX2p - currentX2p / 8f, currentX2p, t / animationT));
+				val4 = (anchoredPosition4 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				x4 = x4;
+				anchoredPosition4 = anchoredPosition4;
+				val4.x = x4;
+				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val4;
+			}
+			yield return null;
+		}
+		animatingSprite = false;
+	}
+
+	public virtual void ScaleSprite(bool end)
+	{
+		// Scales by 1.2 over 1.5 seconds; starting jumps to the enlarged size and eases back to
+		// the saved scale.
+		float num = 1.5f;
+		float num2 = 1.2f;
+		if (end)
+		{
+			LeanTween.scale(((Graphic)driverPortrait).rectTransform, ((Transform)((Graphic)driverPortrait).rectTransform).localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
+			LeanTween.scale(((Graphic)passengerPortrait).rectTransform, ((Transform)((Graphic)passengerPortrait).rectTransform).localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
+			return;
+		}
+		Vector3 localScale = ((Transform)((Graphic)driverPortrait).rectTransform).localScale;
+		Vector3 localScale2 = ((Transform)((Graphic)passengerPortrait).rectTransform).localScale;
+		((Transform)((Graphic)driverPortrait).rectTransform).localScale = ((Transform)((Graphic)driverPortrait).rectTransform).localScale * num2;
+		((Transform)((Graphic)passengerPortrait).rectTransform).localScale = ((Transform)((Graphic)passengerPortrait).rectTransform).localScale * num2;
+		LeanTween.scale(((Graphic)driverPortrait).rectTransform, localScale, num).setEase(LeanTweenType.easeOutCubic);
+		LeanTween.scale(((Graphic)passengerPortrait).rectTransform, localScale2, num).setEase(LeanTweenType.easeOutCubic);
+	}
+
+	public virtual new void Main()
+	{
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+#pragma warning disable 219 // CS0219: variable is assigned but its value is never used
+
+// NEW [SERIALIZABLE CLASS]
+[System.Serializable]
+public class RoadBlock : MonoBehaviour {
+	
+	public Transform[] leftPoints; 
+	public Transform[] middlePoints;
+	 public Transform[] rightPoints; 
+	
+	public Renderer rightRock;
+	public Renderer leftRock;
+	
+	public Mesh rightFoam;
+	public Mesh leftFoam;
+	
+	public Renderer rightSand;
+	public Renderer leftSand;
+	
+	public TextMesh topSignText;
+	public TextMesh bottomSignText;
+	
+	/// <summary>
+	/// Position of this block in the road sequence.
+	/// </summary>
+	public int blockIndex;
+	
+	public bool isBranch = false;
+	public bool isFork = false;
+	public bool isStraight = false;
+	public bool isStop = false;
+	/// <summary>
+	/// Only meaningful when isStop is set.
+	/// </summary>
+	public string stopTopic = string.Empty;
+	
+	public int mPointIndex;
+	
+	public float rightSplineLenght;
+	public float leftSplineLenght;
+
+	public void  Main (){}
+}
