@@ -138,7 +138,7 @@ namespace UnityEngine
 		internal static void CopyTransform(Transform s, Transform d)
 		{
 			d.m_LocalPosition = s.m_LocalPosition; d.m_LocalRotation = s.m_LocalRotation; d.m_LocalScale = s.m_LocalScale;
-			if (s is RectTransform sr && d is RectTransform dr) CopyFields(sr, dr, new Dictionary<object, object>());
+			if (s is RectTransform && d is RectTransform) CopyFields(s, d, new Dictionary<object, object>());
 		}
 
 		static IEnumerable<FieldInfo> Fields(Type t, Type stop)
@@ -148,9 +148,12 @@ namespace UnityEngine
 					yield return f;
 		}
 
+		// The engine's own bookkeeping (identity, owner, hierarchy, lifecycle) is not copied.
+		static readonly Type[] s_Internal = { typeof(Object), typeof(Component), typeof(MonoBehaviour), typeof(Transform) };
+
 		static bool Serialized(FieldInfo f)
 		{
-			if (f.IsNotSerialized || f.IsInitOnly) return false;
+			if (f.IsNotSerialized || f.IsInitOnly || Array.IndexOf(s_Internal, f.DeclaringType) >= 0) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.DeclaringType.Assembly == typeof(Object).Assembly;
 		}
 
