@@ -70,6 +70,19 @@ public void Start () {
 
 }
 
+// Shows the pieces of the next 20 points ahead of the player (DecorationVisibility's reach), so
+// those hidden past the first points come back as the car nears them.
+public void Update(){
+    car playerCar=mm.rg.playerCar;
+    Array byIndex=playerCar.onBranch ? decorationsForkByIndex : decorationsByIndex;
+    if(byIndex==null) return;
+    int carIndex=Mathf.FloorToInt((float)playerCar.currentPathPercentRight*byIndex.length);
+    for(int i=carIndex; i<Mathf.Min(carIndex+20, byIndex.length); i++){
+        Array pieces=(Array)byIndex[i];
+        if(pieces!=null) for(int j=0; j<pieces.length; j++) ((DecorationVisibility)pieces[j]).Show();
+    }
+}
+
 public void AddFoam(){
     GameObject foamDec = GameObject.Find("FOAM");
     if(foamDec==null){

@@ -50,6 +50,7 @@ public enum SCENES
 [System.Serializable]
 public enum CHALLENGES
 {
+	Default = -1,	// no debug override; -1 so the others keep their challenge numbers
 	C0_Tutorial = 0,
 	C1_Dialogue,
 	C2_AvoidAccidents,

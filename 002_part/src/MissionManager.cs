@@ -50,7 +50,7 @@ public class MissionManager : MonoBehaviour
 
     public SCENES scene;
 
-    public CHALLENGES debugChallenge;
+    public CHALLENGES debugChallenge = CHALLENGES.Default;
 
     public RoadGenerator rg;
     public TopicManager tm;
@@ -899,7 +899,7 @@ public class MissionManager : MonoBehaviour
             topicsDictionary.Add("ANGELOWORRIEDWHAT", true);
             topicsDictionary.Add("ANGELOWORRIEDLIVING", true);
             topicsDictionary.Add("ANGELOWORRIEDFRENCH", true);
-            topicsDictionary.Add("IANGELOWORRIEDNICEDLE", true);
+            topicsDictionary.Add("ANGELOWORRIEDNICE", true);
             topicsDictionary.Add("ANGELOWORRIEDADDICT", true);
             topicsDictionary.Add("LASTHEIST", true);
             topicsDictionary.Add("LASTHEISTWANTED", true);

@@ -430,6 +430,161 @@ public partial class RoadGenerator : MonoBehaviour
 		}
 		return true;
 	}
+	/// <summary>
+	/// Lays length blocks end to end under one new parent ("NEW_ROAD", or "NEW_ROAD_BRANCH" for the
+	/// fork, the names a baked scene reads), each set on the "m0" exit point of the one before.
+	/// Block 0 is straight. On the main road the fork block goes at forkPosition of the length
+	/// (mirrored for a left fork) and this challenge's stops are spread evenly before it (over the
+	/// whole road when there is no fork). Any other block is read from the sequence (signed turns in
+	/// degrees, "0,30,-60"), or drawn: straight by the roadStraightness of its stretch ([0] up to
+	/// coastStart of the road, [2] over the last coastEnd, [1] between), else a 30, 60 or 90 degree
+	/// curve, turned left by a -1 x scale, on the side that keeps the road within 90 degrees of
+	/// straight ahead (+z). A drawn road leaves its sequence behind for loadFromSequence.
+	/// </summary>
+	public virtual RoadBlock[] CreateRoad(Vector3 startPosition, Quaternion startRotation, bool isFork, int length, RoadBlock[] roadBlocks, RoadBlock startBlock)
+	{
+		GameObject road = new GameObject((!isFork) ? "NEW_ROAD" : "NEW_ROAD_BRANCH");
+		roadBlocks = new RoadBlock[length];
+		List<Transform> points = new List<Transform>();
+		string[] sequence = ((!isFork) ? mainRoadSequence : forkRoadSequence).Split(',');
+		List<string> turns = new List<string>();
+		Vector3 position = startPosition;
+		Quaternion rotation = startRotation;
+		// The points of a mirrored block face back along the road (see below), so a road leaving
+		// one is turned round.
+		if ((bool)startBlock && Mathf.Approximately(startBlock.transform.lossyScale.x, -1f))
+		{
+			rotation = rotation * Quaternion.Euler(0, 180, 0);
+		}
+		int forkIndex = (int)((float)length * forkPosition);
+		int stopsSpan = (!forkedRoad) ? length : forkIndex;
+		int stopCount = 0;
+		for (int i = 0; i < length; i++)
+		{
+			GameObject prefab = straight_road;
+			bool mirrored = false;
+			bool isStop = false;
+			int turn = 0;
+			if (!isFork && forkedRoad && !branchAdded && i == forkIndex)
+			{
+				prefab = fork_road;
+				mirrored = !rightFork;
+			}
+			else if (!isFork && stopCount < thisChallengeStops.Length && i == (stopCount + 1) * stopsSpan / (thisChallengeStops.Length + 1))
+			{
+				prefab = thisChallengeStops[stopCount];
+				stopCount++;
+				isStop = true;
+			}
+			else if (i > 0)
+			{
+				if (loadFromSequence)
+				{
+					turn = int.Parse(sequence[i]);
+				}
+				else
+				{
+					float along = (float)i / (float)length;
+					int stretch = (along < coastStart) ? 0 : ((along > 1f - coastEnd) ? 2 : 1);
+					if (UnityEngine.Random.value >= roadStraightness[stretch])
+					{
+						turn = 30 * UnityEngine.Random.Range(1, 4);
+						if (UnityEngine.Random.value < 0.5f)
+						{
+							turn = -turn;
+						}
+						float heading = Mathf.Round(Mathf.DeltaAngle(0, rotation.eulerAngles.y));
+						if (Mathf.Abs(heading + (float)turn) > 90f)
+						{
+							turn = -turn;
+						}
+						if (Mathf.Abs(heading + (float)turn) > 90f)
+						{
+							turn = 0;
+						}
+					}
+				}
+				if (turn != 0)
+				{
+					GameObject[] curves = (Mathf.Abs(turn) == 30) ? deg30_road : ((Mathf.Abs(turn) == 60) ? deg60_road : deg90_road);
+					prefab = curves[UnityEngine.Random.Range(0, curves.Length)];
+					mirrored = turn < 0;
+				}
+			}
+			turns.Add(turn.ToString());
+			GameObject block = Instantiate(prefab, position, rotation);
+			if (mirrored)
+			{
+				block.transform.localScale = new Vector3(-1, 1, 1);
+				// The scale mirrors the points' positions but not their rotations, so each point
+				// (the fork's branch too) is turned to face back along the mirrored road. Its right
+				// is then the road's left, which is how CreateSpline and the decorations read a
+				// point with a -1 x scale: they flip their sideways offsets for it.
+				foreach (RoadBlock part in block.GetComponentsInChildren<RoadBlock>())
+				{
+					foreach (Transform point in part.middlePoints)
+					{
+						float yaw = point.eulerAngles.y - block.transform.eulerAngles.y;
+						point.rotation = block.transform.rotation * Quaternion.Euler(0, 180 - yaw, 0);
+					}
+				}
+			}
+			block.transform.parent = road.transform;
+			RoadBlock roadBlock = block.GetComponent<RoadBlock>();
+			roadBlock.blockIndex = i;
+			roadBlock.isBranch = isFork;
+			roadBlock.isFork = prefab == fork_road;
+			roadBlock.isStraight = turn == 0;
+			if (roadBlock.isFork)
+			{
+				// The branch of a main road thrown away stays until the frame ends; it is switched
+				// off so that CreateSpline finds this one.
+				if ((bool)secondary_road_start)
+				{
+					secondary_road_start.SetActive(false);
+				}
+				secondary_road_start = block.transform.Find("branch").gameObject;
+				RoadBlock branch = secondary_road_start.GetComponent<RoadBlock>();
+				branch.isBranch = true;
+				branch.blockIndex = 0;
+				branchAdded = true;
+			}
+			if (isStop)
+			{
+				mm.addStop(roadBlock);
+			}
+			// Each block's points go in front, in their order, so the list runs from the road's
+			// end back to its start, as a baked road's does.
+			for (int m = roadBlock.middlePoints.Length - 1; m > -1; m--)
+			{
+				points.Insert(0, roadBlock.middlePoints[m]);
+			}
+			roadBlocks[i] = roadBlock;
+			Transform exit = block.transform.Find("m0");
+			position = exit.position;
+			rotation = (!mirrored) ? exit.rotation : (exit.rotation * Quaternion.Euler(0, 180, 0));
+		}
+		if (!isFork)
+		{
+			roadMPoints = points.ToArray();
+		}
+		else
+		{
+			forkRoadMPoints = points.ToArray();
+		}
+		if (!loadFromSequence)
+		{
+			if (!isFork)
+			{
+				mainRoadSequence = String.Join(",", turns.ToArray());
+			}
+			else
+			{
+				forkRoadSequence = String.Join(",", turns.ToArray());
+			}
+		}
+		return roadBlocks;
+	}
 	public virtual void OnDrawGizmosSelected()
 	{
 		if (!RuntimeServices.EqualityOperator(splineSystem1a, null))

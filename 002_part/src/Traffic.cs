@@ -7,7 +7,7 @@ public class Traffic : MonoBehaviour
 	public double currentPathPercent;
 	public int direction = 1; //for default traffic cars, 1 = forwards, -1 = backwards
 	
-	[HideInInspector] public RoadGenerator RoadGen;
+	[HideInInspector] public RoadGenerator rg;
 	float distanceCheckFrequency = 0.5f;
 	[HideInInspector] public int roadLength;
 	public car carSystem;
@@ -34,13 +34,13 @@ public class Traffic : MonoBehaviour
             CancelInvoke();
             enabled = false;
         } else {
-            carSystem.rg = RoadGen;
+            carSystem.rg = rg;
             if (spawned) ResetCar();
             lookatpoint = (float)(currentPathPercent + 0.0005f * direction);
         }
     }
 	public virtual void Update(){
-        if (RoadGen != null && RoadGen.mm != null && RoadGen.mm.endingDone && spawned)
+        if (rg != null && rg.mm != null && rg.mm.endingDone && spawned)
         {
             StopTraffic();
         } else if (!carSystem.trafficCar)
@@ -59,7 +59,7 @@ public class Traffic : MonoBehaviour
             {
                 ResetCar();
             } else {
-                float diff = (float)(RoadGen.playerCar.currentPathPercentRight - currentPathPercent);
+                float diff = (float)(rg.playerCar.currentPathPercentRight - currentPathPercent);
                 // Within 0.015 of the player, frames where the counter is non-zero skip spline
                 // placement and move straight ahead; the spline re-aligns the car on the other
                 // frames.
@@ -88,13 +88,13 @@ public class Traffic : MonoBehaviour
 	}
 	public virtual void CheckDistance(){		
 		// Only checks cars on the same road as the player, primary or branch.
-		if(RoadGen.playerCar.onBranch == (roadLength == RoadGen.secondary_road_length)){
+		if(rg.playerCar.onBranch == (roadLength == rg.secondary_road_length)){
 			if(spawned){
-				float playerOffset = RoadGen.GetTrafficPosition(true, roadLength);
+				float playerOffset = rg.GetTrafficPosition(true, roadLength);
                 // Scaling by primary over this road's length keeps the window the same span on
                 // both roads: primary 1000, road 500 gives 0.18 behind, 0.22 ahead.
-                float lowRange = 0.09f * RoadGen.primary_road_length / roadLength; //proportional distances
-                float highRange = 0.11f * RoadGen.primary_road_length / roadLength; //for transfer between roads
+                float lowRange = 0.09f * rg.primary_road_length / roadLength; //proportional distances
+                float highRange = 0.11f * rg.primary_road_length / roadLength; //for transfer between roads
                 if (currentPathPercent < playerOffset - lowRange ||
                     currentPathPercent > playerOffset + highRange)
                     ResetCar();
@@ -102,7 +102,7 @@ public class Traffic : MonoBehaviour
 		}
 	}
 	public virtual void TransferCar(){
-		currentPathPercent = -0.05f+RoadGen.GetTrafficPosition(true, roadLength);
+		currentPathPercent = -0.05f+rg.GetTrafficPosition(true, roadLength);
 	}
     public virtual void ResetCar(){
         carSystem.CarSetup();
@@ -117,7 +117,7 @@ public class Traffic : MonoBehaviour
             {
                 currentPathPercent = tutorialStartPosition;
             } else {
-                currentPathPercent = RoadGen.GetTrafficPosition( false, roadLength);
+                currentPathPercent = rg.GetTrafficPosition( false, roadLength);
             }
             spline.place(transform, (float)currentPathPercent,lookDirection);
 			transform.LookAt(spline.point(lookatpoint));

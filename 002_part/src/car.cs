@@ -337,6 +337,54 @@ public partial class car : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Builds the car as the model selectedCar names. The player's car takes the menu's choice once
+    /// the menu has set one (SelectCar.selectedCar stays -1 until then); other cars keep their own.
+    /// The model's driving values are copied, its body alone is shown, and the collider, collision
+    /// points, shadow and sounds follow it.
+    /// </summary>
+    public virtual void CarSetup()
+    {
+        var isPlayer = !aiCar && !trafficCar;
+        if (isPlayer && SelectCar.selectedCar != -1)
+            selectedCar = (CARS) SelectCar.selectedCar;
+        thisCarProperties = carsProperties[(int) selectedCar];
+
+        topSpeed = thisCarProperties.topSpeed;
+        minSpeed = thisCarProperties.minSpeed;
+        accelTime = thisCarProperties.accelTime;
+        decelTime = thisCarProperties.decelTime;
+        topTurnSpeed = thisCarProperties.topTurnSpeed;
+        grip = thisCarProperties.grip;
+        correction = thisCarProperties.correction;
+
+        for (var i = 0; i < carsProperties.Length; i++)
+            carsProperties[i].carBody.SetActive(i == (int) selectedCar);
+        currentCar = thisCarProperties.carBody;
+        carCollider = thisCarProperties.carCollider;
+        // The body's renderer sits on the collider's object.
+        thisCarProperties.carBodyRenderer = carCollider.GetComponent<Renderer>();
+        frontWheels = thisCarProperties.frontWheels;
+
+        SetCollisionPoints(carCollider);
+        transform.Find("CarShadowProjector").GetComponent<CarShadowProjector>().SetParams(selectedCar);
+
+        StudioEventEmitter[] emitters = { startSound, stopSound, doorSound, engineSound, engineTrafficSound, hornSound };
+        string[][] events = { startSoundEvents, stopSoundEvents, doorSoundEvents, engineSoundEvents, engineNPCSoundEvents, hornSoundEvents };
+        for (var i = 0; i < emitters.Length; i++)
+        {
+            emitters[i].Event = events[i][(int) thisCarProperties.carSoundType];
+            emitters[i].Lookup();
+        }
+
+        if (isPlayer)
+        {
+            SetColor(SelectCar.colorIndex);
+            if (PaletteManager.isNightTime)
+                kineticLines.GetComponent<Renderer>().material = kineticLinesNightMaterial;
+        }
+    }
+
     public virtual void SetColor(int colorsIndex)
     {
         // An index past the color list is clamped to the last color.

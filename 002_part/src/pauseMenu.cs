@@ -242,14 +242,14 @@ public class pauseMenu : MonoBehaviour {
 		string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 		// Scene names must match exactly. Any other scene sets the width to 0.
 		if (sceneName == "LEVEL_ROMA") {
-			oldParam.x = tripLineWidths[0] * playerCar.currentPathPercentRight;
+			oldParam.x = tripLineWidths[0] * (float)playerCar.currentPathPercentRight;
 			if (ds.cutscene) {
 				oldParam.x = tripLineWidths[0];
 				tripStops[0].SetActive(true);
 			}
 		}
 		else if (sceneName == "LEVEL_CIVITAVECCHIA" || sceneName == "LEVEL_BRACCIANO") {
-			oldParam.x = tripLineWidths[0] + (tripLineWidths[1] - tripLineWidths[0]) * playerCar.currentPathPercentRight;
+			oldParam.x = tripLineWidths[0] + (tripLineWidths[1] - tripLineWidths[0]) * (float)playerCar.currentPathPercentRight;
 			tripStops[0].SetActive(true);
 			if (ds.cutscene) {
 				oldParam.x = tripLineWidths[1];
@@ -257,7 +257,7 @@ public class pauseMenu : MonoBehaviour {
 			}
 		}
 		else if (sceneName == "LEVEL_PIOMBINO" || sceneName == "LEVEL_SIENA") {
-			oldParam.x = tripLineWidths[1] + (tripLineWidths[2] - tripLineWidths[1]) * playerCar.currentPathPercentRight;
+			oldParam.x = tripLineWidths[1] + (tripLineWidths[2] - tripLineWidths[1]) * (float)playerCar.currentPathPercentRight;
 			tripStops[0].SetActive(true);
 			tripStops[1].SetActive(true);
 			if (ds.cutscene)
