@@ -277,7 +277,7 @@ public class MissionManager : MonoBehaviour
 
     public new virtual void Start()
     {
-        ds.linecodeManager.SetUseChrisLines(useChrisLines);
+        ds.linecodeManager.SetUseJalranoLines(useChrisLines);
 
         if (!(selectedScene == 7))
             ds.linecodeManager.SetCurrentScene("S" + selectedScene.ToString());

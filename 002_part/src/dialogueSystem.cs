@@ -832,6 +832,112 @@ public class dialogueSystem : MonoBehaviour {
 		TopicManager.m_recentTopics.Clear ();
 	}
 
+	/// <summary>
+	/// Prints one exchange. The last one moves up to the top balloons; the driver's line
+	/// (sLeftSideLineCode) is typed into the lower left balloon, then the passenger's answer
+	/// (sRightSideLineCode, else a comment) into the lower right one. The semaphore is held until
+	/// then, and new options follow unless bSkipOptions is set.
+	/// </summary>
+	public IEnumerator UpdateBothConversations()
+	{
+		bConversationUpdateSemaphore = true;
+
+		// Resuming a save: the saved driver line is printed again, and the saved passenger line
+		// too when the save was taken before the options came back.
+		if (loadingScene && sLeftSideLineCode == string.Empty)
+		{
+			sLeftSideLineCode = missionManager.lastLineCode;
+			if (startFromPassenger)
+				sRightSideLineCode = missionManager.lastPassengerLineCode;
+		}
+		loadingScene = false;
+		startFromPassenger = false;
+
+		while (forcePauseDialogue || tutorialFreezeDialogue)
+			yield return null;
+
+		dialogueLeft [1].text = dialogueLeft [0].text;
+		dialogueRight [1].text = dialogueRight [0].text;
+		dialogueLeft [0].text = string.Empty;
+		dialogueRight [0].text = string.Empty;
+		dialogueLeftRT [1].localScale = Vector3.one;
+		dialogueRightRT [1].localScale = rightBGScale;
+		gfxResize (dialogueLeft, dialogueLeftBG);
+		gfxResize (dialogueRight, dialogueRightBG);
+
+		if (!string.IsNullOrEmpty (sLeftSideLineCode))
+		{
+			expressionsManager.ChangeExpression (linecodeManager.GetExpressionByLinecode (sLeftSideLineCode), false);
+			expressionsManager.ChangeExpression (true);
+			string sLine = linecodeManager.GetLineByLinecode (sLeftSideLineCode);
+			leftStringBuilder.Length = 0;
+			dialogueLeftRT [0].localScale = Vector3.one;
+			typePlayerSound.Play ();
+			for (int i = 0; i < sLine.Length; i++)
+			{
+				leftStringBuilder.Append (sLine [i]);
+				dialogueLeft [0].text = leftStringBuilder.ToString ();
+				gfxResize (dialogueLeft, dialogueLeftBG);
+				yield return new WaitForSeconds (typeDelay);
+			}
+			typePlayerSound.Stop ();
+			// Buffer and idle lines belong to no conversation, so they are not recorded.
+			if (!linecodeManager.IsLinecodeThrowaway (sLeftSideLineCode))
+				sLastLineCodePrinted = sLeftSideLineCode;
+			yield return new WaitForSeconds (dialogueDelay);
+		}
+
+		// Without a queued answer the passenger comments: on the driver's conversation while it is
+		// still open, otherwise on another topic after a pause.
+		if (string.IsNullOrEmpty (sRightSideLineCode))
+		{
+			sPreferredTopic = string.Empty;
+			if (usePreferredTopic && !linecodeManager.IsConversationDoneFor (sLeftSideLineCode))
+				sPreferredTopic = linecodeManager.GetConversationEnderFor (sLeftSideLineCode);
+			if (sPreferredTopic != string.Empty)
+				sRightSideLineCode = linecodeManager.GetCommentLinecode (driverName, sPreferredTopic);
+			if (string.IsNullOrEmpty (sRightSideLineCode))
+			{
+				yield return new WaitForSeconds (UnityEngine.Random.Range (changedTopicMinDelay, changedTopicMaxDelay));
+				sRightSideLineCode = linecodeManager.GetCommentLinecode (driverName, sLimitConversationToTopic);
+			}
+		}
+
+		if (!string.IsNullOrEmpty (sRightSideLineCode))
+		{
+			string sCharacter = linecodeManager.GetCharacterByLinecode (sRightSideLineCode);
+			string sExpression = linecodeManager.GetExpressionByLinecode (sRightSideLineCode);
+			expressionsManager.ChangeExpression (false);
+			// A line by someone other than the current passenger brings that character in.
+			if (sCharacter != expressionsManager.GetCurrentPassenger ())
+				yield return expressionsManager.StartCoroutine (expressionsManager.ChangeCharacter (sCharacter, sExpression));
+			else
+				expressionsManager.ChangeExpression (sExpression, true);
+			string sLine = linecodeManager.GetLineByLinecode (sRightSideLineCode);
+			rightStringBuilder.Length = 0;
+			dialogueRightRT [0].localScale = rightBGScale;
+			typeNPCSound.Play ();
+			for (int i = 0; i < sLine.Length; i++)
+			{
+				rightStringBuilder.Append (sLine [i]);
+				dialogueRight [0].text = rightStringBuilder.ToString ();
+				gfxResize (dialogueRight, dialogueRightBG);
+				yield return new WaitForSeconds (typeDelay);
+			}
+			typeNPCSound.Stop ();
+			sLastCommentLineCode = sRightSideLineCode;
+			if (!linecodeManager.IsLinecodeThrowaway (sRightSideLineCode))
+				sLastLineCodePrinted = sRightSideLineCode;
+			yield return new WaitForSeconds (dialogueDelay);
+		}
+
+		// Released before the options, since an auto-selected option starts the next exchange at
+		// once.
+		bConversationUpdateSemaphore = false;
+		if (!bSkipOptions)
+			UpdateOptions ();
+	}
+
 	public void SetLastLineBeforeStop()
 	{
 		sLastLineBeforeStop = sLastLineCodePrinted;
