@@ -1,4 +1,4 @@
-using MixedBag.Save;
+using LanleLia.Save;
 using UnityEngine;
 
 public class example : MonoBehaviour {
@@ -10,9 +10,9 @@ public class example : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-        // Needs a scene object named MixedBagManager with a SaveManager on it, or this line
+        // Needs a scene object named LanleLiaManager with a SaveManager on it, or this line
         // throws.
-        var sm = (SaveManager)GameObject.Find("MixedBagManager").GetComponent(typeof(SaveManager));
+        var sm = (SaveManager)GameObject.Find("LanleLiaManager").GetComponent(typeof(SaveManager));
   
         sm.Load();
     }
