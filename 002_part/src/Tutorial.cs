@@ -211,7 +211,7 @@ public class Tutorial : MonoBehaviour
 
                 if (playerCar.currentPathPercentRight > newStopPath)
                 {
-                    this.status = TutorialStatus.StopTobacco;
+                    status = TutorialStatus.StopTobacco;
                     elapsedTime = 0;
                     tutorialText.text = swipeRightStop;
                     tutorialText.gameObject.SetActive(true);
@@ -447,7 +447,7 @@ public class Tutorial : MonoBehaviour
             {
                 this.StopChangeLaneTutorial();
                 StopSelectDialogTutorial();
-                this.status = TutorialStatus.EndTutorial;
+                status = TutorialStatus.EndTutorial;
             }
 
         // This relies on the enum order: every state from ChangeLaneLeft through Reminder keeps
@@ -546,7 +546,7 @@ public class Tutorial : MonoBehaviour
         if (ds.hasSelected || stopSelectDialogTut)
             yield break;
 
-        if (this.status != TutorialStatus.SelectDialogue && status != TutorialStatus.SelectDialogue2)
+        if (status != TutorialStatus.SelectDialogue && status != TutorialStatus.SelectDialogue2)
             yield break;
 
         hoverSprite.anchoredPosition = touchSpritePos;

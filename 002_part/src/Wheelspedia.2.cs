@@ -52,7 +52,7 @@ public partial class Wheelspedia : MonoBehaviour
 	string lastTopic = string.Empty;
 	object lastSelected;
 
-	class CallableAction : ICallable
+	internal class CallableAction : ICallable
 	{
 		readonly Action action;
 
@@ -505,6 +505,28 @@ public partial class Wheelspedia : MonoBehaviour
 			float diff = vTR.localPosition.y / titleContentRectTransform.rect.height;
 			float result = Mathf.Round((1 + diff) * 100) / 100;
 			titleScrollView.normalizedPosition = Vector2.Lerp(titleScrollView.normalizedPosition, new Vector2(0, result), scrollSpeed * Time.unscaledDeltaTime);
+		}
+	}
+
+	// Entries come from wheelspedia.tsv in the streaming assets: one line an entry, tab-separated:
+	// topics (comma-separated), category, then a title and a definition per language of
+	// WheelspediaLang in that order (missing languages are empty). Titles are stored URL-escaped.
+	void LoadEntries()
+	{
+		Database = new List<WheelspediaEntry>();
+		foreach (string line in System.IO.File.ReadAllLines(System.IO.Path.Combine(Application.streamingAssetsPath, "wheelspedia.tsv")))
+		{
+			if (line.Trim() == string.Empty || line.StartsWith("#"))
+				continue;
+			string[] cells = line.Split('\t');
+			var definitions = new WheelspediaDefinition[WheelspediaLang.Length];
+			for (int l = 0; l < definitions.Length; l++)
+			{
+				string title = 2 + l * 2 < cells.Length ? cells[2 + l * 2] : string.Empty;
+				string text = 3 + l * 2 < cells.Length ? cells[3 + l * 2] : string.Empty;
+				definitions[l] = new WheelspediaDefinition(Uri.EscapeDataString(title), text);
+			}
+			Database.Add(new WheelspediaEntry((WheelspediaEntryType)Enum.Parse(typeof(WheelspediaEntryType), cells[1]), cells[0].Split(','), definitions));
 		}
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using WoAModding.Data;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;

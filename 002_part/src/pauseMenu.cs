@@ -318,7 +318,7 @@ public class pauseMenu : MonoBehaviour {
 	public void  OpenWheelspedia (){
 		// CloseWheelpedia is passed as the callback, so the options panel comes back when the
 		// encyclopedia closes.
-		wheelspedia.Show (new System.Action(CloseWheelpedia));
+		wheelspedia.Show (new Wheelspedia.CallableAction(CloseWheelpedia));
 		hideCanvas(optionCanvas);
 	}
 

@@ -65,6 +65,7 @@ namespace UnityEngine
 
 	public static class RectTransformUtility
 	{
+		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) { return RectangleContainsScreenPoint(rect, screenPoint); }
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
 		{
 			Vector2 p = rect.ScreenToLocal(screenPoint);

@@ -106,6 +106,7 @@ namespace UnityEngine
 		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
 		public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
