@@ -3,17 +3,30 @@
 using LanleLia.Controller;
 using LanleLia.Online.Trophy;
 using LanleLia.Save;
+using LanleLia.Utility;
+using System;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+public class SceneAttribute : Attribute
+{
+	public readonly string Name;
+	public SceneAttribute(string name) { Name = name; }
+}
 
 public static partial class Scenes
 {
+	// Every builder is a static method of this class marked [Scene("NAME")]; the build order lists the indexed ones.
 	public static void Register()
 	{
 		Engine.BuildOrder.Clear();
 		Engine.BuildOrder.AddRange(new[] { "OBBGATE", "SPLASH", "MAINMENU" });
 		Engine.Builders.Clear();
-		Engine.Builders["OBBGATE"] = ObbGate;
-		Engine.Builders["SPLASH"] = Splash;
+		foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			foreach (SceneAttribute a in m.GetCustomAttributes(typeof(SceneAttribute), false))
+				Engine.Builders[a.Name] = (Action)Delegate.CreateDelegate(typeof(Action), m);
 	}
 
 	// The persistent platform object: saves, controller, touch input, icons, trophies.
@@ -29,6 +42,7 @@ public static partial class Scenes
 		return go;
 	}
 
+	[Scene("OBBGATE")]
 	static void ObbGate()
 	{
 		var canvas = Build.Canvas("Canvas");
@@ -45,6 +59,7 @@ public static partial class Scenes
 		gate.fontArial = new TMPro.TMP_FontAsset { name = "Arial SDF" };
 	}
 
+	[Scene("SPLASH")]
 	static void Splash()
 	{
 		LanleLiaManager();
