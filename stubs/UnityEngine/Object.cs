@@ -128,6 +128,7 @@ namespace UnityEngine
 				if (c is Transform) continue;
 				var nc = (Component)Activator.CreateInstance(c.GetType(), true);
 				dst.Attach(nc);
+				Engine.ComponentAdded(nc);
 				map[c] = nc;
 			}
 			foreach (Transform child in src.transform.m_Children.ToList())
