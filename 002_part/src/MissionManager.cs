@@ -2302,8 +2302,8 @@ public class MissionManager : MonoBehaviour
 
     public virtual void Main()
     {
-        // Main() is not a Unity message, so these repeating checks run only if Main is called from
-        // outside. Each runs every 0.2 s.
+        // Main() is the script's top-level code, which the engine runs once right after Awake.
+        // Each check runs every 0.2 s.
         InvokeRepeating("AddDialoguePOI", distancePOITimeCheck, distancePOITimeCheck);
         InvokeRepeating("AddDialogueStop", distancePOITimeCheck, distancePOITimeCheck);
     }
