@@ -100,7 +100,7 @@ public partial class Wheelspedia : MonoBehaviour
 			popup.SetActive(false);
 
 			// The popup button opens the encyclopedia over a hidden pause menu.
-			popup.GetComponentInChildren<Button>().onClick.AddListener(() => PauseAndShow());
+			popup.GetComponentInChildren<Button>(true).onClick.AddListener(() => PauseAndShow());
 
 			titleRectTransform = titleScrollView.GetComponent<RectTransform>();
 

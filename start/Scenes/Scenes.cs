@@ -22,7 +22,7 @@ public static partial class Scenes
 	public static void Register()
 	{
 		Engine.BuildOrder.Clear();
-		Engine.BuildOrder.AddRange(new[] { "OBBGATE", "SPLASH", "MAINMENU" });
+		Engine.BuildOrder.AddRange(new[] { "OBBGATE", "SPLASH", "MAINMENU", "LEVEL_TUTORIAL", "LEVEL_ROMA", "LEVEL_CIVITAVECCHIA", "LEVEL_BRACCIANO", "LEVEL_PIOMBINO", "LEVEL_SIENA", "LEVEL" });
 		Engine.Builders.Clear();
 		foreach (var m in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 			foreach (SceneAttribute a in m.GetCustomAttributes(typeof(SceneAttribute), false))

@@ -1,0 +1,604 @@
+// The level scenes: one builder, Level(location, scene), behind a [Scene] wrapper per level scene. Its parts in builder
+// order (the order is the Awake order): LevelManagers, Sun, MissionManagerObject, the player car, Road (blocks,
+// decorations, traffic), ChallengeObjects, MainCamera, Palette, and the canvases other helpers extend: FadeCanvas,
+// EpilogueCanvas, DialogueCanvas, PauseCanvas.
+using System.IO;
+using System.Linq;
+using FMODUnity;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	[Scene("LEVEL_TUTORIAL")] static void LevelTutorial() { Level(LOCATIONS.Rome_l0, SCENES.Tutorial_s7); }
+	[Scene("LEVEL_ROMA")] static void LevelRoma() { Level(LOCATIONS.Rome_l0, SCENES.Olga1_s1); }
+	[Scene("LEVEL_CIVITAVECCHIA")] static void LevelCivitavecchia() { Level(LOCATIONS.Civitavecchia_l1, SCENES.Olga2_s2); }
+	[Scene("LEVEL_BRACCIANO")] static void LevelBracciano() { Level(LOCATIONS.Bracciano_l2, SCENES.Olga2_s2); }
+	[Scene("LEVEL_PIOMBINO")] static void LevelPiombino() { Level(LOCATIONS.Piombino_l3, SCENES.Olga3_s3); }
+	[Scene("LEVEL_SIENA")] static void LevelSiena() { Level(LOCATIONS.Siena_l4, SCENES.Olga3_s3); }
+	// The generic level (arcade): it drives from wherever the last level or the menu left MissionManager.startLocation.
+	[Scene("LEVEL")] static void LevelGeneric() { Level(MissionManager.startLocation, SCENES.Default); }
+
+	// The road's own seeds, per location (MissionManager.levelsSeeds), and the tutorial's.
+	static readonly int[] s_LevelSeeds = { 19550, 19551, 19552, 19553, 19554, 19555, 0 };
+	const int TutorialSeed = 1970;
+	const int RoadLength = 143;
+
+	// `scene` is the MissionManager's inspector scene (read in debug builds when not arriving from another level).
+	public static void Level(LOCATIONS location, SCENES scene)
+	{
+		Layers();
+		LevelManagers();
+		var sun = Sun();
+		var mm = MissionManagerObject(scene);
+		var carPrefab = CarPrefab(false);
+		var trafficPrefab = CarPrefab(true);
+		var player = Object.Instantiate(carPrefab);
+		player.name = "PlayerCar Test";
+		var car = player.GetComponent<car>();
+		var rg = Road(location, mm, car, trafficPrefab);
+		ChallengeObjects(mm, rg, carPrefab, trafficPrefab);
+		var camera = MainCamera(car);
+		Palette(rg, sun, camera);
+		FadeCanvas(mm);
+		EpilogueCanvas(mm);
+		DialogueCanvas(mm, car);
+		PauseCanvas(mm.ds, camera);
+		Build.Add<LevelLog>("LevelLog").rg = rg;
+	}
+
+	// The persistent objects: in a debug build MBMDebug makes the manager and the encyclopedia when a level is started
+	// directly; a release run has them from SPLASH and the menu, so a direct start (tests) makes them here.
+	static void LevelManagers()
+	{
+		var debug = Build.Add<MBMDebug>("MBMDebug");
+		debug.MBM = Build.Prefab(LanleLiaManager);
+		debug.whelspedia = Build.Prefab(Encyclopedia);
+		debug.whelspediaPopup = Build.Prefab(EncyclopediaPopup);
+		if (!Debug.isDebugBuild && GameObject.Find("LanleLiaManager") == null) LanleLiaManager();
+		if (!Debug.isDebugBuild && GameObject.Find("Wheelspedia") == null) { EncyclopediaPopup(); Encyclopedia(); }
+		var events = Build.Object("EventSystem");
+		events.AddComponent<EventSystem>();
+		events.AddComponent<StandaloneInputModule>();
+	}
+
+	static Light Sun()
+	{
+		var sun = Build.Add<Light>("SUN");
+		sun.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+		return sun;
+	}
+
+	static StudioEventEmitter Emitter(string name, Transform parent, string path = "")
+	{
+		var e = Build.Add<StudioEventEmitter>(name, parent);
+		e.Event = path;
+		return e;
+	}
+
+	static Texture2D Texture(string name) { return new Texture2D(4, 4) { name = name }; }
+	static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
+
+	// "MISSION MANAGER": MissionManager, TopicManager and LinecodeManager (with the dialogue data as its text file).
+	static MissionManager MissionManagerObject(SCENES scene)
+	{
+		var go = Build.Object("MISSION MANAGER");
+		var mm = go.AddComponent<MissionManager>();
+		mm.tm = go.AddComponent<TopicManager>();
+		var lines = go.AddComponent<LinecodeManager>();
+		lines.m_gTopicManager = mm.tm;
+		lines.textFile = new TextAsset(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "enEN_WheelsOfAurelia.json"))) { name = "enEN_WheelsOfAurelia" };
+		mm.scene = scene;
+		mm.levelsSeeds = (int[])s_LevelSeeds.Clone();
+		mm.tutorialSeed = TutorialSeed;
+		mm.forkBlockIndex = (int)(RoadLength * 0.8f);
+		mm.backgrounds = DecorationsGenerator.LOCATIONS_string.Select(n => Texture("Postcard" + n)).ToArray();
+		mm.epilogues = new epilogue[0];
+		mm.postcardCanvasPrefab = Build.Prefab(PostcardCanvas);
+		mm.woaLogo = Build.Object("WoALogo", go.transform, false);
+		mm.FPSCounter = Build.Object("FPSCounter", go.transform, false);
+		mm.radioEmitter = Emitter("Radio", go.transform);
+		mm.ambienceCoast = Emitter("AmbienceCoast", go.transform, "event:/Ambience/coast");
+		mm.ambienceVillage = Emitter("AmbienceVillage", go.transform, "event:/Ambience/village");
+		mm.ambienceRomeDay = Emitter("AmbienceRomeDay", go.transform, "event:/Ambience/rome_day");
+		mm.ambienceRomeNight = Emitter("AmbienceRomeNight", go.transform, "event:/Ambience/rome_night");
+		mm.cutsceneBG = Emitter("CutsceneBG", go.transform, "event:/Music/cutscene");
+		return mm;
+	}
+
+	// The postcard shown over the level while it starts and at arrivals: "PostcardImage" under a fading canvas.
+	static GameObject PostcardCanvas()
+	{
+		var canvas = Build.Canvas("PostcardCanvas");
+		var group = Build.Group("Postcard", canvas.transform, 1f);
+		group.gameObject.AddComponent<CanvasFadeInOut>();
+		Build.Rect("PostcardImage", group.transform).gameObject.AddComponent<RawImage>();
+		return canvas;
+	}
+
+	// The road: "RoadGenerator" (with the foam generator), its block prefabs and challenge stops, "DecorationsGenerator"
+	// and the traffic pool under "TRAFFIC".
+	static RoadGenerator Road(LOCATIONS location, MissionManager mm, car player, GameObject traffic)
+	{
+		var go = Build.Object("RoadGenerator");
+		var rg = go.AddComponent<RoadGenerator>();
+		rg.foamGen = go.AddComponent<FoamGenerator>();
+		mm.rg = rg;
+		rg.mm = mm;
+		rg.playerCar = player;
+		player.rg = rg;
+		rg.startLocation = location;
+		rg.primary_road_length = RoadLength;
+		rg.roadLayerMask = 1 << RoadLayer;
+		rg.groundLayerMask = 1 << GroundLayer;
+		rg.seaLayerMask = 1 << SeaLayer;
+		rg.seaMat = Mat("Sea");
+		rg.groundMat = Mat("Ground");
+		rg.forkTexture = Texture("Fork");
+		rg.forkTextureR = Texture("ForkR");
+		rg.splineAsstet1a = ScriptableObject.CreateInstance<SplineAsset>();
+		rg.splineAsstet1b = ScriptableObject.CreateInstance<SplineAsset>();
+		rg.splineAsstet2a = ScriptableObject.CreateInstance<SplineAsset>();
+		rg.splineAsstet2b = ScriptableObject.CreateInstance<SplineAsset>();
+		RoadBlocks(rg);
+
+		var dg = Build.Add<DecorationsGenerator>("DecorationsGenerator");
+		rg.decorationsGen = dg;
+		dg.mm = mm;
+		dg.foamGen = rg.foamGen;
+		Decorations(dg);
+
+		rg.trafficParent = Build.Object("TRAFFIC").transform;
+		int pool = 2 * rg.maxTrafficNumber + 4;
+		for (int i = 0; i < pool; i++)
+		{
+			var t = Object.Instantiate(traffic, rg.trafficParent);
+			t.name = "TrafficCar";
+			t.GetComponent<car>().selectedCar = (CARS)(i % 12);
+			t.SetActive(false);
+		}
+		rg.aiCar = traffic.GetComponent<Traffic>();
+		return rg;
+	}
+
+	// Road-block prefabs. A block is 2 units long, 1 wide; its middle points run from the exit "m0" back to the entry
+	// ("m1" halfway), with left/right points beside them; its road colliders (layer road) sit on children of "road", so a
+	// collider's grandparent is the block. Curves turn right (a -1 x scale turns them left).
+	static void RoadBlocks(RoadGenerator rg)
+	{
+		var asphalt = Mat("Road");
+		rg.straight_road = Build.Prefab(() => Block("straight", 0, asphalt));
+		rg.fork_road = Build.Prefab(() => Fork(asphalt));
+		rg.deg30_road = new[] { Build.Prefab(() => Block("curve30", 30, asphalt)) };
+		rg.deg60_road = new[] { Build.Prefab(() => Block("curve60", 60, asphalt)) };
+		rg.deg90_road = new[] { Build.Prefab(() => Block("curve90", 90, asphalt)) };
+		var hitch = Enumerable.Range(1, 6).Select(n => Mat("Hitch" + n)).ToArray();
+		GameObject Stop(string topic) { return Build.Prefab(() => StopBlock(topic, asphalt, hitch)); }
+		string[][] stops =
+		{
+			new[] { "tobacco", "disco" }, new[] { "hitch1", "hitch2" }, new[] { "hitch3" }, new[] { "hitch3" }, new[] { "hitch4" },
+			new[] { "hitch4" }, new[] { "hitch5", "gas", "bank" }, new[] { "hitch6" }, new string[0], new[] { "bar", "hospital" },
+		};
+		rg.challengeStops = stops.Select(s => new CHALLENGESTOPS { stops = s.Select(Stop).ToArray() }).ToArray();
+	}
+
+	// Positions and headings (degrees) along an arc turning right by `turn` degrees over 2 units (a line when 0).
+	static Vector3 ArcPoint(float turn, float length, float at, out float yaw)
+	{
+		yaw = turn * at;
+		if (turn == 0f) return new Vector3(0f, 0f, length * at);
+		float r = length / (turn * Mathf.Deg2Rad), a = yaw * Mathf.Deg2Rad;
+		return new Vector3(r * (1f - Mathf.Cos(a)), 0f, r * Mathf.Sin(a));
+	}
+
+	// Fills a RoadBlock on go: the two middle points (m0 exit, m1 half way) on an arc, side points, road colliders.
+	static RoadBlock Points(GameObject go, float turn, float length, Material asphalt, float lower = 0f)
+	{
+		var block = go.AddComponent<RoadBlock>();
+		var road = Build.Object("road", go.transform);
+		var mids = new Transform[2];
+		var lefts = new Transform[2];
+		var rights = new Transform[2];
+		var previous = Vector3.zero;
+		for (int i = 1; i >= 0; i--)
+		{
+			var p = ArcPoint(turn, length, i == 1 ? 0.5f : 1f, out float yaw);
+			var rot = Quaternion.Euler(0f, yaw, 0f);
+			mids[i] = Build.Object("m" + i, go.transform).transform;
+			mids[i].localPosition = p;
+			mids[i].localRotation = rot;
+			lefts[i] = Build.Object("l" + i, go.transform).transform;
+			lefts[i].localPosition = p + rot * new Vector3(-0.5f, 0f, 0f);
+			rights[i] = Build.Object("r" + i, go.transform).transform;
+			rights[i].localPosition = p + rot * new Vector3(0.5f, 0f, 0f);
+			var span = p - previous;
+			if (turn == 0f && i == 1) continue;
+			var part = Solid("segment" + (1 - i), road.transform, new Vector3(0f, -0.05f - lower, 0f), new Vector3(1.2f, 0.1f, span.magnitude + 0.1f), asphalt, true, RoadLayer);
+			part.transform.localPosition = (p + previous) * 0.5f;
+			part.transform.localRotation = Quaternion.LookRotation(span);
+			previous = p;
+		}
+		block.middlePoints = mids;
+		block.leftPoints = lefts;
+		block.rightPoints = rights;
+		if (turn != 0f)
+		{
+			float r = length / (turn * Mathf.Deg2Rad);
+			block.rightSplineLenght = (r - 0.25f) * turn * Mathf.Deg2Rad;
+			block.leftSplineLenght = (r + 0.25f) * turn * Mathf.Deg2Rad;
+		}
+		return block;
+	}
+
+	static GameObject Block(string name, float turn, Material asphalt)
+	{
+		var go = Build.Object(name);
+		Points(go, turn, 2f, asphalt);
+		return go;
+	}
+
+	// The fork: a straight block with the "branch" block, a 45 degree arc to the right whose "m0" starts the fork road.
+	static GameObject Fork(Material asphalt)
+	{
+		var go = Block("fork", 0f, asphalt);
+		var branch = Build.Object("branch", go.transform);
+		Points(branch, 45f, 2f, asphalt, 0.01f).isBranch = true;
+		return go;
+	}
+
+	// A straight stop block for a topic; hitch-hiker stops hold their hitch-hiker.
+	static GameObject StopBlock(string topic, Material asphalt, Material[] hitch)
+	{
+		var go = Block("stop_" + topic, 0f, asphalt);
+		var block = go.GetComponent<RoadBlock>();
+		block.isStop = true;
+		block.stopTopic = topic;
+		if (topic.StartsWith("hitch"))
+		{
+			var person = Build.Object("HitchHiker", go.transform);
+			person.transform.localPosition = new Vector3(0.8f, 0f, 1f);
+			var h = person.AddComponent<HitchHiker>();
+			h.hitchMesh = Solid("mesh", person.transform, new Vector3(0f, 0.1f, 0f), new Vector3(0.06f, 0.2f, 0.06f), hitch[0], false).GetComponent<Renderer>();
+			h.hitchMaterials = hitch;
+			h.hitchIndex = int.Parse(topic.Substring(5)) - 1;
+		}
+		return go;
+	}
+
+	// Decoration prefabs: per location two on the ground (one 3D, one 2D with textures) and one at sea; for all
+	// locations (index 6) a bush; street lamps at night. Each keeps its collider on its first mesh.
+	static void Decorations(DecorationsGenerator dg)
+	{
+		var paint = Mat("Decoration");
+		Decoration Deco(string name, DECORATIONTYPES type, TERRAINTYPES terrain, Vector3 size, float rarity, bool light = false)
+		{
+			return Build.Prefab(() =>
+			{
+				var go = Build.Object(name);
+				var d = go.AddComponent<Decoration>();
+				d.decorationType = type;
+				d.terrainType = terrain;
+				d.rarity = rarity;
+				d.randomSize = 0.1f;
+				d.randomRotation = type == DECORATIONTYPES.is3D;
+				d.decorationMeshes = new[] { Solid("mesh", go.transform, new Vector3(0f, terrain == TERRAINTYPES.isWater ? 0f : size.y * 0.5f, 0f), size, paint).GetComponent<Renderer>() };
+				d.decorationTextures = type == DECORATIONTYPES.is2D ? new[] { Texture(name + "A"), Texture(name + "B") } : new Texture2D[0];
+				d.alternateColorMaterials = new Material[0];
+				if (light) Build.Add<Light>("Light", go.transform).enabled = false;
+				return d;
+			});
+		}
+		dg.locations = new LOCATIONSDECORATIONS[7];
+		for (int i = 0; i < 7; i++)
+		{
+			var n = DecorationsGenerator.LOCATIONS_string[i];
+			dg.locations[i] = i == 6
+				? new LOCATIONSDECORATIONS { locationName = LOCATIONS.All_l6, groundDecorations = new[] { Deco("bush", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.2f, 0.3f), 0.3f) }, seaDecorations = new Decoration[0] }
+				: new LOCATIONSDECORATIONS
+				{
+					locationName = (LOCATIONS)i,
+					groundDecorations = new[] { Deco(n + "Tree", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.8f, 0.3f), 0.1f), Deco(n + "House", DECORATIONTYPES.is2D, TERRAINTYPES.isGround, new Vector3(0.6f, 0.5f, 0.6f), 0.5f) },
+					seaDecorations = new[] { Deco(n + "Boat", DECORATIONTYPES.is3D, TERRAINTYPES.isWater, new Vector3(0.3f, 1f, 0.6f), 0.2f) },
+				};
+		}
+		dg.nightDecorations = new[] { Deco("streetLamp", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.05f, 0.6f, 0.05f), 0.2f, true) };
+		dg.decorationDensity = new AnimationCurve(new Keyframe(0f, 0.4f), new Keyframe(1f, 0.4f));
+		dg.activeLayers = (1 << GroundLayer) | (1 << SeaLayer);
+		dg.animateDecoration = true;
+		dg.dynamicDecorations = true;
+		var pool = ScriptableObject.CreateInstance<MaterialPoolAsset>();
+		Build.Set(pool, "materialCacheList", new System.Collections.Generic.List<NamedMaterialEntry>());
+		Resources.Register("MaterialPool", pool);
+	}
+
+	// "CameraPivot" follows the car; under it the "Main Camera" (tag MainCamera) with NewCameraFollow and its image
+	// effects, and "OverlayCamera" copying its field of view.
+	static Camera MainCamera(car player)
+	{
+		var pivot = Build.Object("CameraPivot");
+		pivot.transform.position = new Vector3(6f, 12f, -6f);
+		var go = Build.Object("Main Camera", pivot.transform);
+		go.tag = "MainCamera";
+		go.transform.localRotation = Quaternion.Euler(50f, -30f, 0f);
+		var camera = go.AddComponent<Camera>();
+		camera.fieldOfView = 14f;
+		var follow = go.AddComponent<NewCameraFollow>();
+		follow.playerCar = player;
+		follow.cameraPivot = pivot.transform;
+		follow.animateFOV = true;
+		follow.cameraPosYPortrait = 12f;
+		follow.cameraPosYLandscape = 9f;
+		go.AddComponent<Colorful.Kuwahara>();
+		go.AddComponent<DOFBlur>();
+		go.AddComponent<OptFX.SuperFilter>();
+		go.AddComponent<OptFX.FastBloom>().enabled = false;
+		var overlay = Build.Object("OverlayCamera", go.transform);
+		overlay.AddComponent<Camera>();
+		overlay.AddComponent<copyCamera>().mainCameraFollow = follow;
+		return camera;
+	}
+
+	// The challenges' cars and props, all off until MissionManager.SetUpChallenge switches on the level's own: under
+	// "CHALLENGES" the duel rival, the car to tail, the police car, three racers, the race start, finish ("RaceEnd" with
+	// CheckRaceEnd) and its five lights.
+	public static void ChallengeObjects(MissionManager mm, RoadGenerator rg, GameObject carPrefab, GameObject trafficPrefab)
+	{
+		var parent = Build.Object("CHALLENGES").transform;
+		car Car(string name, GameObject prefab, CARS model)
+		{
+			var go = Object.Instantiate(prefab, parent);
+			go.name = name;
+			go.SetActive(false);
+			var c = go.GetComponent<car>();
+			c.aiCar = prefab == carPrefab;
+			c.selectedCar = model;
+			c.rg = rg;
+			return c;
+		}
+		mm.collisionsChallenge.maxCollisions = 3;
+		mm.duelChallenge.rival = Car("Rival", carPrefab, CARS.LotusEsprit);
+		mm.tailCarChallenge.terrorist = Car("Terrorist", trafficPrefab, CARS.CitroenSM).trafficScript;
+		mm.tailCarChallenge.maxIndexDistance = 10;
+		mm.tailCarChallenge.maxDistanceAbs = 15;
+		mm.tailCarChallenge.carColor = Color.black;
+		mm.policeChallenge.police = Car("Police", carPrefab, CARS.Police);
+		mm.policeChallenge.sirenSound = Emitter("Siren", parent, "event:/Cars/Extra/siren");
+		mm.raceChallenge.racers = new[] { Car("Racer0", carPrefab, CARS.LanciaStratos), Car("Racer1", carPrefab, CARS.Datsun240z), Car("Racer2", carPrefab, CARS.FordCapri) };
+		mm.raceChallenge.raceStart = Build.Object("RaceStart", parent, false);
+		mm.raceChallenge.raceEnd = Build.Object("RaceEnd", parent, false);
+		mm.raceChallenge.raceEnd.AddComponent<CheckRaceEnd>();
+		var finish = mm.raceChallenge.raceEnd.AddComponent<BoxCollider>();
+		finish.isTrigger = true;
+		finish.size = new Vector3(2f, 1f, 0.2f);
+		mm.raceChallenge.raceLights = Enumerable.Range(0, 5).Select(i => Build.Object("RaceLight" + i, parent, false)).ToArray();
+		mm.raceChallenge.lightsSound = Emitter("LightsSound", parent, "event:/Race/lights");
+		mm.raceChallenge.startSound = Emitter("StartSound", parent, "event:/Race/start");
+		mm.ospitalChallenge.carColor = Color.white;
+	}
+
+	// "PaletteManager": per-location colours blended onto shared materials, the sun's turn, night settings.
+	static void Palette(RoadGenerator rg, Light sun, Camera camera)
+	{
+		var pm = Build.Add<PaletteManager>("PaletteManager");
+		rg.mm.pm = pm;
+		pm.decGen = rg.decorationsGen;
+		pm.roadGen = rg;
+		pm.sun = sun;
+		pm.bloom = camera.GetComponent<OptFX.FastBloom>();
+		pm.distanceBased = true;
+		Material[] Mats(string kind) { return Enumerable.Range(0, 4).Select(i => Mat(kind + i)).ToArray(); }
+		pm.mainMaterials = Mats("Main");
+		pm.secondaryMaterials = Mats("Secondary");
+		pm.alternateMaterials = Mats("Alternate");
+		pm.transparentMaterial = Mat("Transparent");
+		pm.carLightsMaterial = Mat("CarLights");
+		pm.carStopsMaterial = Mat("CarStops");
+		pm.carWindowsMaterial = Mat("CarWindows");
+		pm.nightWindowTexture = Texture("NightWindows");
+		Color[] Shades(float hue) { return Enumerable.Range(0, 4).Select(i => new Color((hue + i * 0.1f) % 1f, 0.5f, 0.8f - i * 0.1f)).ToArray(); }
+		pm.locationsColors = Enumerable.Range(0, 6).Select(i => new LOCATIONSCOLORS
+		{
+			locationName = (LOCATIONS)i,
+			mainColors = Shades(i / 6f),
+			secondaryColors = Shades(i / 6f + 0.05f),
+			alternateColors = Shades(i / 6f + 0.5f),
+			seaMaterial = rg.seaMat,
+			seaMobileMaterial = rg.seaMat,
+		}).ToArray();
+		pm.sunAnglesPerLevel = Enumerable.Range(0, 3).Select(i => new SUNANGLES { startSunAngle = new Vector3(50f, -30f + 40f * i, 0f), endSunAngle = new Vector3(30f, 10f + 40f * i, 0f) }).ToArray();
+		var asset = ScriptableObject.CreateInstance<PaletteAsset>();
+		asset.mainMaterials = pm.mainMaterials;
+		asset.secondaryMaterials = pm.secondaryMaterials;
+		asset.alternateMaterials = pm.alternateMaterials;
+		pm.paletteAsset = asset;
+	}
+
+	// "FadeCanvas": the black fades MissionManager drives (landscape/portrait black hole, UI black, total).
+	static void FadeCanvas(MissionManager mm)
+	{
+		var canvas = Build.Canvas("FadeCanvas").transform;
+		UIFadeInOut Fade(string name)
+		{
+			var image = Build.Image(name, canvas);
+			image.color = Color.black;
+			return image.gameObject.AddComponent<UIFadeInOut>();
+		}
+		mm.blackHoleFadeL = Fade("BlackHoleL");
+		mm.blackHoleFadeP = Fade("BlackHoleP");
+		mm.UIBlackFade = Fade("UIBlackFade");
+		mm.fadeTotal = Fade("FadeTotal");
+	}
+
+	// "EpilogueCanvas" (off until an ending): the epilogue page's image, its shadow and text.
+	public static void EpilogueCanvas(MissionManager mm)
+	{
+		var canvas = Build.Canvas("EpilogueCanvas");
+		canvas.SetActive(false);
+		mm.epilogueCanvas = canvas.GetComponent<Canvas>();
+		mm.epilogueImage = Build.Rect("EpilogueImage", canvas.transform).gameObject.AddComponent<RawImage>();
+		mm.epilogueImageShadow = Build.Rect("EpilogueShadow", canvas.transform).gameObject.AddComponent<RawImage>();
+		mm.epilogueText = Build.Tmp("EpilogueText", canvas.transform);
+	}
+
+	// The dialogue, as far as the level's run needs it: "DIALOGUE SYSTEM" (dialogueSystem, ExpressionsManager) holding
+	// "DialogueCanvas"/"Dialogue" with the balloons and "Options"; "ScreenSpaceCanvas" with the portraits, the accelerate
+	// toggle ("AccelerateToggle", a click switches it) and the fast-forward toggle.
+	public static dialogueSystem DialogueCanvas(MissionManager mm, car player)
+	{
+		var root = Build.Object("DIALOGUE SYSTEM");
+		var ds = root.AddComponent<dialogueSystem>();
+		mm.ds = ds;
+		ds.missionManager = mm;
+		ds.linecodeManager = mm.GetComponent<LinecodeManager>();
+		ds.carReference = player;
+		ds.driverName = "Lella";
+		ds.passengerName = "Olga";
+		ds.changeDialogueSound = Emitter("ChangeDialogueSound", root.transform);
+		ds.typePlayerSound = Emitter("TypePlayerSound", root.transform);
+		ds.typeNPCSound = Emitter("TypeNPCSound", root.transform);
+		Sprite Blank(string name) { return Sprite.Create(Texture(name), new Rect(0f, 0f, 4f, 4f), Vector2.zero); }
+		ds.balloonL = ds.balloonP = Blank("Balloon");
+		ds.optionSpriteL = ds.optionSpriteP = Blank("Option");
+
+		var canvas = Build.Canvas("DialogueCanvas", root.transform);
+		var fov = canvas.AddComponent<FOVscale>();
+		fov.mainCameraFollow = Camera.main.GetComponent<NewCameraFollow>();
+		fov.startFov = 14f;
+		var dialogue = Build.Rect("Dialogue", canvas.transform);
+		ds.dialogueLRectTransform = Build.Rect("DialogueL", dialogue);
+		ds.dialogueRRectTransform = Build.Rect("DialogueR", dialogue);
+		void Balloons(RectTransform side, string name, out TextMeshProUGUI[] texts, out Image[] bgs, out RectTransform[] rts)
+		{
+			texts = new TextMeshProUGUI[2];
+			bgs = new Image[2];
+			rts = new RectTransform[2];
+			for (int i = 0; i < 2; i++)
+			{
+				bgs[i] = Build.Image(name + i, side);
+				rts[i] = bgs[i].rectTransform;
+				texts[i] = Build.Tmp("Text", rts[i]);
+				texts[i].gameObject.AddComponent<ChangeFont>();
+			}
+		}
+		Balloons(ds.dialogueLRectTransform, "BalloonL", out ds.dialogueLeft, out ds.dialogueLeftBG, out ds.dialogueLeftRT);
+		Balloons(ds.dialogueRRectTransform, "BalloonR", out ds.dialogueRight, out ds.dialogueRightBG, out ds.dialogueRightRT);
+		var options = Build.Rect("Options", dialogue);
+		DialogueOption Option(string name)
+		{
+			var o = Build.Image(name, options).gameObject.AddComponent<DialogueOption>();
+			o.textObject = Build.Tmp("Text", o.transform);
+			o.textObject.gameObject.AddComponent<ChangeFont>();
+			return o;
+		}
+		ds.optionTOP = Option("OptionTOP");
+		ds.optionDEF = Option("OptionDEF");
+		ds.optionBOT = Option("OptionBOT");
+		ds.optionTOPRT = (RectTransform)ds.optionTOP.transform;
+		ds.optionDEFRT = (RectTransform)ds.optionDEF.transform;
+		ds.optionBOTRT = (RectTransform)ds.optionBOT.transform;
+		var all = new[] { ds.optionTOP, ds.optionDEF, ds.optionBOT };
+		ds.dialogueOptions = all.Select(o => o.textObject).ToArray();
+		ds.dialogueOptionsRT = all.Select(o => (RectTransform)o.transform).ToArray();
+		ds.dialogueOptionsBG = all.Select(o => o.GetComponent<Image>()).ToArray();
+		ds.selectionGFX = Build.Rect("SelectionGFX", options);
+
+		var screen = Build.Canvas("ScreenSpaceCanvas");
+		var em = root.AddComponent<ExpressionsManager>();
+		ds.expressionsManager = em;
+		em.ds = ds;
+		em.driverPortrait = Build.Image("DriverPortrait", screen.transform);
+		em.passengerPortrait = Build.Image("PassengerPortrait", screen.transform);
+		var idle = Blank("idle");
+		em.charactersExpressions = Enumerable.Range(0, 15).Select(i => new CHARACTERSEXPRESSIONS { character = (CHARACTERS)(i % 14), expressions = new[] { new EXPRESSIONS { expressionName = "idle", expressionTexture = idle } } }).ToArray();
+		var accelerate = Build.Image("AccelerateToggle", screen.transform);
+		var toggle = accelerate.gameObject.AddComponent<WoAToggle>();
+		toggle.offSprite = Blank("AccelerateOff");
+		toggle.onSprite = Blank("AccelerateOn");
+		accelerate.gameObject.AddComponent<Button>().onClick.AddListener(toggle.OnClick);
+		Build.Rect("Halo", accelerate.transform).gameObject.AddComponent<RawImage>().enabled = false;
+		ds.accelerateToggleRectTransform = accelerate.rectTransform;
+		var fastForward = Build.Image("FastForwardToggle", screen.transform);
+		ds.fastForwardToggle = fastForward.gameObject.AddComponent<Toggle>();
+		ds.fastForwardRectTransform = fastForward.rectTransform;
+		return ds;
+	}
+
+	// The pause menu as far as its Awake/Start/Update read it: "PauseCanvasUI" (canvas off until paused) with pauseMenu,
+	// its labels and buttons, and "PauseButtonCanvas"/"PauseButton" that pauses.
+	public static pauseMenu PauseCanvas(dialogueSystem ds, Camera camera)
+	{
+		var go = Build.Canvas("PauseCanvasUI");
+		var p = go.AddComponent<pauseMenu>();
+		var t = go.transform;
+		p.ds = ds;
+		p.kuwahara = camera.GetComponent<Colorful.Kuwahara>();
+		p.activateIfLandscape = new GameObject[0];
+		p.deactivateIfLandscape = new GameObject[0];
+		p.titleText = Build.Tmp("Title", t);
+		p.optionCanvas = Build.Group("Options", t, 1f);
+		var o = p.optionCanvas.transform;
+		p.musicText = Build.Tmp("Music", o);
+		p.musicValueText = Build.Tmp("MusicValue", o);
+		p.sfxText = Build.Tmp("SFX", o);
+		p.sfxValueText = Build.Tmp("SFXValue", o);
+		p.textSpeedText = Build.Tmp("TextSpeed", o);
+		p.textSpeedValueText = Build.Tmp("TextSpeedValue", o);
+		p.resumeButton = Build.Button("ResumeButton", t);
+		Build.Tmp("Text", p.resumeButton.transform);
+		p.quitButton = Build.Button("QuitButton", t);
+		Build.Tmp("Text", p.quitButton.transform);
+		p.confirmParent = Build.Rect("Confirm", t, false).gameObject;
+		p.confirmExitText = Build.Tmp("ConfirmExit", p.confirmParent.transform);
+		p.yesText = Build.Tmp("Yes", p.confirmParent.transform);
+		p.noText = Build.Tmp("No", p.confirmParent.transform);
+		p.backgroundTopX = Build.Rect("BackgroundTopX", t, false);
+		p.tripLine = Build.Rect("TripLine", t);
+		p.tripLineWidths = new[] { 200, 400, 600 };
+		p.tripStops = Enumerable.Range(0, 3).Select(i => Build.Rect("TripStop" + i, t, false).gameObject).ToArray();
+		p.Sound_changeSelection = Emitter("ChangeSelectionSound", t);
+		p.Sound_confirm = Emitter("ConfirmSound", t);
+		var button = Build.Button("PauseButton", Build.Canvas("PauseButtonCanvas").transform);
+		button.onClick.AddListener(p.Pause);
+		return p;
+	}
+
+	// The start program's report of a level: the generated road, terrain and lane splines once the level has started;
+	// decorations, traffic and the player's car after two seconds, then every five.
+	class LevelLog : MonoBehaviour
+	{
+		public RoadGenerator rg;
+		float m_At = -1f;
+
+		static string Blocks(RoadBlock[] blocks)
+		{
+			bool inOrder = blocks.Select((b, i) => b.blockIndex == i).All(x => x);
+			var end = blocks[blocks.Length - 1].transform.position;
+			return blocks.Length + " blocks " + (inOrder ? "0.." + (blocks.Length - 1) : "out of order") + ", " + blocks.Count(b => !b.isStraight) + " curves, end (" + end.x.ToString("0.00") + ", " + end.z.ToString("0.00") + ")";
+		}
+
+		static string Spline(LTSpline s) { return s == null ? "none" : s.pts.Length + " pts " + s.distance.ToString("0.0"); }
+
+		void Start()
+		{
+			var main = rg.mainRoadBlocks;
+			var fork = main.FirstOrDefault(b => b.isFork);
+			Debug.Log("[level] " + rg.startLocation + " seed " + rg.seed + ": main road " + Blocks(main) + ", sequence " + rg.mainRoadSequence);
+			Debug.Log("[level] stops " + string.Join(" ", rg.mm.stopBlocks.Select(s => s.stopTopic + "@" + s.blockIndex)) + (fork ? ", fork at " + fork.blockIndex + (rg.IsRightFork() ? " right" : " left") + ", branch road " + Blocks(rg.forkRoadBlocks) : ", no fork"));
+			var terrain = new[] { "SEA", "GROUND", "GROUND_LEFT", "GROUND_RIGHT" }.Select(n => GameObject.Find(n)).Where(g => g).Select(g => g.name + " " + g.transform.childCount);
+			Debug.Log("[level] terrain " + string.Join(", ", terrain) + "; lanes 1a " + Spline(rg.splineSystem1a) + ", 1b " + Spline(rg.splineSystem1b) + ", 2a " + Spline(rg.splineSystem2a) + ", 2b " + Spline(rg.splineSystem2b));
+			m_At = Time.time + 2f;
+		}
+
+		void Update()
+		{
+			if (m_At < 0f || Time.time < m_At) return;
+			m_At = Time.time + 5f;
+			var decorations = GameObject.Find("DECORATIONS");
+			int Active(Traffic[] cars) { return cars == null ? 0 : cars.Count(c => c && c.gameObject.activeSelf); }
+			var car = rg.playerCar;
+			Debug.Log("[level] decorations " + (decorations ? decorations.transform.childCount : 0) + " (main road " + rg.decorationsGen.decorationsByIndex.length + " points), traffic " + Active(rg.aiCars1a) + " right " + Active(rg.aiCars1b) + " left, car " + car.selectedCar + " at " + (car.onBranch ? "branch " : "block ") + car.currentRBIndex + (car.isOnRightLane ? " right" : " left") + " lane, speed " + car.currentSpeed.ToString("0.00"));
+		}
+	}
+}
