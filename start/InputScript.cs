@@ -2,7 +2,7 @@
 //   tap X Y | hold X Y | move-touch X Y | release | swipe left|right|up|down
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
 //   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
-//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | quit
+//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -67,6 +67,7 @@ public class InputScript
 			case "type": At(frame, () => GUI.Type(args)); break;
 			case "screen": At(frame, () => ScreenPrinter.Print()); break;
 			case "call": At(frame, () => Call(args)); break;
+			case "dump": At(frame, () => { Engine.Output("[dump] frame " + Time.frameCount); Dump(Find(args).transform, "  "); }); break;
 			case "quit": At(frame, () => Application.Quit()); break;
 			default: throw new FormatException("unknown input action '" + action + "'");
 		}
@@ -100,6 +101,28 @@ public class InputScript
 		var m = comp.GetType().GetMethods().First(x => x.Name == cm[1] && x.GetParameters().Length == (p.Length > 2 ? 1 : 0));
 		var result = m.Invoke(comp, p.Length > 2 ? new object[] { Convert.ChangeType(p[2], m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) } : null);
 		Engine.Output("[call] " + p[0] + " " + p[1] + (result != null ? " -> " + result : ""));
+	}
+
+	// `dump OBJECT`: the object's tree; per object its active flag, its mesh (vertices, sub-meshes, first UV and vertex
+	// colour), its renderer (shown or hidden, materials) and a light.
+	static void Dump(Transform t, string indent)
+	{
+		var line = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)");
+		var mf = t.GetComponent<MeshFilter>();
+		if (mf != null && mf.sharedMesh != null)
+		{
+			var m = mf.sharedMesh;
+			Vector2[] uv = m.uv;
+			Color[] c = m.colors;
+			line += " mesh v=" + m.vertexCount + " sub=" + m.subMeshCount
+				+ (uv.Length > 0 ? string.Format(CultureInfo.InvariantCulture, " uv0=({0:F2},{1:F2})", uv[0].x, uv[0].y) : "")
+				+ (c.Length > 0 ? string.Format(CultureInfo.InvariantCulture, " colour0=({0:F2},{1:F2},{2:F2})", c[0].r, c[0].g, c[0].b) : "");
+		}
+		var r = t.GetComponent<Renderer>();
+		if (r != null) line += (r.enabled ? " shown " : " hidden ") + string.Join(",", r.sharedMaterials.Select(x => x != null ? x.name : "none"));
+		if (t.GetComponent<Light>() != null) line += " light";
+		Engine.Output(line);
+		for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), indent + "  ");
 	}
 
 	public void Apply(int frame)

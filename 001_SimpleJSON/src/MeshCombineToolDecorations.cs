@@ -253,7 +253,6 @@ public class MeshCombineToolDecorations : MonoBehaviour {
              if (mesh != null && mesh.sharedMesh != null && mesh.gameObject.name != "Gabbiano") {
                 if (mesh.sharedMesh.isReadable) {
                     var material = children[i].sharedMaterial;
-                    var materialColor = material.GetColor("_Color");
 
                     var hasTexture = true;
                     if (material.GetTexture("_MainTex") == null && !(excludeWindows && material.name == "all2_window")) {
@@ -289,6 +288,7 @@ public class MeshCombineToolDecorations : MonoBehaviour {
                         // This rewrites the shared palette materials on every mesh, so they end
                         // with the colour of the last mesh processed.
                         PaletteAssignFromPercentage((int) startLocation, (int) endLocation,(int)secondaryLocation, percentage);
+                        var materialColor = children[i].sharedMaterial.GetColor("_Color");
 
                         CombinedList.Add(children[i]);
                         _combineMesh(mesh.sharedMesh, null, children[i].transform.localToWorldMatrix, instanceGroup, _renderCombinedMeshes, renderGroup.MyBlock,materialColor);
@@ -466,8 +466,6 @@ public class MeshCombineToolDecorations : MonoBehaviour {
             combinedLODMesh.RecalculateBounds();
         }
         
-        // Clear leaves ColorList untouched, so colours carry over and build up across repackages
-        // of the same group.
         instanceGroup.Clear();
         meshes.Add(new RenderedMesh(combinedMesh, combinedLODMesh, instanceGroup.Material, center));
     }
@@ -535,11 +533,12 @@ public class InstanceGroup : List<CombineInstance> {
     }
 
     /// <summary>
-    /// Hides List.Clear; callers using the base List type skip clearing the LOD list.
+    /// Hides List.Clear; callers using the base List type skip clearing the LOD and colour lists.
     /// </summary>
     public new void Clear() {
         base.Clear();
         LODInstances.Clear();
+        ColorList.Clear();
     }
 
 }
