@@ -15,6 +15,7 @@ public class Runner
 		public string Data = "data";
 		public bool Debug;
 		public string Platform;
+		public string Wiki;
 	}
 
 	readonly Options m_Options;
@@ -31,6 +32,7 @@ public class Runner
 		Resources.Folder = Path.Combine(AssetsFolder(), "Resources");
 		UnityEngine.Debug.debugBuild = options.Debug;
 		if (options.Platform != null) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
+		Scenes.WikiUrl = options.Wiki;
 		Script = new InputScript(options.Input);
 	}
 

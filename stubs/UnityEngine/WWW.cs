@@ -38,7 +38,8 @@ namespace UnityEngine
 		public string error { get { return isDone ? m_Error : null; } }
 		public byte[] bytes { get { return isDone && m_Bytes != null ? m_Bytes : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public override bool keepWaiting { get { return !isDone; } }
+		// Headless frames outrun any network: a yield on the request waits for it, so runs repeat frame for frame.
+		public override bool keepWaiting { get { m_Task.Wait(); return false; } }
 		public void Dispose() { m_Cancel.Cancel(); }
 
 		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
