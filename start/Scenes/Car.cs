@@ -100,7 +100,6 @@ public static partial class Scenes
 			{
 				elementName = model.ToString(),
 				carName = model,
-				rarity = model == CARS.Police ? 0.9f : 0.1f * (i % 5),
 				carBody = body,
 				topSpeed = m.top,
 				minSpeed = m.min,

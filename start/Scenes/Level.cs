@@ -295,11 +295,20 @@ public static partial class Scenes
 		{
 			var n = DecorationsGenerator.LOCATIONS_string[i];
 			dg.locations[i] = i == 6
-				? new LOCATIONSDECORATIONS { locationName = LOCATIONS.All_l6, groundDecorations = new[] { Deco("bush", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.2f, 0.3f), 0.3f) }, seaDecorations = new Decoration[0] }
+				? new LOCATIONSDECORATIONS
+				{
+					locationName = LOCATIONS.All_l6,
+					groundDecorations = new[] { Deco("bush", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.2f, 0.3f), 0.3f) },
+					seaDecorations = new Decoration[0],
+				}
 				: new LOCATIONSDECORATIONS
 				{
 					locationName = (LOCATIONS)i,
-					groundDecorations = new[] { Deco(n + "Tree", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.8f, 0.3f), 0.1f), Deco(n + "House", DECORATIONTYPES.is2D, TERRAINTYPES.isGround, new Vector3(0.6f, 0.5f, 0.6f), 0.5f) },
+					groundDecorations = new[]
+					{
+						Deco(n + "Tree", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.8f, 0.3f), 0.1f),
+						Deco(n + "House", DECORATIONTYPES.is2D, TERRAINTYPES.isGround, new Vector3(0.6f, 0.5f, 0.6f), 0.5f),
+					},
 					seaDecorations = new[] { Deco(n + "Boat", DECORATIONTYPES.is3D, TERRAINTYPES.isWater, new Vector3(0.3f, 1f, 0.6f), 0.2f) },
 				};
 		}
@@ -511,7 +520,8 @@ public static partial class Scenes
 		em.driverPortrait = Build.Image("DriverPortrait", screen.transform);
 		em.passengerPortrait = Build.Image("PassengerPortrait", screen.transform);
 		var idle = Blank("idle");
-		em.charactersExpressions = Enumerable.Range(0, 15).Select(i => new CHARACTERSEXPRESSIONS { character = (CHARACTERS)(i % 14), expressions = new[] { new EXPRESSIONS { expressionName = "idle", expressionTexture = idle } } }).ToArray();
+		var expressions = new[] { new EXPRESSIONS { expressionName = "idle", expressionTexture = idle } };
+		em.charactersExpressions = Enumerable.Range(0, 15).Select(i => new CHARACTERSEXPRESSIONS { character = (CHARACTERS)(i % 14), expressions = expressions }).ToArray();
 		var accelerate = Build.Image("AccelerateToggle", screen.transform);
 		var toggle = accelerate.gameObject.AddComponent<WoAToggle>();
 		toggle.offSprite = Blank("AccelerateOff");
@@ -575,19 +585,22 @@ public static partial class Scenes
 		{
 			bool inOrder = blocks.Select((b, i) => b.blockIndex == i).All(x => x);
 			var end = blocks[blocks.Length - 1].transform.position;
-			return blocks.Length + " blocks " + (inOrder ? "0.." + (blocks.Length - 1) : "out of order") + ", " + blocks.Count(b => !b.isStraight) + " curves, end (" + end.x.ToString("0.00") + ", " + end.z.ToString("0.00") + ")";
+			return $"{blocks.Length} blocks {(inOrder ? "0.." + (blocks.Length - 1) : "out of order")}, "
+				+ $"{blocks.Count(b => !b.isStraight)} curves, end ({end.x:0.00}, {end.z:0.00})";
 		}
 
-		static string Spline(LTSpline s) { return s == null ? "none" : s.pts.Length + " pts " + s.distance.ToString("0.0"); }
+		static string Spline(LTSpline s) { return s == null ? "none" : $"{s.pts.Length} pts {s.distance:0.0}"; }
 
 		void Start()
 		{
 			var main = rg.mainRoadBlocks;
 			var fork = main.FirstOrDefault(b => b.isFork);
-			Debug.Log("[level] " + rg.startLocation + " seed " + rg.seed + ": main road " + Blocks(main) + ", sequence " + rg.mainRoadSequence);
-			Debug.Log("[level] stops " + string.Join(" ", rg.mm.stopBlocks.Select(s => s.stopTopic + "@" + s.blockIndex)) + (fork ? ", fork at " + fork.blockIndex + (rg.IsRightFork() ? " right" : " left") + ", branch road " + Blocks(rg.forkRoadBlocks) : ", no fork"));
-			var terrain = new[] { "SEA", "GROUND", "GROUND_LEFT", "GROUND_RIGHT" }.Select(n => GameObject.Find(n)).Where(g => g).Select(g => g.name + " " + g.transform.childCount);
-			Debug.Log("[level] terrain " + string.Join(", ", terrain) + "; lanes 1a " + Spline(rg.splineSystem1a) + ", 1b " + Spline(rg.splineSystem1b) + ", 2a " + Spline(rg.splineSystem2a) + ", 2b " + Spline(rg.splineSystem2b));
+			var stops = string.Join(" ", rg.mm.stopBlocks.Select(s => s.stopTopic + "@" + s.blockIndex));
+			var terrain = new[] { "SEA", "GROUND", "GROUND_LEFT", "GROUND_RIGHT" }.Select(GameObject.Find).Where(g => g).Select(g => g.name + " " + g.transform.childCount);
+			Debug.Log($"[level] {rg.startLocation} seed {rg.seed}: main road {Blocks(main)}, sequence {rg.mainRoadSequence}");
+			Debug.Log($"[level] stops {stops}, " + (fork ? $"fork at {fork.blockIndex} {(rg.IsRightFork() ? "right" : "left")}, branch road {Blocks(rg.forkRoadBlocks)}" : "no fork"));
+			Debug.Log($"[level] terrain {string.Join(", ", terrain)}; lanes 1a {Spline(rg.splineSystem1a)}, 1b {Spline(rg.splineSystem1b)}, "
+				+ $"2a {Spline(rg.splineSystem2a)}, 2b {Spline(rg.splineSystem2b)}");
 			m_At = Time.time + 2f;
 		}
 
@@ -595,10 +608,11 @@ public static partial class Scenes
 		{
 			if (m_At < 0f || Time.time < m_At) return;
 			m_At = Time.time + 5f;
-			var decorations = GameObject.Find("DECORATIONS");
+			int decorations = Engine.LiveObjects().Where(g => g.name == "DECORATIONS").Sum(g => g.transform.childCount);
 			int Active(Traffic[] cars) { return cars == null ? 0 : cars.Count(c => c && c.gameObject.activeSelf); }
 			var car = rg.playerCar;
-			Debug.Log("[level] decorations " + (decorations ? decorations.transform.childCount : 0) + " (main road " + rg.decorationsGen.decorationsByIndex.length + " points), traffic " + Active(rg.aiCars1a) + " right " + Active(rg.aiCars1b) + " left, car " + car.selectedCar + " at " + (car.onBranch ? "branch " : "block ") + car.currentRBIndex + (car.isOnRightLane ? " right" : " left") + " lane, speed " + car.currentSpeed.ToString("0.00"));
+			Debug.Log($"[level] decorations {decorations}, traffic {Active(rg.aiCars1a)} right {Active(rg.aiCars1b)} left, car {car.selectedCar} at "
+				+ $"{(car.onBranch ? "branch" : "block")} {car.currentRBIndex} {(car.isOnRightLane ? "right" : "left")} lane, speed {car.currentSpeed:0.00}");
 		}
 	}
 }
