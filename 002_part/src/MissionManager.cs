@@ -1502,6 +1502,7 @@ public class MissionManager : MonoBehaviour
     public virtual void addPOI(Decoration newPOI)
     {
         pointsOfInterest.Add(newPOI);
+        addPOIToList(newPOI.pointOfInterest, newPOI.assignedToRoadblock.blockIndex, newPOI.assignedToRoadblock.isBranch);
     }
 
     public virtual void addPOIToList(string topic, int roadBlockIndex, bool isBranch)

@@ -435,7 +435,8 @@ public partial class RoadGenerator : MonoBehaviour
 	/// fork, the names a baked scene reads), each set on the "m0" exit point of the one before.
 	/// Block 0 is straight. On the main road the fork block goes at forkPosition of the length
 	/// (mirrored for a left fork) and this challenge's stops are spread evenly before it (over the
-	/// whole road when there is no fork). Any other block is read from the sequence (signed turns in
+	/// whole road when there is no fork), but for the tutorial's first one, at a ninth of the road: inside the 0.1 to
+	/// 0.13 of the path where Tutorial waits for it. Any other block is read from the sequence (signed turns in
 	/// degrees, "0,30,-60"), or drawn: straight by the roadStraightness of its stretch ([0] up to
 	/// coastStart of the road, [2] over the last coastEnd, [1] between), else a 30, 60 or 90 degree
 	/// curve, turned left by a -1 x scale, on the side that keeps the road within 90 degrees of
@@ -470,7 +471,7 @@ public partial class RoadGenerator : MonoBehaviour
 				prefab = fork_road;
 				mirrored = !rightFork;
 			}
-			else if (!isFork && stopCount < thisChallengeStops.Length && i == (stopCount + 1) * stopsSpan / (thisChallengeStops.Length + 1))
+			else if (!isFork && stopCount < thisChallengeStops.Length && i == ((tutorial && stopCount == 0) ? length / 9 : (stopCount + 1) * stopsSpan / (thisChallengeStops.Length + 1)))
 			{
 				prefab = thisChallengeStops[stopCount];
 				stopCount++;

@@ -1,7 +1,7 @@
 // The level scenes: one builder, Level(location, scene), behind a [Scene] wrapper per level scene. Its parts in builder
 // order (the order is the Awake order): LevelManagers, Sun, MissionManagerObject, the player car, Road (blocks,
 // decorations, traffic), ChallengeObjects, MainCamera, Palette, and the canvases other helpers extend: FadeCanvas,
-// EpilogueCanvas, DialogueCanvas, PauseCanvas.
+// EpilogueCanvas, DialogueCanvas, PauseCanvas; the tutorial's TutorialCanvas (Challenges.cs).
 using System.IO;
 using System.Linq;
 using FMODUnity;
@@ -46,6 +46,7 @@ public static partial class Scenes
 		EpilogueCanvas(mm);
 		DialogueCanvas(mm, car);
 		PauseCanvas(mm.ds, camera);
+		if (scene == SCENES.Tutorial_s7) TutorialCanvas(mm, car, rg);
 		Build.Add<LevelLog>("LevelLog").rg = rg;
 	}
 
@@ -290,6 +291,15 @@ public static partial class Scenes
 				return d;
 			});
 		}
+		// Each location's landmark, once a road, is a point of interest: its topic opens as the car nears it.
+		Decoration Landmark(string n)
+		{
+			var d = Deco(n + "Landmark", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.5f, 1f, 0.5f), 0.1f);
+			d.unique = true;
+			d.distanceFromStart = new Vector2(0.2f, 0.4f);
+			d.pointOfInterest = n.ToLower() + "Landmark";
+			return d;
+		}
 		dg.locations = new LOCATIONSDECORATIONS[7];
 		for (int i = 0; i < 7; i++)
 		{
@@ -308,6 +318,7 @@ public static partial class Scenes
 					{
 						Deco(n + "Tree", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.8f, 0.3f), 0.1f),
 						Deco(n + "House", DECORATIONTYPES.is2D, TERRAINTYPES.isGround, new Vector3(0.6f, 0.5f, 0.6f), 0.5f),
+						Landmark(n),
 					},
 					seaDecorations = new[] { Deco(n + "Boat", DECORATIONTYPES.is3D, TERRAINTYPES.isWater, new Vector3(0.3f, 1f, 0.6f), 0.2f) },
 				};
@@ -347,44 +358,6 @@ public static partial class Scenes
 		overlay.AddComponent<Camera>();
 		overlay.AddComponent<copyCamera>().mainCameraFollow = follow;
 		return camera;
-	}
-
-	// The challenges' cars and props, all off until MissionManager.SetUpChallenge switches on the level's own: under
-	// "CHALLENGES" the duel rival, the car to tail, the police car, three racers, the race start, finish ("RaceEnd" with
-	// CheckRaceEnd) and its five lights.
-	public static void ChallengeObjects(MissionManager mm, RoadGenerator rg, GameObject carPrefab, GameObject trafficPrefab)
-	{
-		var parent = Build.Object("CHALLENGES").transform;
-		car Car(string name, GameObject prefab, CARS model)
-		{
-			var go = Object.Instantiate(prefab, parent);
-			go.name = name;
-			go.SetActive(false);
-			var c = go.GetComponent<car>();
-			c.aiCar = prefab == carPrefab;
-			c.selectedCar = model;
-			c.rg = rg;
-			return c;
-		}
-		mm.collisionsChallenge.maxCollisions = 3;
-		mm.duelChallenge.rival = Car("Rival", carPrefab, CARS.LotusEsprit);
-		mm.tailCarChallenge.terrorist = Car("Terrorist", trafficPrefab, CARS.CitroenSM).trafficScript;
-		mm.tailCarChallenge.maxIndexDistance = 10;
-		mm.tailCarChallenge.maxDistanceAbs = 15;
-		mm.tailCarChallenge.carColor = Color.black;
-		mm.policeChallenge.police = Car("Police", carPrefab, CARS.Police);
-		mm.policeChallenge.sirenSound = Emitter("Siren", parent, "event:/Cars/Extra/siren");
-		mm.raceChallenge.racers = new[] { Car("Racer0", carPrefab, CARS.LanciaStratos), Car("Racer1", carPrefab, CARS.Datsun240z), Car("Racer2", carPrefab, CARS.FordCapri) };
-		mm.raceChallenge.raceStart = Build.Object("RaceStart", parent, false);
-		mm.raceChallenge.raceEnd = Build.Object("RaceEnd", parent, false);
-		mm.raceChallenge.raceEnd.AddComponent<CheckRaceEnd>();
-		var finish = mm.raceChallenge.raceEnd.AddComponent<BoxCollider>();
-		finish.isTrigger = true;
-		finish.size = new Vector3(2f, 1f, 0.2f);
-		mm.raceChallenge.raceLights = Enumerable.Range(0, 5).Select(i => Build.Object("RaceLight" + i, parent, false)).ToArray();
-		mm.raceChallenge.lightsSound = Emitter("LightsSound", parent, "event:/Race/lights");
-		mm.raceChallenge.startSound = Emitter("StartSound", parent, "event:/Race/start");
-		mm.ospitalChallenge.carColor = Color.white;
 	}
 
 	// "PaletteManager": per-location colours blended onto shared materials, the sun's turn, night settings.
