@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	// The challenges' cars and props, all off until MissionManager.SetUpChallenge switches on the level's own: under
-	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail, the police car, three racers, the race start, finish ("RaceEnd" with
+	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail, the police car, three racers (on a grid with the player: beside it and a row ahead), the race start, finish ("RaceEnd" with
 	// CheckRaceEnd) and its five lights.
 	public static void ChallengeObjects(MissionManager mm, RoadGenerator rg, GameObject carPrefab, GameObject trafficPrefab)
 	{
@@ -36,6 +36,12 @@ public static partial class Scenes
 		mm.policeChallenge.police = Car("Police", carPrefab, CARS.Police);
 		mm.policeChallenge.sirenSound = Emitter("Siren", parent, "event:/Cars/Extra/siren");
 		mm.raceChallenge.racers = new[] { Car("Racer0", carPrefab, CARS.LanciaStratos), Car("Racer1", carPrefab, CARS.Datsun240z), Car("Racer2", carPrefab, CARS.FordCapri) };
+		for (int i = 0; i < 3; i++)
+		{
+			var racer = mm.raceChallenge.racers[i];
+			racer.currentPathPercentRight = racer.currentPathPercentLeft = i == 0 ? 0f : 0.005f;
+			racer.currentOffset = racer.targetValue = i == 1 ? 0f : 2f;
+		}
 		mm.raceChallenge.raceStart = Build.Object("RaceStart", parent, false);
 		mm.raceChallenge.raceEnd = Build.Object("RaceEnd", parent, false);
 		mm.raceChallenge.raceEnd.AddComponent<CheckRaceEnd>();
