@@ -3,6 +3,7 @@
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
 //   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
 //   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
+//   pause-app | resume-app (the app sent to the background and back: OnApplicationPause)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,6 +70,8 @@ public class InputScript
 			case "call": At(frame, () => Call(args)); break;
 			case "dump": At(frame, () => { Engine.Output("[dump] frame " + Time.frameCount); Dump(Find(args).transform, "  "); }); break;
 			case "quit": At(frame, () => Application.Quit()); break;
+			case "pause-app": At(frame, () => Engine.Broadcast("OnApplicationPause", true)); break;
+			case "resume-app": At(frame, () => Engine.Broadcast("OnApplicationPause", false)); break;
 			default: throw new FormatException("unknown input action '" + action + "'");
 		}
 	}

@@ -478,8 +478,8 @@ public class MissionManager : MonoBehaviour
         SaveMap.SetInt("SAVE_endingLocation", (int)endingLocation);
 
         // The stored time includes the time spent in this level, so after loading it already
-        // counts everything played so far.
-        SaveMap.SetFloat("SAVE_completionTime", completionTime + Time.timeSinceLevelLoad);
+        // counts everything played so far; once Ending has run, it has added it already.
+        SaveMap.SetFloat("SAVE_completionTime", completionTime + (endingDone ? 0 : Time.timeSinceLevelLoad));
 
         // [ PLAYER CAR ]
         SaveMap.SetInt("SAVE_playerCar_selectedCar", (int)rg.playerCar.selectedCar);

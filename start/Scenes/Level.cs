@@ -535,11 +535,14 @@ public static partial class Scenes
 		return ds;
 	}
 
-	// The pause menu as far as its Awake/Start/Update read it: "PauseCanvasUI" (canvas off until paused) with pauseMenu,
-	// its labels and buttons, and "PauseButtonCanvas"/"PauseButton" that pauses.
+	// The pause menu: "PauseCanvasUI" (canvas and scaler, off until paused; tagged as the menu manager its ButtonManagers
+	// send to) with pauseMenu; under "Options" the rows Button_MusicVolume, Button_SfxVolume, Button_TextSpeed (label,
+	// value, left/right arrows: a click steps on, a move left/right when selected steps clamped), the encyclopedia, resume
+	// and quit buttons; "Confirm" (yes quits and saves, no goes back); and "PauseButtonCanvas"/"PauseButton" that pauses.
 	public static pauseMenu PauseCanvas(dialogueSystem ds, Camera camera)
 	{
 		var go = Build.Canvas("PauseCanvasUI");
+		go.tag = "MainMenuManager";
 		var p = go.AddComponent<pauseMenu>();
 		var t = go.transform;
 		p.ds = ds;
@@ -549,20 +552,34 @@ public static partial class Scenes
 		p.titleText = Build.Tmp("Title", t);
 		p.optionCanvas = Build.Group("Options", t, 1f);
 		var o = p.optionCanvas.transform;
-		p.musicText = Build.Tmp("Music", o);
-		p.musicValueText = Build.Tmp("MusicValue", o);
-		p.sfxText = Build.Tmp("SFX", o);
-		p.sfxValueText = Build.Tmp("SFXValue", o);
-		p.textSpeedText = Build.Tmp("TextSpeed", o);
-		p.textSpeedValueText = Build.Tmp("TextSpeedValue", o);
-		p.resumeButton = Build.Button("ResumeButton", t);
-		Build.Tmp("Text", p.resumeButton.transform);
-		p.quitButton = Build.Button("QuitButton", t);
-		Build.Tmp("Text", p.quitButton.transform);
+		TextMeshProUGUI Row(string name, string arrows, string label, out TextMeshProUGUI value)
+		{
+			var row = Build.Rect("Button_" + name, o);
+			row.gameObject.AddComponent<Selectable>();
+			row.gameObject.AddComponent<ButtonManager>();
+			value = Build.Tmp(label + "Value", row);
+			foreach (var side in new[] { "LeftArrow", "RightArrow" })
+				Build.Button("Button_" + arrows + side, row).gameObject.AddComponent<ButtonManager>();
+			return Build.Tmp(label, row);
+		}
+		p.musicText = Row("MusicVolume", "Music", "Music", out p.musicValueText);
+		p.sfxText = Row("SfxVolume", "Sfx", "SFX", out p.sfxValueText);
+		p.textSpeedText = Row("TextSpeed", "Text", "TextSpeed", out p.textSpeedValueText);
+		Button Press(string name, Transform parent, UnityEngine.Events.UnityAction action, string label = "")
+		{
+			var b = Build.Button(name, parent);
+			Build.Tmp("Text", b.transform, label);
+			b.gameObject.AddComponent<ButtonManager>();
+			b.onClick.AddListener(action);
+			return b;
+		}
+		Press("EncyclopediaButton", o, p.OpenWheelspedia, "Wheelspedia");
+		p.resumeButton = Press("ResumeButton", o, p.Pause);
+		p.quitButton = Press("QuitButton", o, p.ShowConfirmExit);
 		p.confirmParent = Build.Rect("Confirm", t, false).gameObject;
 		p.confirmExitText = Build.Tmp("ConfirmExit", p.confirmParent.transform);
-		p.yesText = Build.Tmp("Yes", p.confirmParent.transform);
-		p.noText = Build.Tmp("No", p.confirmParent.transform);
+		p.yesText = Press("Yes", p.confirmParent.transform, p.Quit).GetComponentInChildren<TextMeshProUGUI>(true);
+		p.noText = Press("No", p.confirmParent.transform, p.ShowOptions).GetComponentInChildren<TextMeshProUGUI>(true);
 		p.backgroundTopX = Build.Rect("BackgroundTopX", t, false);
 		p.tripLine = Build.Rect("TripLine", t);
 		p.tripLineWidths = new[] { 200, 400, 600 };
@@ -570,7 +587,7 @@ public static partial class Scenes
 		p.Sound_changeSelection = Emitter("ChangeSelectionSound", t);
 		p.Sound_confirm = Emitter("ConfirmSound", t);
 		var button = Build.Button("PauseButton", Build.Canvas("PauseButtonCanvas").transform);
-		button.onClick.AddListener(p.Pause);
+		button.onClick.AddListener(p.ActivePause);
 		return p;
 	}
 
