@@ -624,6 +624,7 @@ public class MainMenuManager : MonoBehaviour
   	public virtual void UpdateOptionsText()
     {
         langIndex = textManager.GetCurrentLanguageIndex();
+        textSizeIndex = GameClass.textSize;
         Options_languageButtonText.text = textManager.GetText("Language");
         Options_languageValueButtonText.text = supportedLanguages[langIndex];
         
@@ -1288,6 +1289,10 @@ public class MainMenuManager : MonoBehaviour
 			}
 		}
 		
+		GameClass.musicVolume = musicIndex;
+		GameClass.sfxVolume = sfxIndex;
+		GameClass.textSpeed = textSpeedIndex;
+		GameClass.quality = qualityIndex;
        	updateTexts();
     }
     public virtual void Options_MusicMoveClamped(int increment)

@@ -9,8 +9,9 @@ namespace LanleLia.Text
 	/// The game's texts in every language, read once from the table texts.tsv in the streaming
 	/// assets: a header line "key", then "code display word" a language (the first is English),
 	/// then one line a key with its text in each language, tab separated. A missing text reads as
-	/// the English one, a missing key as the key itself. The language starts as the saved
-	/// "currLang", else English; an unknown code means English.
+	/// the English one, a missing key as the key itself. The language is the one kept in the
+	/// settings as "currLang", so it follows the loaded save; none or an unknown code means
+	/// English.
 	/// </summary>
 	public class TextManager
 	{
@@ -22,7 +23,6 @@ namespace LanleLia.Text
 		readonly List<string> displayWords = new List<string>();
 		readonly List<bool> specialFont = new List<bool>();
 		readonly Dictionary<string, string[]> texts = new Dictionary<string, string[]>();
-		string language;
 
 		public static TextManager GetInstance()
 		{
@@ -54,13 +54,16 @@ namespace LanleLia.Text
 						if (char.IsLetter(c) && c > '\u024F')
 							specialFont[i - 1] = true;
 			}
-			currLang = SaveMap.GetString("currLang", English);
 		}
 
 		public string currLang
 		{
-			get { return language; }
-			set { language = codes.Contains(value) ? value : English; }
+			get
+			{
+				string code = SaveMap.GetString("currLang", English);
+				return codes.Contains(code) ? code : English;
+			}
+			set { SaveMap.SetString("currLang", codes.Contains(value) ? value : English); }
 		}
 
 		public string GetText(string key)
@@ -68,7 +71,7 @@ namespace LanleLia.Text
 			string[] cells;
 			if (!texts.TryGetValue(key, out cells))
 				return key;
-			int column = codes.IndexOf(language) + 1;
+			int column = codes.IndexOf(currLang) + 1;
 			return column < cells.Length && cells[column].Length > 0 ? cells[column] : cells[codes.IndexOf(English) + 1];
 		}
 
@@ -84,7 +87,7 @@ namespace LanleLia.Text
 
 		public int GetCurrentLanguageIndex()
 		{
-			return codes.IndexOf(language);
+			return codes.IndexOf(currLang);
 		}
 
 		public void setLanguageByDisplayWord(string word)
@@ -95,7 +98,7 @@ namespace LanleLia.Text
 
 		public bool needSpecialFont()
 		{
-			return specialFont[codes.IndexOf(language)];
+			return specialFont[codes.IndexOf(currLang)];
 		}
 
 		public bool needSpecialFont(string word)
