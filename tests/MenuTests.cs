@@ -60,13 +60,14 @@ public class MenuTests
 	{
 		var dir = Save("bool tutorialPlayed=true", "bool reachedBracciano=true");
 		var input = Boot + "150 click Button_Continue\n160 click Page_2\n165 click Button_StartGame\n170 click Page_3\n175 click Button_CarRight\n210 click Button_CarColor\n215 click Button_StartGame\n";
-		using (var p = new Play(dir, input).Frames(205))
+		using (var p = new Play(dir, input))
 		{
+			foreach (var level in Engine.Builders.Keys.Where(k => k.StartsWith("LEVEL")).ToList()) Engine.Builders[level] = () => { };
+			p.Frames(205);
 			var row = Object.FindObjectOfType<SelectCar>();
 			int colours = row.unlockedCars[1].carsProperties[(int)CARS.Datsun240z].carColors.Length, before = SelectCar.colorIndex;
 			p.Frames(120);
-			Assert.DoesNotContain(p.Log, l => l.Contains("LEVEL_ROMA"));
-			Assert.Contains(p.Log, l => l.Contains("LEVEL_BRACCIANO"));
+			Assert.Equal(new[] { "[scene] LEVEL_BRACCIANO" }, p.Log.Where(l => l.Contains("LEVEL")));
 			Assert.Equal((int)CARS.Datsun240z, SelectCar.selectedCar);
 			Assert.Equal((before + 1) % colours, SelectCar.colorIndex);
 			Assert.Equal(LOCATIONS.Bracciano_l2, MissionManager.startLocation);
