@@ -14,7 +14,8 @@ public class Runner
 		public string Scene;
 		public string Data = "data";
 		public bool Debug;
-		public string Platform;
+		public string Platform = "IPhonePlayer";
+		public string Permission = "granted";
 	}
 
 	readonly Options m_Options;
@@ -30,7 +31,9 @@ public class Runner
 		Application.streamingAssetsPath = Path.Combine(AssetsFolder(), "StreamingAssets");
 		Resources.Folder = Path.Combine(AssetsFolder(), "Resources");
 		UnityEngine.Debug.debugBuild = options.Debug;
-		if (options.Platform != null) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
+		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
+		AndroidPermissionsManager.UserGrants = options.Permission == "granted";
+		AndroidPermissionsManager.Granted.Clear();
 		Script = new InputScript(options.Input);
 	}
 

@@ -17,16 +17,17 @@ public class AndroidPermissionCallback
 public static class AndroidPermissionsManager
 {
 	public static bool UserGrants = true;
-	static readonly HashSet<string> s_Granted = new HashSet<string>();
+	// What the phone has granted so far (a fresh install grants nothing).
+	public static readonly HashSet<string> Granted = new HashSet<string>();
 
-	public static bool IsPermissionGranted(string permissionName) { return s_Granted.Contains(permissionName); }
+	public static bool IsPermissionGranted(string permissionName) { return Granted.Contains(permissionName); }
 
 	public static void RequestPermission(string[] permissionNames, AndroidPermissionCallback callback)
 	{
 		foreach (var p in permissionNames)
 		{
 			Engine.Output("[permission] " + p + (UserGrants ? " granted" : " denied"));
-			if (UserGrants) { s_Granted.Add(p); callback.m_OnGranted(p); }
+			if (UserGrants) { Granted.Add(p); callback.m_OnGranted(p); }
 			else callback.m_OnDenied(p);
 		}
 	}
