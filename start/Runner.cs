@@ -16,6 +16,7 @@ public class Runner
 		public bool Debug;
 		public string Platform = "IPhonePlayer";
 		public string Permission = "granted";
+		public string Wiki;
 	}
 
 	readonly Options m_Options;
@@ -34,6 +35,7 @@ public class Runner
 		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
 		AndroidPermissionsManager.UserGrants = options.Permission == "granted";
 		AndroidPermissionsManager.Granted.Clear();
+		Scenes.WikiUrl = options.Wiki;
 		Script = new InputScript(options.Input);
 	}
 
