@@ -64,7 +64,8 @@ public class MainMenu : MonoBehaviour
         // Clears static state that may be left over from a previous game.
         InitializeStaticVars();
         // The menu always opens on attract mode.
-        ChangeState(1);
+        state = 1;
+        ChangeState(state);
     }
 
     public virtual void Start()
