@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using GooglePlayGames;
+using System.Linq;
 using LanleLia.Online.Trophy;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -46,22 +46,23 @@ public class PlatformTests
 	[Fact]
 	public void AchievementsButtonSignsInAndListsWhatTheTrophyManagerReported()
 	{
-		var log = Run(new Runner.Options { Data = TestData.Folder(), Scene = "CHANGEUSER" }, 1);
+		new Runner(new Runner.Options { Data = TestData.Folder() });
+		var trophies = Scenes.LanleLiaManager().GetComponent<TrophyManager>();
 		var menu = new GameObject("menu");
 		menu.SetActive(false);
 		var button = menu.AddComponent<MainMenuManager>();
+		var log = new List<string>();
 		var output = Engine.Output;
 		Engine.Output = log.Add;
 		try
 		{
-			Social.SignInSucceeds = false;
 			button.MainMenu_AchievementsButton();
 			Social.SignInSucceeds = true;
-			Object.FindObjectOfType<TrophyManager>().UnlockTrophy(7);
+			trophies.UnlockTrophy(7);
 			button.MainMenu_AchievementsButton();
 		}
-		finally { Engine.Output = output; }
-		Assert.Contains("Authentication failed", log);
+		finally { Engine.Output = output; Social.SignInSucceeds = false; }
+		Assert.Equal("Authentication failed", log[0]);
 		Assert.Contains("Authentication successful", log);
 		Assert.Matches(@"^\[achievements\] .*achievement7", log[log.Count - 1]);
 	}
@@ -76,5 +77,28 @@ public class PlatformTests
 		var log = Run(new Runner.Options { Data = data, Scene = "CHANGEUSER", Input = "3 screen\n5 call LanleLiaManager SaveManager.Load" }, 10);
 		Assert.Contains("  ChangeUserCanvas/PressA/ToStart: to start", log);
 		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void ArcadeStartRequestsTheLevelWithTheChosenCarAndKeepsTheOptions()
+	{
+		var input = "10 button Accelerate\n20 call CarRow SelectCar.SetSelectedCarIndex 1\n21 axis Vertical 1\n22 axis Vertical 0\n"
+			+ "23 call Sensitivity Slider.set_value 0.4\n24 key M\n30 button Accelerate";
+		Run(new Runner.Options { Data = TestData.Folder(), Scene = "ARCADEMENU", Input = input }, 220, r => Engine.Builders["LEVEL"] = () => new GameObject("level"));
+		Assert.Equal("LEVEL", SceneManager.GetActiveScene().name);
+		Assert.Equal((int)CARS.Datsun240z, SelectCar.selectedCar);
+		Assert.Equal(0.4f, LanleLia.Save.SaveMap.GetFloat("MouseSensitivity"));
+		Assert.True(Options.audioIsOff && AudioListener.pause);
+		Options.audioIsOff = false;
+	}
+
+	[Fact]
+	public void ArcadeLeaderboardsShowTheSavedTimesPerEnding()
+	{
+		var data = TestData.Folder();
+		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending2HS1=61\nstring Ending2HS1Name=BOB\n");
+		var input = "2 call LanleLiaManager SaveManager.Load\n1810 call ArcadeMenu MainMenu.AutoUpdateScores\n1900 axis Vertical 1\n1901 axis Vertical 0";
+		Run(new Runner.Options { Data = data, Scene = "ARCADEMENU", Input = input }, 1990);
+		Assert.Equal("ENDING B\nBOB 01:01\n" + string.Concat(Enumerable.Repeat("AAA 99:59\n", 8)), GameObject.Find("Scores").GetComponent<UnityEngine.UI.Text>().text);
 	}
 }
