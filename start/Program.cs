@@ -18,6 +18,7 @@ public static class Program
 				case "--data": options.Data = args[++i]; break;
 				case "--debug": options.Debug = true; break;
 				case "--platform": options.Platform = args[++i]; break;
+				case "--set": options.Set.Add(args[++i]); break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}

@@ -1,8 +1,10 @@
 // The start program's loop: boots the first scene, feeds the input script frame by frame, runs the player loop.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public class Runner
@@ -15,6 +17,8 @@ public class Runner
 		public string Data = "data";
 		public bool Debug;
 		public string Platform;
+		// `Type.field=value`: a static field of the game's code, as an earlier scene would have left it.
+		public List<string> Set = new List<string>();
 	}
 
 	readonly Options m_Options;
@@ -51,6 +55,12 @@ public class Runner
 
 	public void Start()
 	{
+		foreach (var s in m_Options.Set)
+		{
+			int eq = s.IndexOf('='), dot = s.LastIndexOf('.', eq);
+			var f = typeof(MissionManager).Assembly.GetType(s.Substring(0, dot), true).GetField(s.Substring(dot + 1, eq - dot - 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+			f.SetValue(null, Convert.ChangeType(s.Substring(eq + 1), f.FieldType, CultureInfo.InvariantCulture));
+		}
 		Engine.LoadNow(m_Options.Scene ?? Engine.BuildOrder[0]);
 	}
 
