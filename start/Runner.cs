@@ -19,6 +19,7 @@ public class Runner
 		public string Platform;
 		// `Type.field=value`: a static field of the game's code, as an earlier scene would have left it.
 		public List<string> Set = new List<string>();
+		public string Wiki;
 	}
 
 	readonly Options m_Options;
@@ -35,6 +36,7 @@ public class Runner
 		Resources.Folder = Path.Combine(AssetsFolder(), "Resources");
 		UnityEngine.Debug.debugBuild = options.Debug;
 		if (options.Platform != null) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
+		Scenes.WikiUrl = options.Wiki;
 		Script = new InputScript(options.Input);
 	}
 
