@@ -64,6 +64,36 @@ public static partial class Scenes
 		t.BGS = CreditsTextures("titleBG", captions.Length);
 	}
 
+	// The epilogue pages' backgrounds (MissionManager.epilogues, two an ending, A to P), for the level's epilogue canvas.
+	public static epilogue[] Epilogues()
+	{
+		return Enumerable.Range(1, MissionManager.ENDINGS_NUM).Select(e => new epilogue { backgrounds = CreditsTextures("Epilogue" + "-ABCDEFGHIJKLMNOP"[e], 2) }).ToArray();
+	}
+
+	// The first level's road credits: labels in a world-space canvas beside blocks 6, 11, 17, 22, 27 and 31 of its road
+	// (seed 19550), each fading in and following the car a while once it comes near.
+	public static void RoadCredits()
+	{
+		var canvas = Build.Canvas("RoadCredits");
+		canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+		var car = GameObject.Find("PlayerCar Test").transform;
+		var roles = new[] { "CREDIT_GAME_DESIGN", "CREDIT_WRITING", "CREDIT_ART", "CREDIT_MUSIC", "CREDIT_PROGRAMMING", "CREDIT_SOUND" };
+		var spots = new[] { new Vector3(4.82f, 0f, 8.96f), new Vector3(13.48f, 0f, 13.96f), new Vector3(17.43f, 0f, 23.26f),
+			new Vector3(12.43f, 0f, 31.92f), new Vector3(4.09f, 0f, 36.74f), new Vector3(-3.15f, 0f, 38.14f) };
+		for (int i = 0; i < roles.Length; i++)
+		{
+			var label = Build.Tmp("Credit" + i, canvas.transform);
+			label.transform.position = spots[i];
+			var c = label.gameObject.AddComponent<creditsInGame>();
+			c.playercar = car;
+			c.textId = roles[i];
+			c.minDistance = 1.5f;
+			c.duration = 4f;
+			c.speed = 0.5f;
+			c.alphaSpeed = 1f;
+		}
+	}
+
 	static Renderer CreditsQuad(string name, Transform parent)
 	{
 		var r = Build.Object(name, parent).AddComponent<MeshRenderer>();

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	[Scene("LEVEL_TUTORIAL")] static void LevelTutorial() { Level(LOCATIONS.Rome_l0, SCENES.Tutorial_s7); }
-	[Scene("LEVEL_ROMA")] static void LevelRoma() { Level(LOCATIONS.Rome_l0, SCENES.Olga1_s1); }
+	[Scene("LEVEL_ROMA")] static void LevelRoma() { Level(LOCATIONS.Rome_l0, SCENES.Olga1_s1); RoadCredits(); }
 	[Scene("LEVEL_CIVITAVECCHIA")] static void LevelCivitavecchia() { Level(LOCATIONS.Civitavecchia_l1, SCENES.Olga2_s2); }
 	[Scene("LEVEL_BRACCIANO")] static void LevelBracciano() { Level(LOCATIONS.Bracciano_l2, SCENES.Olga2_s2); }
 	[Scene("LEVEL_PIOMBINO")] static void LevelPiombino() { Level(LOCATIONS.Piombino_l3, SCENES.Olga3_s3); }
@@ -95,7 +95,7 @@ public static partial class Scenes
 		mm.tutorialSeed = TutorialSeed;
 		mm.forkBlockIndex = (int)(RoadLength * 0.8f);
 		mm.backgrounds = DecorationsGenerator.LOCATIONS_string.Select(n => Texture("Postcard" + n)).ToArray();
-		mm.epilogues = new epilogue[0];
+		mm.epilogues = Epilogues();
 		mm.postcardCanvasPrefab = Build.Prefab(PostcardCanvas);
 		mm.woaLogo = Build.Object("WoALogo", go.transform, false);
 		mm.FPSCounter = Build.Object("FPSCounter", go.transform, false);
