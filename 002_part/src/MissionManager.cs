@@ -478,8 +478,8 @@ public class MissionManager : MonoBehaviour
         SaveMap.SetInt("SAVE_endingLocation", (int)endingLocation);
 
         // The stored time includes the time spent in this level, so after loading it already
-        // counts everything played so far; once Ending has run, it has added it already.
-        SaveMap.SetFloat("SAVE_completionTime", completionTime + (endingDone ? 0 : Time.timeSinceLevelLoad));
+        // counts everything played so far; in the arrival cutscene or the epilogue it is counted already.
+        SaveMap.SetFloat("SAVE_completionTime", completionTime + (endingDone || isInEpilogue != -1 ? 0 : Time.timeSinceLevelLoad));
 
         // [ PLAYER CAR ]
         SaveMap.SetInt("SAVE_playerCar_selectedCar", (int)rg.playerCar.selectedCar);
@@ -611,6 +611,8 @@ public class MissionManager : MonoBehaviour
         if(debugLoad)
             Debug.Log("isEpilogue: " + isEpilogue);
 
+        completionTime = SaveMap.GetFloat("SAVE_completionTime");
+
         if(isEpilogue != -1)
         {
             rg.playerCar.enabled = false;
@@ -661,8 +663,6 @@ public class MissionManager : MonoBehaviour
         if (debugLoad)
             Debug.Log("rg.playerCar.forceStopCar: " + rg.playerCar.forceStopCar);
         // [/ PLAYER CAR ]
-
-        completionTime = SaveMap.GetFloat("SAVE_completionTime");
 
         if (isCutscene)
         {
