@@ -452,8 +452,9 @@ public static partial class Scenes
 	}
 
 	// The dialogue, as far as the level's run needs it: "DIALOGUE SYSTEM" (dialogueSystem, ExpressionsManager) holding
-	// "DialogueCanvas"/"Dialogue" with the balloons and "Options"; "ScreenSpaceCanvas" with the portraits, the accelerate
-	// toggle ("AccelerateToggle", a click switches it) and the fast-forward toggle.
+	// "DialogueCanvas"/"Dialogue" with the balloons and "Options"; "ScreenSpaceCanvas" with the portraits (a blank sprite
+	// per expression the dialogue data names), the accelerate toggle ("AccelerateToggle", a click switches it) and the
+	// fast-forward toggle.
 	public static dialogueSystem DialogueCanvas(MissionManager mm, car player)
 	{
 		var root = Build.Object("DIALOGUE SYSTEM");
@@ -519,8 +520,7 @@ public static partial class Scenes
 		em.ds = ds;
 		em.driverPortrait = Build.Image("DriverPortrait", screen.transform);
 		em.passengerPortrait = Build.Image("PassengerPortrait", screen.transform);
-		var idle = Blank("idle");
-		var expressions = new[] { new EXPRESSIONS { expressionName = "idle", expressionTexture = idle } };
+		var expressions = new[] { "idle", "happy", "sad", "angry", "surprised", "worried" }.Select(n => new EXPRESSIONS { expressionName = n, expressionTexture = Blank(n) }).ToArray();
 		em.charactersExpressions = Enumerable.Range(0, 15).Select(i => new CHARACTERSEXPRESSIONS { character = (CHARACTERS)(i % 14), expressions = expressions }).ToArray();
 		var accelerate = Build.Image("AccelerateToggle", screen.transform);
 		var toggle = accelerate.gameObject.AddComponent<WoAToggle>();
