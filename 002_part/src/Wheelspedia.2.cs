@@ -395,7 +395,7 @@ public partial class Wheelspedia : MonoBehaviour
 					definition.text = definition.text.Substring(definition.text.IndexOf("</b>") + 5);
 					definitionScrollView.gameObject.SetActive(true);
 					titleScrollView.transform.parent.gameObject.SetActive(false);
-					topBar.text = Database[index].definitions[currentLanguageIndex].title;
+					topBar.text = WWW.UnEscapeURL(Database[index].definitions[currentLanguageIndex].title);
 				}
 				else
 					definition.text = definition.text.Replace("<size=24", "<size=" + definition.fontSize);
@@ -510,7 +510,8 @@ public partial class Wheelspedia : MonoBehaviour
 
 	// Entries come from wheelspedia.tsv in the streaming assets: one line an entry, tab-separated:
 	// topics (comma-separated), category, then a title and a definition per language of
-	// WheelspediaLang in that order (missing languages are empty). Titles are stored URL-escaped.
+	// WheelspediaLang in that order (missing languages are empty; "\n" in a definition is a line
+	// break). Titles are stored URL-escaped.
 	void LoadEntries()
 	{
 		Database = new List<WheelspediaEntry>();
@@ -523,7 +524,7 @@ public partial class Wheelspedia : MonoBehaviour
 			for (int l = 0; l < definitions.Length; l++)
 			{
 				string title = 2 + l * 2 < cells.Length ? cells[2 + l * 2] : string.Empty;
-				string text = 3 + l * 2 < cells.Length ? cells[3 + l * 2] : string.Empty;
+				string text = 3 + l * 2 < cells.Length ? cells[3 + l * 2].Replace("\\n", "\n") : string.Empty;
 				definitions[l] = new WheelspediaDefinition(Uri.EscapeDataString(title), text);
 			}
 			Database.Add(new WheelspediaEntry((WheelspediaEntryType)Enum.Parse(typeof(WheelspediaEntryType), cells[1]), cells[0].Split(','), definitions));

@@ -46,7 +46,7 @@ namespace UnityEngine
 		// Clears every object and the clock, for a fresh run (tests).
 		public static void Reset()
 		{
-			foreach (var g in s_Objects.ToList()) g.m_Destroyed = true;
+			foreach (var g in s_Objects.ToList()) { g.m_Destroyed = true; foreach (var c in g.m_Components) c.m_Destroyed = true; }
 			s_Objects.Clear(); PendingDestroy.Clear(); s_PendingAwake.Clear(); s_Delayed.Clear(); s_PendingOps.Clear();
 			s_PendingScene = null; s_LoadingDepth = 0; QuitRequested = false; Tickers.Clear();
 			s_Time = s_RealTime = s_TimeSinceLoad = 0; s_Frame = 0; Time.timeScale = 1f;

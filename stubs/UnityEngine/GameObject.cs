@@ -89,11 +89,12 @@ namespace UnityEngine
 			Collect(this, type, includeInactive, list);
 			return list.ToArray();
 		}
+		// From this object down, skipping children switched off themselves; this object's own state does not count
+		// (the game looks into its hidden popup and hidden encyclopedia rows).
 		static void Collect(GameObject go, Type type, bool includeInactive, List<Component> list)
 		{
-			if (!includeInactive && !go.activeInHierarchy) return;
 			list.AddRange(go.GetComponents(type));
-			foreach (var ch in go.transform.m_Children.ToList()) Collect(ch.gameObject, type, includeInactive, list);
+			foreach (var ch in go.transform.m_Children.ToList()) if (includeInactive || ch.gameObject.m_Active) Collect(ch.gameObject, type, includeInactive, list);
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
