@@ -4,14 +4,18 @@ using LanleLia.Text;
 using UnityEngine;
 using Xunit;
 
-// The encyclopedia (job 10) on its scene: dialogue topics unlock entries, the popup names them and opens them,
-// the category filter, and the unlocked list saved and read back.
+// The encyclopedia (job 10) in a level: a picked reply unlocks its entry, the popup names it and opens it over a
+// paused game; the category filter; the unlocked list saved and read back.
 [Collection("engine")]
 public class EncyclopediaTests
 {
-	static Runner Start(string data, string input)
+	static Runner Level(string data, string input)
 	{
-		var runner = new Runner(new Runner.Options { Input = input, Data = data, Scene = "ENCYCLOPEDIA" });
+		MissionManager.nextLevel = false;
+		MissionManager.firstScene = true;
+		MissionManager.loadingScene = false;
+		SelectCar.selectedCar = -1;
+		var runner = new Runner(new Runner.Options { Input = input, Data = data, Scene = "LEVEL_ROMA" });
 		runner.Start();
 		TextManager.GetInstance().currLang = "en";
 		return runner;
@@ -22,7 +26,7 @@ public class EncyclopediaTests
 		var log = new List<string>();
 		var output = Engine.Output;
 		Engine.Output = log.Add;
-		try { Start(data, input).RunFrames(frames); }
+		try { Level(data, input).RunFrames(frames); }
 		finally { Engine.Output = output; }
 		return log;
 	}
@@ -30,27 +34,38 @@ public class EncyclopediaTests
 	static Wheelspedia W { get { return Object.FindObjectOfType<Wheelspedia>(); } }
 
 	[Fact]
-	public void ATopicUnlocksItsEntryOnceWithItsSiblingsAndThePopupOpensIt()
+	public void APickedReplyUnlocksItsEntryOnceAndThePopupOpensItOverAPausedGame()
 	{
-		var log = Run(TestData.Folder(), "2 call Wheelspedia Wheelspedia.AddTopic RADIO\n3 call Wheelspedia Wheelspedia.AddTopic MUSICOFF\n"
-			+ "4 call Wheelspedia Wheelspedia.AddTopic S1RADIO\n130 click PopupText", 135);
-		Assert.Equal(new[] { "True", "False", "False" }, log.Where(l => l.StartsWith("[call]")).Select(l => l.Split(' ').Last()));
-		Assert.Equal(new[] { "RADIO", "MUSICSWITCH", "MUSICOFF" }, W.Unlocked);
-		Assert.Equal("Car radio", GameObject.Find("PopupText").GetComponent<TMPro.TextMeshProUGUI>().text);
-		Assert.True(W.content.gameObject.activeSelf);
-		Assert.Equal("Car radio", W.topBar.text);
-		Assert.StartsWith("In the Seventies", W.definition.text);
+		var output = Engine.Output;
+		var log = new List<string>();
+		Engine.Output = log.Add;
+		try
+		{
+			var runner = Level(TestData.Folder(), "5 click AccelerateToggle\n600 tap 540 1700\n700 call Wheelspedia Wheelspedia.AddTopic MUSICOFF\n"
+				+ "770 click PopupText\n800 click BackButton\n801 click BackButton");
+			runner.RunFrames(765);
+			Assert.Equal(new[] { "RADIO", "MUSICSWITCH", "MUSICOFF" }, W.Unlocked);
+			Assert.Contains("[call] Wheelspedia Wheelspedia.AddTopic -> False", log);
+			Assert.Equal("Car radio", GameObject.Find("PopupText").GetComponent<TMPro.TextMeshProUGUI>().text);
+			runner.RunFrames(10);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal("Car radio", W.topBar.text);
+			Assert.StartsWith("In the Seventies", W.definition.text);
+			runner.RunFrames(30);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(W.content.gameObject.activeSelf);
+		}
+		finally { Engine.Output = output; }
 	}
 
 	[Fact]
 	public void TheCategoryButtonFiltersTheUnlockedTitles()
 	{
-		var log = new List<string>();
 		var output = Engine.Output;
-		Engine.Output = log.Add;
+		Engine.Output = s => { };
 		try
 		{
-			var runner = Start(TestData.Folder(), "2 call Wheelspedia Wheelspedia.AddTopic AURELIA\n2 call Wheelspedia Wheelspedia.AddTopic ETRUSCANS\n"
+			var runner = Level(TestData.Folder(), "2 call Wheelspedia Wheelspedia.AddTopic AURELIA\n2 call Wheelspedia Wheelspedia.AddTopic ETRUSCANS\n"
 				+ "3 call Wheelspedia Wheelspedia.Hide\n4 call Wheelspedia Wheelspedia.PauseAndShow\n"
 				+ "6 click Category\n7 click Category\n8 click Category\n9 click Category\n10 click Category");
 			var seen = new List<string>();

@@ -2,7 +2,6 @@
 // themselves across scene loads and destroy a later copy (Wheelspedia in its Awake, the popup by DontDestroyUnique2).
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -65,14 +64,5 @@ public static partial class Scenes
 	{
 		text.gameObject.AddComponent<ChangeFont>().fontArial = new TMP_FontAsset { name = "Arial SDF" };
 		return text;
-	}
-
-	// A test scene holding the encyclopedia, the platform object and an event system (until a real scene holds it).
-	[Scene("ENCYCLOPEDIA")]
-	static void EncyclopediaTest()
-	{
-		LanleLiaManager();
-		Build.Add<EventSystem>("EventSystem").gameObject.AddComponent<StandaloneInputModule>();
-		Encyclopedia();
 	}
 }
