@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The encyclopedia (job 10) in a level: a picked reply unlocks its entry, the popup names it and opens it over a
-// paused game; the category filter; the unlocked list saved and read back.
+// paused game; the category filter; the unlocked list saved and read back by the main menu.
 [Collection("engine")]
 public class EncyclopediaTests
 {
@@ -80,12 +80,15 @@ public class EncyclopediaTests
 	}
 
 	[Fact]
-	public void TheUnlockedListIsSavedAndReadBack()
+	public void TheUnlockedListIsSavedAndTheMainMenuReadsItBackAfterARestart()
 	{
 		var data = TestData.Folder();
 		Run(data, "2 call Wheelspedia Wheelspedia.AddTopic SIENA", 5);
-		var log = Run(data, "1 call LanleLiaManager SaveManager.Load\n3 call Wheelspedia Wheelspedia.LoadUnlockedEntries", 5);
-		Assert.Contains("Loaded 2 wiki entries.", log);
-		Assert.Equal(new[] { "SIENA", "HELPSIENA" }, W.Unlocked);
+		using (var p = new Play(data, "30 tap 540 960\n140 screen\n").Frames(145))
+		{
+			Assert.Contains("Loaded 2 wiki entries.", p.Log);
+			Assert.Contains("  MainMenuManager/MainMenu/Button_Wheelspedia/Text: WHEELSPEDIA", p.Log);
+			Assert.Equal(new[] { "SIENA", "HELPSIENA" }, W.Unlocked);
+		}
 	}
 }
