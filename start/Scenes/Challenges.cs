@@ -3,15 +3,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
 	// The challenges' cars and props, all off until MissionManager.SetUpChallenge switches on the level's own: under
-	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail, the police car, three racers (on a grid with the player: beside it and a row ahead), the race start, finish ("RaceEnd" with
-	// CheckRaceEnd) and its five lights.
+	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail, the police car, three racers (on a
+	// grid with the player: one beside it, two a row ahead), the race start, finish ("RaceEnd" with CheckRaceEnd, a
+	// trigger) and its five lights; and the log of the challenge.
 	public static void ChallengeObjects(MissionManager mm, RoadGenerator rg, GameObject carPrefab, GameObject trafficPrefab)
 	{
 		var parent = Build.Object("CHALLENGES").transform;
@@ -88,9 +88,9 @@ public static partial class Scenes
 		tutorial.fadeOut = fade.gameObject.AddComponent<UIFadeInOut>();
 	}
 
-	// The start program's report of the level's challenge: its number at the start, the points of interest and stops
-	// MissionManager holds, then a line whenever a part of its state changes (tutorial step, stop, collisions, rival,
-	// terrorist, police, race, hospital window, the challenge's standing and its topic).
+	// The start program's report of the level's challenge: its number and stops at the start, then a line whenever a part
+	// of its state changes (the challenge's standing and topic, the points of interest MissionManager holds, the car's
+	// lane and collisions, the tutorial's step, collisions, rival, terrorist, police, race, hospital window).
 	class ChallengeLog : MonoBehaviour
 	{
 		public MissionManager mm;
@@ -111,7 +111,7 @@ public static partial class Scenes
 			Probe("stopped at", () => player.stoppedAtBlock ? player.stoppedAtBlock.stopTopic + "@" + player.stoppedAtBlock.blockIndex : "");
 			Probe("points of interest", () => string.Join(" ", mm.poiList.Select(p => p.topic + "@" + p.roadBlockIndex + (p.isBranch ? "b" : ""))));
 			Probe("ending", () => mm.endingDone.ToString());
-			Probe("car", () => (player.isOnRightLane ? "right lane" : "left lane") + (player.collisionNow ? ", collision " + string.Join(" ", (rg.aiCars1a ?? new Traffic[0]).Concat(rg.aiCars1b ?? new Traffic[0]).Where(c => c && Mathf.Abs((float)(c.currentPathPercent - player.currentPathPercentRight)) < 0.01f).Select(c => c.name + ":" + c.direction + "@" + c.currentPathPercent.ToString("0.000"))) : ""));
+			Probe("car", () => (player.isOnRightLane ? "right lane" : "left lane") + (player.collisionNow ? ", collision" : ""));
 			if (n == 0)
 			{
 				var tutorial = FindObjectOfType<Tutorial>();
