@@ -2,7 +2,7 @@
 //   tap X Y | hold X Y | move-touch X Y | release | swipe left|right|up|down
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
 //   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
-//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
+//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | low-memory | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -68,6 +68,7 @@ public class InputScript
 			case "screen": At(frame, () => ScreenPrinter.Print()); break;
 			case "call": At(frame, () => Call(args)); break;
 			case "dump": At(frame, () => { Engine.Output("[dump] frame " + Time.frameCount); Dump(Find(args).transform, "  "); }); break;
+			case "low-memory": At(frame, () => Application.RaiseLowMemory()); break;
 			case "quit": At(frame, () => Application.Quit()); break;
 			default: throw new FormatException("unknown input action '" + action + "'");
 		}

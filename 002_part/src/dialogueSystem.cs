@@ -705,8 +705,8 @@ public class dialogueSystem : MonoBehaviour {
 	/// </summary>
 	public IEnumerator AutoSelect ()
 	{
-		if (bDialogSystemVisible == false)
-			yield break;
+		while (bDialogSystemVisible == false)
+			yield return null;
 		Image defOptionImage = optionDEF.GetComponent<Image>();
 		Color optionColor = defOptionImage.color;
 		optionColor.a = 1f;

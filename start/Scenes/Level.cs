@@ -46,6 +46,7 @@ public static partial class Scenes
 		EpilogueCanvas(mm);
 		DialogueCanvas(mm, car);
 		PauseCanvas(mm.ds, camera);
+		DebugUI(mm, camera);
 		Build.Add<LevelLog>("LevelLog").rg = rg;
 	}
 

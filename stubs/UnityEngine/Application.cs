@@ -26,7 +26,7 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static string version { get; set; } = "1.0";
 
-		public static bool isEditor { get { return false; } }
+		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 
