@@ -22,7 +22,8 @@ public class DebugToolsTests
 	}
 
 	// Opened by a click in the bottom-left corner while paused, "GOTO MAIN DESTINATION" starts the arrival at the road's
-	// end: its cutscene offers the replies for Civitavecchia, and once the passenger closes the scene the next level loads.
+	// end: its cutscene offers the replies for Civitavecchia; a tap picks one, and once the passenger answers the next
+	// level loads.
 	[Fact]
 	public void TheDebugMenusDestinationJumpArrivesAndLoadsTheDestinationsLevel()
 	{
@@ -32,7 +33,7 @@ public class DebugToolsTests
 		int startFrom = GameClass.startFrom;
 		try
 		{
-			var runner = DebugRun(TestData.Folder(), "60 key P\n63 tap 50 50\n65 gui GOTO MAIN DESTINATION\n67 key P\n");
+			var runner = DebugRun(TestData.Folder(), "60 key P\n63 tap 50 50\n65 gui GOTO MAIN DESTINATION\n67 key P\n220 tap 900 1000\n");
 			runner.RunFrames(200);
 			var mm = Object.FindObjectOfType<MissionManager>();
 			Assert.Equal(LOCATIONS.Civitavecchia_l1, mm.rg.decorationsGen.endLocation);
@@ -42,7 +43,6 @@ public class DebugToolsTests
 			Assert.StartsWith("a1c_", mm.ds.optionDEF.GetLinecode());
 			Assert.NotEqual("", mm.ds.optionDEF.textObject.text);
 
-			mm.ds.ProcessSelection(mm.ds.optionDEF.GetLinecode());
 			for (int i = 0; i < 40 && Engine.ActiveScene == "LEVEL_ROMA"; i++) runner.RunFrames(60);
 			Assert.Equal("LEVEL_CIVITAVECCHIA", Engine.ActiveScene);
 			Assert.DoesNotContain(log, l => l.Contains("Exception"));
