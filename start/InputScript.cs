@@ -2,7 +2,8 @@
 //   tap X Y | hold X Y | move-touch X Y | release | swipe left|right|up|down
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
 //   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
-//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | low-memory | quit
+//   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
+//   pause-app | resume-app (the app sent to the background and back: OnApplicationPause) | low-memory (the OS warning)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -70,6 +71,8 @@ public class InputScript
 			case "dump": At(frame, () => { Engine.Output("[dump] frame " + Time.frameCount); Dump(Find(args).transform, "  "); }); break;
 			case "low-memory": At(frame, () => Application.RaiseLowMemory()); break;
 			case "quit": At(frame, () => Application.Quit()); break;
+			case "pause-app": At(frame, () => Engine.Broadcast("OnApplicationPause", true)); break;
+			case "resume-app": At(frame, () => Engine.Broadcast("OnApplicationPause", false)); break;
 			default: throw new FormatException("unknown input action '" + action + "'");
 		}
 	}
