@@ -575,11 +575,12 @@ public static partial class Scenes
 	}
 
 	// The start program's report of a level: the generated road, terrain and lane splines once the level has started;
-	// decorations, traffic and the player's car after two seconds, then every five.
+	// decorations, traffic and the player's car after two seconds, then every five; a line when the car collides, stops, takes the fork or arrives.
 	class LevelLog : MonoBehaviour
 	{
 		public RoadGenerator rg;
 		float m_At = -1f;
+		string m_State = "collisions 0";
 
 		static string Blocks(RoadBlock[] blocks)
 		{
@@ -606,11 +607,13 @@ public static partial class Scenes
 
 		void Update()
 		{
+			var car = rg.playerCar;
+			var state = $"collisions {rg.mm.collisionsCounter}{(car.stoppedAtBlock ? ", stopped at " + car.stoppedAtBlock.stopTopic : "")}{(car.onBranch ? ", on the branch" : "")}{(rg.mm.endingDone ? ", arriving" : "")}";
+			if (m_At >= 0f && state != m_State) Debug.Log($"[level] frame {Time.frameCount}, block {car.currentRBIndex}: {m_State = state}");
 			if (m_At < 0f || Time.time < m_At) return;
 			m_At = Time.time + 5f;
 			int decorations = Engine.LiveObjects().Where(g => g.name == "DECORATIONS").Sum(g => g.transform.childCount);
 			int Active(Traffic[] cars) { return cars == null ? 0 : cars.Count(c => c && c.gameObject.activeSelf); }
-			var car = rg.playerCar;
 			Debug.Log($"[level] decorations {decorations}, traffic {Active(rg.aiCars1a)} right {Active(rg.aiCars1b)} left, car {car.selectedCar} at "
 				+ $"{(car.onBranch ? "branch" : "block")} {car.currentRBIndex} {(car.isOnRightLane ? "right" : "left")} lane, speed {car.currentSpeed:0.00}");
 		}

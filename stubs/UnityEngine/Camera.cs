@@ -23,7 +23,7 @@ namespace UnityEngine
 		public static Camera main { get { return Active().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
 		internal static IEnumerable<Camera> Active()
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled);
+			return Engine.LiveObjects().Where(g => g.m_Components.Any(c => c is Camera) && g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled);
 		}
 
 		// Headless: nothing is drawn.

@@ -33,7 +33,12 @@ namespace UnityEngine
 		internal static int s_Frame;
 		public const float FrameTime = 1f / 60f;
 
-		public static IEnumerable<GameObject> LiveObjects() { return s_Objects.Where(g => !g.m_Destroyed && !g.m_Asset).ToList(); }
+		// Rebuilt only after an object is made or destroyed (callers only read it).
+		static List<GameObject> s_Live, s_Behaving;
+		public static IEnumerable<GameObject> LiveObjects() { return s_Live ??= s_Objects.Where(g => !g.m_Destroyed && !g.m_Asset).ToList(); }
+		// The live objects holding a behaviour (also rebuilt when a behaviour is added).
+		static List<GameObject> Behaving() { return s_Behaving ??= LiveObjects().Where(g => g.m_Components.Any(c => c is MonoBehaviour)).ToList(); }
+		internal static void BehaviourAdded() { s_Behaving = null; }
 
 		// Builds a prefab (an asset, outside the scene: no messages, not found) with the given function.
 		public static GameObject Prefab(Func<GameObject> build)
@@ -47,13 +52,13 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var g in s_Objects.ToList()) { g.m_Destroyed = true; foreach (var c in g.m_Components) c.m_Destroyed = true; }
-			s_Objects.Clear(); PendingDestroy.Clear(); s_PendingAwake.Clear(); s_Delayed.Clear(); s_PendingOps.Clear();
+			s_Objects.Clear(); s_Live = s_Behaving = null; PendingDestroy.Clear(); s_PendingAwake.Clear(); s_Delayed.Clear(); s_PendingOps.Clear();
 			s_PendingScene = null; s_LoadingDepth = 0; QuitRequested = false; Tickers.Clear();
 			s_Time = s_RealTime = s_TimeSinceLoad = 0; s_Frame = 0; Time.timeScale = 1f;
 			ActiveScene = ""; ActiveSceneIndex = -1;
 		}
 
-		internal static void Register(GameObject go) { s_Objects.Add(go); }
+		internal static void Register(GameObject go) { s_Objects.Add(go); s_Live = s_Behaving = null; }
 
 		sealed class LoadingScope : IDisposable
 		{
@@ -135,6 +140,7 @@ namespace UnityEngine
 				go.transform.m_Parent?.m_Children.Remove(go.transform);
 				go.m_Destroyed = true;
 				s_Objects.Remove(go);
+				s_Live = s_Behaving = null;
 			}
 			else if (obj is Component c)
 			{
@@ -154,10 +160,10 @@ namespace UnityEngine
 
 		internal static void Delay(float seconds, Action action) { s_Delayed.Add(new KeyValuePair<float, Action>(s_Time + seconds, action)); }
 
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
 		internal static MethodInfo FindMethod(Type t, string name, bool withArgument)
 		{
-			string key = t.FullName + ":" + name + ":" + withArgument;
+			var key = (t, name, withArgument);
 			if (s_Methods.TryGetValue(key, out var m)) return m;
 			for (var type = t; type != null && m == null; type = type.BaseType)
 			{
@@ -189,11 +195,12 @@ namespace UnityEngine
 
 		static IEnumerable<MonoBehaviour> Running()
 		{
-			foreach (var go in LiveObjects())
+			// Every caller takes the whole list before calling anything, so the live lists are read as they are.
+			foreach (var go in Behaving())
 			{
-				if (!go.activeInHierarchy) continue;
-				foreach (var c in go.m_Components.ToList())
-					if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_Awoken && mb.enabled && go.activeInHierarchy) yield return mb;
+				if (go.m_Destroyed || !go.activeInHierarchy) continue;
+				foreach (var c in go.m_Components)
+					if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_Awoken && mb.enabled) yield return mb;
 			}
 		}
 
@@ -212,7 +219,7 @@ namespace UnityEngine
 				if (!mb.m_Started && !mb.m_Destroyed && mb.isActiveAndEnabled) { mb.m_Started = true; CallMessage(mb, "Start", null); }
 			foreach (var mb in Running().ToList()) if (mb.m_Started && mb.isActiveAndEnabled) CallMessage(mb, "Update", null);
 			foreach (var d in s_Delayed.Where(d => d.Key <= s_Time).ToList()) { s_Delayed.Remove(d); d.Value(); }
-			foreach (var go in LiveObjects())
+			foreach (var go in Behaving().Where(g => g.m_Components.Any(c => c is MonoBehaviour m && m.m_Invokes.Count > 0)))
 				foreach (var c in go.m_Components.ToList())
 					if (c is MonoBehaviour mb && !mb.m_Destroyed && go.activeInHierarchy)
 						foreach (var inv in mb.m_Invokes.Where(i => i.at <= s_Time).ToList())
@@ -227,7 +234,7 @@ namespace UnityEngine
 			foreach (var mb in Running().ToList()) if (mb.m_Started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate", null);
 			GUI.BeginFrame();
 			foreach (var mb in Running().ToList()) if (mb.isActiveAndEnabled) CallMessage(mb, "OnGUI", null);
-			foreach (var go in LiveObjects())
+			foreach (var go in Behaving().Where(g => g.m_Components.Any(c => c is MonoBehaviour m && m.m_Coroutines.Count > 0)))
 				foreach (var c in go.m_Components.ToList())
 					if (c is MonoBehaviour mb)
 						foreach (var co in mb.m_Coroutines.ToList()) if (co.m_EndOfFrame) co.Step();

@@ -42,6 +42,7 @@ namespace UnityEngine
 			c.m_GameObject = this;
 			if (c is Transform t) m_Transform = t;
 			m_Components.Add(c);
+			if (c is MonoBehaviour) Engine.BehaviourAdded();
 		}
 
 		internal void ReplaceTransform(Transform t)

@@ -146,11 +146,10 @@ namespace UnityEngine
 
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
-		// The enabled colliders on active scene objects (destroyed ones leave the list).
-		static List<Collider> Live()
+		// The enabled colliders on active scene objects on the masked layers (destroyed ones leave the list in StepTriggers).
+		static List<Collider> Live(int layerMask = AllLayers)
 		{
-			Collider.All.RemoveAll(c => c.m_Destroyed || c.m_GameObject is GameObject g && g.m_Destroyed);
-			return Collider.All.Where(c => c.enabled && c.m_GameObject is GameObject g && !g.m_Asset && g.activeInHierarchy).ToList();
+			return Collider.All.Where(c => !c.m_Destroyed && c.enabled && c.m_GameObject is GameObject g && !g.m_Destroyed && (layerMask & (1 << g.layer)) != 0 && !g.m_Asset && g.activeInHierarchy).ToList();
 		}
 
 		// Nearest hit among the enabled colliders on the layers in layerMask.
@@ -158,9 +157,8 @@ namespace UnityEngine
 		{
 			hitInfo = default(RaycastHit);
 			bool found = false;
-			foreach (var c in Live())
+			foreach (var c in Live(layerMask))
 			{
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				if (c.Hit(ray, maxDistance, out var h) && (!found || h.distance < hitInfo.distance)) { hitInfo = h; found = true; }
 			}
 			return found;
@@ -174,6 +172,7 @@ namespace UnityEngine
 		// Sends OnTriggerEnter(other) to a listening object when its collider's bounds start to overlap another's (one a trigger).
 		internal static void StepTriggers()
 		{
+			Collider.All.RemoveAll(c => c.m_Destroyed || c.m_GameObject is GameObject g && g.m_Destroyed);
 			var now = new HashSet<(Collider, Collider)>();
 			var all = Live();
 			var listeners = all.Where(c => Listens(c.gameObject)).ToList();
