@@ -13,7 +13,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	[Scene("LEVEL_TUTORIAL")] static void LevelTutorial() { Level(LOCATIONS.Rome_l0, SCENES.Tutorial_s7); }
-	[Scene("LEVEL_ROMA")] static void LevelRoma() { Level(LOCATIONS.Rome_l0, SCENES.Olga1_s1); }
+	[Scene("LEVEL_ROMA")] static void LevelRoma() { Level(LOCATIONS.Rome_l0, SCENES.Olga1_s1); RoadCredits(); }
 	[Scene("LEVEL_CIVITAVECCHIA")] static void LevelCivitavecchia() { Level(LOCATIONS.Civitavecchia_l1, SCENES.Olga2_s2); }
 	[Scene("LEVEL_BRACCIANO")] static void LevelBracciano() { Level(LOCATIONS.Bracciano_l2, SCENES.Olga2_s2); }
 	[Scene("LEVEL_PIOMBINO")] static void LevelPiombino() { Level(LOCATIONS.Piombino_l3, SCENES.Olga3_s3); }
@@ -95,7 +95,7 @@ public static partial class Scenes
 		mm.tutorialSeed = TutorialSeed;
 		mm.forkBlockIndex = (int)(RoadLength * 0.8f);
 		mm.backgrounds = DecorationsGenerator.LOCATIONS_string.Select(n => Texture("Postcard" + n)).ToArray();
-		mm.epilogues = new epilogue[0];
+		mm.epilogues = Epilogues();
 		mm.postcardCanvasPrefab = Build.Prefab(PostcardCanvas);
 		mm.woaLogo = Build.Object("WoALogo", go.transform, false);
 		mm.FPSCounter = Build.Object("FPSCounter", go.transform, false);
@@ -452,8 +452,9 @@ public static partial class Scenes
 	}
 
 	// The dialogue, as far as the level's run needs it: "DIALOGUE SYSTEM" (dialogueSystem, ExpressionsManager) holding
-	// "DialogueCanvas"/"Dialogue" with the balloons and "Options"; "ScreenSpaceCanvas" with the portraits, the accelerate
-	// toggle ("AccelerateToggle", a click switches it) and the fast-forward toggle.
+	// "DialogueCanvas"/"Dialogue" with the balloons and "Options"; "ScreenSpaceCanvas" with the portraits (a blank sprite
+	// per expression the dialogue data names), the accelerate toggle ("AccelerateToggle", a click switches it) and the
+	// fast-forward toggle.
 	public static dialogueSystem DialogueCanvas(MissionManager mm, car player)
 	{
 		var root = Build.Object("DIALOGUE SYSTEM");
@@ -519,8 +520,7 @@ public static partial class Scenes
 		em.ds = ds;
 		em.driverPortrait = Build.Image("DriverPortrait", screen.transform);
 		em.passengerPortrait = Build.Image("PassengerPortrait", screen.transform);
-		var idle = Blank("idle");
-		var expressions = new[] { new EXPRESSIONS { expressionName = "idle", expressionTexture = idle } };
+		var expressions = new[] { "idle", "happy", "sad", "angry", "surprised", "worried" }.Select(n => new EXPRESSIONS { expressionName = n, expressionTexture = Blank(n) }).ToArray();
 		em.charactersExpressions = Enumerable.Range(0, 15).Select(i => new CHARACTERSEXPRESSIONS { character = (CHARACTERS)(i % 14), expressions = expressions }).ToArray();
 		var accelerate = Build.Image("AccelerateToggle", screen.transform);
 		var toggle = accelerate.gameObject.AddComponent<WoAToggle>();
