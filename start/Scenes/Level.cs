@@ -24,7 +24,8 @@ public static partial class Scenes
 	// The road's own seeds, per location (MissionManager.levelsSeeds), and the tutorial's.
 	static readonly int[] s_LevelSeeds = { 19550, 19551, 19552, 19553, 19554, 19555, 0 };
 	const int TutorialSeed = 1970;
-	const int RoadLength = 143;
+	// The road length given to RoadGenerator (its inspector value); a test may shorten it.
+	public static int RoadLength = 143;
 
 	// `scene` is the MissionManager's inspector scene (read in debug builds when not arriving from another level).
 	public static void Level(LOCATIONS location, SCENES scene)
@@ -131,6 +132,7 @@ public static partial class Scenes
 		player.rg = rg;
 		rg.startLocation = location;
 		rg.primary_road_length = RoadLength;
+		rg.maxTrafficNumber = Mathf.Max(1, 10 * RoadLength / 143); // 10 a lane, as dense on a shortened road
 		rg.roadLayerMask = 1 << RoadLayer;
 		rg.groundLayerMask = 1 << GroundLayer;
 		rg.seaLayerMask = 1 << SeaLayer;
