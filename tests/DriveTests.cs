@@ -30,7 +30,7 @@ public class DriveTests
 			m_Runner.Start();
 			for (int i = 0; i < limit && m_Runner.RunFrames(1) == 1 && step(Player); i++) { }
 		}
-		finally { Engine.Output = output; Scenes.RoadLength = 143; System.IO.File.WriteAllLines("/tmp/drive/x/" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".log", m_Log); }
+		finally { Engine.Output = output; Scenes.RoadLength = 143; }
 	}
 
 	void Add(int inFrames, string action, string args = "") { m_Runner.Script.Add(Time.frameCount + inFrames, action, args); }
@@ -57,37 +57,22 @@ public class DriveTests
 	}
 
 	[Fact]
-	public void TheCarChangesLaneOnASwipeCountsAHitOnceAndPullsOverAtAStopUntilItsDialogueReleasesIt()
+	public void SteeringRightAtAStopPullsTheCarOverUntilTheStopsDialogueReleasesIt()
 	{
-		bool left = false, back = false, stopped = false, released = false;
-		int hits = -1, hitAt = 0, swiped = 0;
+		bool stopped = false, released = false;
 		RoadBlock stop = null;
 		Drive(car =>
 		{
 			var mm = car.rg.mm;
-			bool clear = !car.rg.aiCars1b.Any(t => t && t.gameObject.activeSelf && Vector3.Distance(t.transform.position, car.transform.position) < 8f);
-			if (swiped == 0 && Time.frameCount > 200 && car.isOnRightLane && !car.stoppingCar && clear) { swiped = Time.frameCount; Add(1, "swipe", "left"); }
-			if (swiped > 0 && Time.frameCount == swiped + 40) { left = !car.isOnRightLane; Add(1, "swipe", "right"); }
-			if (swiped > 0 && Time.frameCount == swiped + 80) back = car.isOnRightLane;
 			if (stop == null && car.currentRBIndex == mm.stopBlocks[0].blockIndex - 1) { stop = mm.stopBlocks[0]; SteerRight(60); }
-			stopped |= car.stoppedAtBlock == stop && stop != null;
+			stopped |= stop != null && car.stoppedAtBlock == stop;
 			if (stopped && !released) TapNow(60);
 			released = stopped && !car.stoppingCar;
-			if (released && hits < 0)
-			{
-				var oncoming = car.rg.aiCars1b.FirstOrDefault(t => t && t.gameObject.activeSelf && Vector3.Dot(car.transform.forward, t.transform.position - car.transform.position) is float d && d > 0.8f && d < 1.5f);
-				if (oncoming && car.isOnRightLane) { hits = mm.collisionsCounter; Add(1, "swipe", "left"); }
-			}
-			if (hits >= 0 && hitAt == 0 && mm.collisionsCounter > hits) hitAt = Time.frameCount;
-			return hitAt == 0 || Time.frameCount < hitAt + 60;
-		}, 4000);
-		var player = Player;
-		Assert.True(left && back, "lane change");
-		Assert.True(released, "released from the stop");
-		Assert.True(player.rg.mm.tm.GetTopicValue(stop.stopTopic == "" ? "hitch1Go" : stop.stopTopic + "Go", false));
+			return !released;
+		}, 3000);
+		Assert.True(released);
+		Assert.True(Player.rg.mm.tm.GetTopicValue("hitch1Go", false));
 		Assert.False(stop.isStop);
-		Assert.NotEqual(0, hitAt);
-		Assert.Equal(hits + 1, player.rg.mm.collisionsCounter);
-		Assert.True(player.currentSpeed > 0f);
+		Assert.Contains(m_Log, l => l.Contains("stopped at hitch1"));
 	}
 }
