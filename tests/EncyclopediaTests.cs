@@ -67,7 +67,7 @@ public class EncyclopediaTests
 		{
 			var runner = Level(TestData.Folder(), "2 call Wheelspedia Wheelspedia.AddTopic AURELIA\n2 call Wheelspedia Wheelspedia.AddTopic ETRUSCANS\n"
 				+ "3 call Wheelspedia Wheelspedia.Hide\n4 call Wheelspedia Wheelspedia.PauseAndShow\n"
-				+ "6 click Category\n7 click Category\n8 click Category\n9 click Category\n10 click Category");
+				+ "6 click Category\n7 click Category\n8 click Category\n9 click Category\n10 click Category\n11 click BackButton");
 			var seen = new List<string>();
 			for (int frame = 5; frame <= 10; frame++)
 			{
@@ -75,6 +75,8 @@ public class EncyclopediaTests
 				seen.Add(W.categoryButton.text + ":" + string.Join(",", W.titleScrollView.content.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
 			}
 			Assert.Equal(new[] { "All:0,6", "Places:0", "People:6", "Events:", "Other:", "All:0,6" }, seen);
+			runner.RunFrames(1);
+			Assert.False(pauseMenu.paused);
 		}
 		finally { Engine.Output = output; }
 	}
