@@ -1,49 +1,68 @@
-// A minimal encyclopedia (Wheelspedia) and its popup, as far as Wheelspedia.Awake/OnEnable/Update and the dialogue's
-// AddTopic calls read them; the encyclopedia's own builder (issue 12) replaces this.
+// The encyclopedia (Wheelspedia) and its unlock popup, which the main menu and the level scenes hold; both keep
+// themselves across scene loads and destroy a later copy (Wheelspedia in its Awake, the popup by DontDestroyUnique2).
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	// The popup that names a newly unlocked entry: "WheelspediaPopup" with "Popup" (and its button) and "PopupText".
+	// The popup Wheelspedia finds by name: WheelspediaPopup/Popup (a button: Wheelspedia looks it up hidden) and PopupText.
 	public static GameObject EncyclopediaPopup()
 	{
-		var canvas = Build.Canvas("WheelspediaPopup");
-		canvas.AddComponent<DontDestroyUnique2>();
-		var popup = Build.Rect("Popup", canvas.transform);
-		Build.Button("Button", popup);
-		Build.Tmp("PopupText", popup).gameObject.AddComponent<ChangeFont>();
-		return canvas;
+		var root = Build.Canvas("WheelspediaPopup");
+		root.AddComponent<DontDestroyUnique2>();
+		var popup = Build.Button("Popup", root.transform);
+		Fonts(Build.Tmp("PopupText", popup.transform));
+		return root;
 	}
 
-	// The encyclopedia canvas "Wheelspedia" with its "Content" (title list, definition, categories, back button).
+	// The encyclopedia window (also the debug prefab); in a scene it brings the popup along unless one is there already.
 	public static GameObject Encyclopedia()
 	{
-		var canvas = Build.Canvas("Wheelspedia");
-		canvas.AddComponent<CanvasGroup>();
-		var w = canvas.AddComponent<Wheelspedia>();
-		var content = Build.Rect("Content", canvas.transform);
-		w.content = content;
-		w.topBar = Build.Tmp("TopBar", content, "Wheelspedia");
+		if (!Engine.MakingPrefab && GameObject.Find("WheelspediaPopup") == null) EncyclopediaPopup();
+		var root = Build.Canvas("Wheelspedia");
+		root.AddComponent<CanvasGroup>();
+		var content = Build.Rect("Content", root.transform);
+		var back = Build.Rect("BackgroundL", content, false).gameObject;
+		var iPhoneX = Build.Rect("iPhoneXBackground", content, false);
+		var topBar = Fonts(Build.Tmp("TopBar", content, "Wheelspedia"));
+		var categories = Build.Rect("Categories", content);
+		var category = Build.Button("Category", categories);
+		var previous = Build.Button("Previous", categories);
+		var dots = Build.Rect("Dots", content);
 		var titles = Build.Rect("Titles", content);
-		w.titleScrollView = Build.Rect("TitleScrollView", titles).gameObject.AddComponent<ScrollRect>();
-		w.titleScrollView.content = Build.Rect("TitleContent", w.titleScrollView.transform);
-		w.titleContentRectTransform = w.titleScrollView.content;
-		w.definitionScrollView = Build.Rect("DefinitionScrollView", content).gameObject.AddComponent<ScrollRect>();
-		w.definition = Build.Tmp("Definition", w.definitionScrollView.transform);
-		w.categoriesParent = Build.Rect("Categories", content);
-		w.categoryButton = Build.Tmp("Text", Build.Button("Category", w.categoriesParent).transform);
-		w.dots = Build.Rect("Dots", content);
-		w.backButton = Build.Button("BackButton", content, "Back");
-		w.backgroudFadeL = Build.Image("BackgroundFadeL", canvas.transform).gameObject;
-		w.iPhoneXBackgound = Build.Rect("iPhoneXBackground", canvas.transform, false);
+		var titleView = Build.Rect("TitleScrollView", titles).gameObject.AddComponent<ScrollRect>();
+		titleView.content = Build.Rect("TitleContent", titleView.transform);
+		var definitionView = Build.Rect("DefinitionScrollView", content).gameObject.AddComponent<ScrollRect>();
+		definitionView.content = Build.Rect("DefinitionContent", definitionView.transform);
+		var w = root.AddComponent<Wheelspedia>();
+		w.topBar = topBar;
+		w.titleScrollView = titleView;
+		w.definitionScrollView = definitionView;
+		w.titleContentRectTransform = titleView.content;
+		w.content = content;
+		w.categoriesParent = categories;
+		w.dots = dots;
+		w.categoryButton = Fonts(Build.Tmp("Label", category.transform));
+		w.definition = Build.Tmp("Definition", definitionView.content);
+		w.backButton = Build.Button("BackButton", content);
+		w.backgroudFadeL = back;
+		w.iPhoneXBackgound = iPhoneX;
+		category.onClick.AddListener(w.NextCategory);
+		previous.onClick.AddListener(w.PreviousCategory);
 		w.buttonPrefab = Build.Prefab(() =>
 		{
-			var b = Build.Button("Title", null);
-			Build.Tmp("Text", b.transform);
+			var b = Build.Button("TitleButton", null);
+			Fonts(Build.Tmp("Label", b.transform));
 			return b.gameObject;
 		});
-		return canvas;
+		w.linePrefab = Build.Prefab(() => Build.Image("Line", null).gameObject);
+		return root;
+	}
+
+	static TextMeshProUGUI Fonts(TextMeshProUGUI text)
+	{
+		text.gameObject.AddComponent<ChangeFont>().fontArial = new TMP_FontAsset { name = "Arial SDF" };
+		return text;
 	}
 }
