@@ -3,7 +3,7 @@
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
 //   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
 //   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
-//   pause-app | resume-app (the app sent to the background and back: OnApplicationPause)
+//   pause-app | resume-app (the app sent to the background and back: OnApplicationPause) | low-memory (the OS warning)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -69,6 +69,7 @@ public class InputScript
 			case "screen": At(frame, () => ScreenPrinter.Print()); break;
 			case "call": At(frame, () => Call(args)); break;
 			case "dump": At(frame, () => { Engine.Output("[dump] frame " + Time.frameCount); Dump(Find(args).transform, "  "); }); break;
+			case "low-memory": At(frame, () => Application.RaiseLowMemory()); break;
 			case "quit": At(frame, () => Application.Quit()); break;
 			case "pause-app": At(frame, () => Engine.Broadcast("OnApplicationPause", true)); break;
 			case "resume-app": At(frame, () => Engine.Broadcast("OnApplicationPause", false)); break;

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Job 5 (drive a level): LEVEL_ROMA's real builder and generator on a 40-block road (the level's 143 blocks take some
+// 11,000 frames to drive; traffic keeps the level's density), played as a player would: the input is added as the
+// player reacts to the road (tap the dialogue's choice, steer at a stop or the fork, swipe into a gap).
+[Collection("engine")]
+public class DriveTests
+{
+	readonly List<string> m_Log = new List<string>();
+	Runner m_Runner;
+
+	static car Player { get { return GameObject.Find("PlayerCar Test").GetComponent<car>(); } }
+
+	void Drive(Func<car, bool> step, int limit)
+	{
+		MissionManager.nextLevel = false;
+		MissionManager.firstScene = true;
+		MissionManager.loadingScene = false;
+		SelectCar.selectedCar = -1;
+		var output = Engine.Output;
+		Engine.Output = m_Log.Add;
+		Scenes.RoadLength = 40;
+		try
+		{
+			m_Runner = new Runner(new Runner.Options { Data = TestData.Folder(), Scene = "LEVEL_ROMA", Input = "5 click AccelerateToggle" });
+			m_Runner.Start();
+			for (int i = 0; i < limit && m_Runner.RunFrames(1) == 1 && step(Player); i++) { }
+		}
+		finally { Engine.Output = output; Scenes.RoadLength = 143; }
+	}
+
+	void Add(int inFrames, string action, string args = "") { m_Runner.Script.Add(Time.frameCount + inFrames, action, args); }
+	void SteerRight(int frames) { Add(1, "hold", "540 960"); Add(3, "move-touch", "700 960"); Add(6, "move-touch", "840 960"); Add(frames, "release"); }
+	void TapNow(int every) { if (Time.frameCount % every == 0) Add(1, "tap", "540 1300"); }
+
+	[Theory]
+	[InlineData(false, "LEVEL_CIVITAVECCHIA", LOCATIONS.Civitavecchia_l1)]
+	[InlineData(true, "LEVEL_BRACCIANO", LOCATIONS.Bracciano_l2)]
+	public void DrivenToTheRoadsEndTheCarArrivesAndTheLevelOfTheForkTakenLoads(bool steerAtFork, string next, LOCATIONS location)
+	{
+		int fork = -1;
+		Drive(car =>
+		{
+			if (steerAtFork && fork < 0 && car.currentRBIndex == car.rg.mainRoadBlocks.First(b => b.isFork).blockIndex - 1) { fork = Time.frameCount; SteerRight(240); }
+			else if (Time.frameCount > fork + 250) TapNow(100);
+			return Engine.ActiveScene == "LEVEL_ROMA";
+		}, 5000);
+		Assert.Equal(next, Engine.ActiveScene);
+		Assert.Equal(location, MissionManager.startLocation);
+		Assert.Equal(steerAtFork, m_Log.Any(l => l.Contains("on the branch")));
+		Assert.Contains(m_Log, l => l.Contains("arriving"));
+		Assert.DoesNotContain(m_Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
+	public void SteeringRightAtAStopPullsTheCarOverUntilTheStopsDialogueReleasesIt()
+	{
+		bool stopped = false, released = false;
+		RoadBlock stop = null;
+		Drive(car =>
+		{
+			var mm = car.rg.mm;
+			if (stop == null && car.currentRBIndex == mm.stopBlocks[0].blockIndex - 1) { stop = mm.stopBlocks[0]; SteerRight(60); }
+			stopped |= stop != null && car.stoppedAtBlock == stop;
+			if (stopped && !released) TapNow(60);
+			released = stopped && !car.stoppingCar;
+			return !released;
+		}, 3000);
+		Assert.True(released);
+		Assert.True(Player.rg.mm.tm.GetTopicValue("hitch1Go", false));
+		Assert.False(stop.isStop);
+		Assert.Contains(m_Log, l => l.Contains("stopped at hitch1"));
+	}
+}
