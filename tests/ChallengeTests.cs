@@ -268,25 +268,25 @@ public class ChallengeTests
 	{
 		Quiet(() =>
 		{
-			var runner = StartLevel("LEVEL_ROMA", 1);
+			var runner = StartLevel("LEVEL_CIVITAVECCHIA", 2);
 			var player = Mm.rg.playerCar;
-			for (int i = 0; i < 300 && !Mm.poiList.Any(p => p.topic == "romeLandmark"); i++) runner.RunFrames(1);
-			var poi = Mm.poiList.Single(p => p.topic == "romeLandmark");
+			for (int i = 0; i < 300 && !Mm.poiList.Any(p => p.topic == "piombinoLandmark"); i++) runner.RunFrames(1);
+			var poi = Mm.poiList.Single(p => p.topic == "piombinoLandmark");
 			var stop = Mm.stopBlocks[0];
-			Assert.Equal("hitch1", stop.stopTopic);
+			Assert.Equal("hitch3", stop.stopTopic);
 			Place(player, poi.roadBlockIndex - 8);
 			runner.RunFrames(15);
-			Assert.True(Topic("romeLandmark"));
+			Assert.True(Topic("piombinoLandmark"));
 			Place(player, poi.roadBlockIndex - 3);
 			runner.RunFrames(20);
-			Assert.False(Topic("romeLandmark"));
+			Assert.False(Topic("piombinoLandmark"));
 			Place(player, poi.roadBlockIndex + 1);
 			runner.RunFrames(20);
-			Assert.True(Topic("romeLandmarkPassed"));
+			Assert.True(Topic("piombinoLandmarkPassed"));
 			Assert.DoesNotContain(poi, Mm.poiList);
 			Place(player, stop.blockIndex - 8);
 			runner.RunFrames(20);
-			Assert.True(Topic("hitch1"));
+			Assert.True(Topic("hitch3"));
 		});
 	}
 }

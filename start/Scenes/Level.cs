@@ -294,7 +294,8 @@ public static partial class Scenes
 				return d;
 			});
 		}
-		// Each location's landmark, once a road, is a point of interest: its topic opens as the car nears it.
+		// The coast's towns (Piombino, Siena, Viareggio) have a landmark, once a road: a point of interest whose topic opens
+		// as the car nears it.
 		Decoration Landmark(string n)
 		{
 			var d = Deco(n + "Landmark", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.5f, 1f, 0.5f), 0.1f);
@@ -321,8 +322,7 @@ public static partial class Scenes
 					{
 						Deco(n + "Tree", DECORATIONTYPES.is3D, TERRAINTYPES.isGround, new Vector3(0.3f, 0.8f, 0.3f), 0.1f),
 						Deco(n + "House", DECORATIONTYPES.is2D, TERRAINTYPES.isGround, new Vector3(0.6f, 0.5f, 0.6f), 0.5f),
-						Landmark(n),
-					},
+					}.Concat(i >= 3 ? new[] { Landmark(n) } : new Decoration[0]).ToArray(),
 					seaDecorations = new[] { Deco(n + "Boat", DECORATIONTYPES.is3D, TERRAINTYPES.isWater, new Vector3(0.3f, 1f, 0.6f), 0.2f) },
 				};
 		}
