@@ -9,9 +9,9 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	// The challenges' cars and props, all off until MissionManager.SetUpChallenge switches on the level's own: under
-	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail, the police car, three racers (on a
-	// grid with the player: one beside it, two a row ahead), the race start, finish ("RaceEnd" with CheckRaceEnd, a
-	// trigger) and its five lights; and the log of the challenge.
+	// "CHALLENGES" the duel rival (a little ahead of the player), the car to tail (not one the traffic recycles), the
+	// police car, three racers (on a grid with the player: one beside it, two a row ahead), the race start, finish
+	// ("RaceEnd" with CheckRaceEnd, a trigger) and its five lights; and the log of the challenge.
 	public static void ChallengeObjects(MissionManager mm, RoadGenerator rg, GameObject carPrefab, GameObject trafficPrefab)
 	{
 		var parent = Build.Object("CHALLENGES").transform;
@@ -30,6 +30,7 @@ public static partial class Scenes
 		mm.duelChallenge.rival = Car("Rival", carPrefab, CARS.LotusEsprit);
 		mm.duelChallenge.rival.currentPathPercentRight = mm.duelChallenge.rival.currentPathPercentLeft = 0.01f;
 		mm.tailCarChallenge.terrorist = Car("Terrorist", trafficPrefab, CARS.CitroenSM).trafficScript;
+		mm.tailCarChallenge.terrorist.spawned = false;
 		mm.tailCarChallenge.maxIndexDistance = 10;
 		mm.tailCarChallenge.maxDistanceAbs = 15;
 		mm.tailCarChallenge.carColor = Color.black;
@@ -121,7 +122,7 @@ public static partial class Scenes
 			if (n == 2) Probe("collisions", () => mm.collisionsCounter + "/" + mm.collisionsChallenge.maxCollisions);
 			if (n == 3) Probe("rival block", () => (mm.duelChallenge.rival.currentRBIndex / 10 * 10).ToString());
 			if (n == 4) Probe("time", () => $"{(int)mm.timeTrialChallenge.elapsedTime / 10 * 10}/{mm.timeTrialChallenge.maxTime:0}");
-			if (n == 5) Probe("terrorist", () => $"block {mm.tailCarChallenge.terrorist.carSystem.currentRBIndex / 5 * 5} lost {mm.tailCarChallenge.terroristLost}");
+			if (n == 5) Probe("terrorist", () => $"{(int)Vector3.Distance(mm.tailCarChallenge.terrorist.transform.position, player.transform.position) / 5 * 5} units away, block {mm.tailCarChallenge.terrorist.carSystem.currentRBIndex / 5 * 5}, lost {mm.tailCarChallenge.terroristLost}");
 			if (n == 7) Probe("police", () => $"{(mm.policeChallenge.police.gameObject.activeSelf ? "on" : "off")} arrested {mm.policeChallenge.arrested} done {mm.policeChallenge.arrestDone}");
 			if (n == 8)
 			{
