@@ -75,4 +75,40 @@ public class DriveTests
 		Assert.False(stop.isStop);
 		Assert.Contains(m_Log, l => l.Contains("stopped at hitch1"));
 	}
+
+	[Fact]
+	public void ASwipeMovesTheCarToTheOtherLane()
+	{
+		var offsets = new List<float>();
+		Drive(car =>
+		{
+			int f = Time.frameCount;
+			if (f == 200 || f == 250) { offsets.Add(car.currentOffset); Add(1, "swipe", f == 200 ? "left" : "right"); }
+			return f < 320;
+		}, 500);
+		offsets.Add(Player.currentOffset);
+		Assert.Equal(new[] { 0f, 2f, 0f }, offsets);
+	}
+
+	// A traffic car kept just ahead is hit again and again; the hits within two seconds count as one collision.
+	[Fact]
+	public void ACarHitIsCountedOnceInTwoSeconds()
+	{
+		var counted = new List<int>();
+		int hits = 0;
+		bool hit = false;
+		Drive(car =>
+		{
+			var mm = car.rg.mm;
+			var ahead = car.rg.aiCars1a[0];
+			if (Time.frameCount >= 200 && Time.frameCount % 20 == 0) { ahead.currentPathPercent = car.currentPathPercentRight + 0.002; ahead.maxSpeed = 0; }
+			if (car.collisionNow && !hit) hits++;
+			hit = car.collisionNow;
+			if (mm.collisionsCounter > counted.Count) counted.Add(Time.frameCount);
+			return Time.frameCount < 400;
+		}, 500);
+		Assert.Equal(2, counted.Count);
+		Assert.True(hits > 2);
+		Assert.True(counted[1] - counted[0] >= 120);
+	}
 }
