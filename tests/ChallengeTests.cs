@@ -13,13 +13,11 @@ public class ChallengeTests
 {
 	static Runner StartLevel(string scene, int selectedScene)
 	{
+		TestData.StartAsANewProcess();
 		MissionManager.nextLevel = true;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
 		MissionManager.startFromCutscene = false;
 		MissionManager.startFromPiombino = MissionManager.startFromSienaAngelo = false;
 		MissionManager.selectedScene = selectedScene;
-		SelectCar.selectedCar = -1;
 		var runner = new Runner(new Runner.Options { Data = TestData.Folder(), Scene = scene });
 		runner.Start();
 		runner.RunFrames(2);

@@ -12,10 +12,7 @@ public class DebugToolsTests
 {
 	static Runner DebugRun(string data, string input)
 	{
-		MissionManager.nextLevel = false;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
-		SelectCar.selectedCar = -1;
+		TestData.StartAsANewProcess();
 		var runner = new Runner(new Runner.Options { Data = data, Scene = "LEVEL_ROMA", Debug = true, Input = input });
 		runner.Start();
 		return runner;

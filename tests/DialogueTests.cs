@@ -10,10 +10,7 @@ public class DialogueTests
 {
 	static Runner StartLevel()
 	{
-		MissionManager.nextLevel = false;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
-		SelectCar.selectedCar = -1;
+		TestData.StartAsANewProcess();
 		var runner = new Runner(new Runner.Options { Data = TestData.Folder(), Scene = "LEVEL_ROMA" });
 		runner.Start();
 		runner.RunFrames(1);

@@ -17,10 +17,7 @@ public class DriveTests
 
 	void Drive(Func<car, bool> step, int limit)
 	{
-		MissionManager.nextLevel = false;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
-		SelectCar.selectedCar = -1;
+		TestData.StartAsANewProcess();
 		var output = Engine.Output;
 		Engine.Output = m_Log.Add;
 		Scenes.RoadLength = 40;

@@ -11,10 +11,7 @@ public class EncyclopediaTests
 {
 	static Runner Level(string data, string input)
 	{
-		MissionManager.nextLevel = false;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
-		SelectCar.selectedCar = -1;
+		TestData.StartAsANewProcess();
 		var runner = new Runner(new Runner.Options { Input = input, Data = data, Scene = "LEVEL_ROMA" });
 		runner.Start();
 		TextManager.GetInstance().currLang = "en";

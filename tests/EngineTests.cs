@@ -83,4 +83,13 @@ public static class TestData
 		System.IO.Directory.CreateDirectory(dir);
 		return dir;
 	}
+
+	// A level started directly, as a fresh process would: no level before it, none loading, no car chosen in the menu.
+	public static void StartAsANewProcess()
+	{
+		MissionManager.nextLevel = false;
+		MissionManager.firstScene = true;
+		MissionManager.loadingScene = false;
+		SelectCar.selectedCar = -1;
+	}
 }

@@ -11,10 +11,7 @@ public class LevelTests
 {
 	static Runner StartLevel(string scene)
 	{
-		MissionManager.nextLevel = false;
-		MissionManager.firstScene = true;
-		MissionManager.loadingScene = false;
-		SelectCar.selectedCar = -1;
+		TestData.StartAsANewProcess();
 		var runner = new Runner(new Runner.Options { Data = TestData.Folder(), Scene = scene });
 		runner.Start();
 		runner.RunFrames(1);
