@@ -870,17 +870,8 @@ public class dialogueSystem : MonoBehaviour {
 			expressionsManager.ChangeExpression (linecodeManager.GetExpressionByLinecode (sLeftSideLineCode), false);
 			expressionsManager.ChangeExpression (true);
 			string sLine = linecodeManager.GetLineByLinecode (sLeftSideLineCode);
-			leftStringBuilder.Length = 0;
 			dialogueLeftRT [0].localScale = Vector3.one;
-			typePlayerSound.Play ();
-			for (int i = 0; i < sLine.Length; i++)
-			{
-				leftStringBuilder.Append (sLine [i]);
-				dialogueLeft [0].text = leftStringBuilder.ToString ();
-				gfxResize (dialogueLeft, dialogueLeftBG);
-				yield return new WaitForSeconds (typeDelay);
-			}
-			typePlayerSound.Stop ();
+			yield return StartCoroutine (TypeLine (sLine, dialogueLeft, dialogueLeftBG, leftStringBuilder, typePlayerSound));
 			// Buffer and idle lines belong to no conversation, so they are not recorded.
 			if (!linecodeManager.IsLinecodeThrowaway (sLeftSideLineCode))
 				sLastLineCodePrinted = sLeftSideLineCode;
@@ -914,17 +905,8 @@ public class dialogueSystem : MonoBehaviour {
 			else
 				expressionsManager.ChangeExpression (sExpression, true);
 			string sLine = linecodeManager.GetLineByLinecode (sRightSideLineCode);
-			rightStringBuilder.Length = 0;
 			dialogueRightRT [0].localScale = rightBGScale;
-			typeNPCSound.Play ();
-			for (int i = 0; i < sLine.Length; i++)
-			{
-				rightStringBuilder.Append (sLine [i]);
-				dialogueRight [0].text = rightStringBuilder.ToString ();
-				gfxResize (dialogueRight, dialogueRightBG);
-				yield return new WaitForSeconds (typeDelay);
-			}
-			typeNPCSound.Stop ();
+			yield return StartCoroutine (TypeLine (sLine, dialogueRight, dialogueRightBG, rightStringBuilder, typeNPCSound));
 			sLastCommentLineCode = sRightSideLineCode;
 			if (!linecodeManager.IsLinecodeThrowaway (sRightSideLineCode))
 				sLastLineCodePrinted = sRightSideLineCode;
@@ -936,6 +918,21 @@ public class dialogueSystem : MonoBehaviour {
 		bConversationUpdateSemaphore = false;
 		if (!bSkipOptions)
 			UpdateOptions ();
+	}
+
+	// Types a line into one side's lower balloon, a character every typeDelay, with that side's typing sound.
+	IEnumerator TypeLine (string sLine, TextMeshProUGUI[] balloons, Image[] balloonsBG, StringBuilder builder, FMODUnity.StudioEventEmitter sound)
+	{
+		builder.Length = 0;
+		sound.Play ();
+		for (int i = 0; i < sLine.Length; i++)
+		{
+			builder.Append (sLine [i]);
+			balloons [0].text = builder.ToString ();
+			gfxResize (balloons, balloonsBG);
+			yield return new WaitForSeconds (typeDelay);
+		}
+		sound.Stop ();
 	}
 
 	public void SetLastLineBeforeStop()
