@@ -19,6 +19,7 @@ public class BootTests
 			Assert.Equal(new[] { "[scene] OBBGATE", "[scene] SPLASH", "[scene] MAINMENU" }, p.Log.Where(l => l.StartsWith("[scene]")));
 			Assert.Contains("Loading results: mode -> 1", p.Log);
 			Assert.Equal("LanleLiaSave 1", File.ReadLines(Path.Combine(dir, "save.txt")).First());
+			Assert.DoesNotContain(p.Log, l => l.Contains("Exception"));
 		}
 	}
 

@@ -69,6 +69,7 @@ public class SelectCar : MonoBehaviour {
 				newCar.trafficCar = true;
 				newCar.trafficScript.spawned = false;
 				newCar.trafficScript.enabled = false;
+				newCar.trafficScript.CancelInvoke();
 				newCar.selectingCar = true;
 				newCar.enabled = false;
 				
