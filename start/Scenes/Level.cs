@@ -92,7 +92,7 @@ public static partial class Scenes
 		mm.tm = go.AddComponent<TopicManager>();
 		var lines = go.AddComponent<LinecodeManager>();
 		lines.m_gTopicManager = mm.tm;
-		lines.textFile = new TextAsset(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "enEN_WheelsOfAurelia.json"))) { name = "enEN_WheelsOfAurelia" };
+		lines.textFile = new TextAsset(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "dialogue.json"))) { name = "dialogue" };
 		mm.scene = scene;
 		mm.levelsSeeds = (int[])s_LevelSeeds.Clone();
 		mm.tutorialSeed = TutorialSeed;
