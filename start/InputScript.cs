@@ -108,7 +108,7 @@ public class InputScript
 	}
 
 	// `dump OBJECT`: the object's tree; per object its active flag, its mesh (vertices, sub-meshes, first UV and vertex
-	// colour), its renderer (shown or hidden, materials) and a light.
+	// colour), its renderer (shown or hidden, materials), a light and an audio event (playing or stopped).
 	static void Dump(Transform t, string indent)
 	{
 		var line = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)");
@@ -125,6 +125,8 @@ public class InputScript
 		var r = t.GetComponent<Renderer>();
 		if (r != null) line += (r.enabled ? " shown " : " hidden ") + string.Join(",", r.sharedMaterials.Select(x => x != null ? x.name : "none"));
 		if (t.GetComponent<Light>() != null) line += " light";
+		var e = t.GetComponent<FMODUnity.StudioEventEmitter>();
+		if (e != null) line += " " + e.Event + (e.IsPlaying() ? " playing" : " stopped");
 		Engine.Output(line);
 		for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), indent + "  ");
 	}

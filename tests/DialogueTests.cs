@@ -141,4 +141,28 @@ public class DialogueTests
 			GameClass.textSpeed = speed;
 		}
 	}
+
+	// The topic musicSwitch: the radio plays the station change, then, once it has ended, a track or the news.
+	[Fact]
+	public void AMusicSwitchReplyTurnsTheRadioToAnotherStation()
+	{
+		var output = Engine.Output;
+		Engine.Output = s => { };
+		try
+		{
+			var runner = StartLevel();
+			var ds = Object.FindObjectOfType<dialogueSystem>();
+			var mm = Object.FindObjectOfType<MissionManager>();
+			ds.ProcessSelection("s1Radio");
+			RunUntil(runner, () => ds.showingOptions, 600);
+			ds.ProcessSelection("s1Radio_a");
+			runner.RunFrames(2);
+			Assert.Equal("event:/Radio/radio_change_station", mm.radioEmitter.Event);
+			Assert.False(mm.playRadio);
+			runner.RunFrames(150);
+			Assert.Matches("^event:/Radio/radio_(news_)?0[1-6]$", mm.radioEmitter.Event);
+			Assert.True(mm.playRadio && mm.radioEmitter.IsPlaying());
+		}
+		finally { Engine.Output = output; }
+	}
 }

@@ -103,6 +103,11 @@ public static partial class Scenes
 		mm.woaLogo = Build.Object("WoALogo", go.transform, false);
 		mm.FPSCounter = Build.Object("FPSCounter", go.transform, false);
 		mm.radioEmitter = Emitter("Radio", go.transform);
+		// The radio events' lengths, made-up figures (the sound banks are not here): a station change of two seconds,
+		// tracks of three minutes and news of two.
+		StudioEventEmitter.Lengths["event:/Radio/radio_change_station"] = 2f;
+		for (int i = 1; i <= 7; i++) StudioEventEmitter.Lengths["event:/Radio/radio_0" + i] = 180f;
+		for (int i = 1; i <= 4; i++) StudioEventEmitter.Lengths["event:/Radio/radio_news_0" + i] = 120f;
 		mm.ambienceCoast = Emitter("AmbienceCoast", go.transform, "event:/Ambience/coast");
 		mm.ambienceVillage = Emitter("AmbienceVillage", go.transform, "event:/Ambience/village");
 		mm.ambienceRomeDay = Emitter("AmbienceRomeDay", go.transform, "event:/Ambience/rome_day");

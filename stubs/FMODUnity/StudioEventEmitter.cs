@@ -9,9 +9,15 @@ namespace FMODUnity
 		// The event's path, e.g. "event:/Radio/radio_01".
 		public string Event = "";
 
+		// Event lengths in seconds by path, as the sound banks would give them; the start program fills it. An event
+		// with no length plays until it is stopped.
+		public static readonly Dictionary<string, float> Lengths = new Dictionary<string, float>();
+
 		internal string m_LookedUp;
 		internal bool m_Playing;
 		internal int m_TimelinePosition;
+		// Game time at which the timeline stood at m_TimelinePosition.
+		internal float m_PositionSetAt;
 		internal float m_Volume = 1f;
 		internal readonly Dictionary<string, float> m_Parameters = new Dictionary<string, float>();
 
@@ -22,13 +28,22 @@ namespace FMODUnity
 		{
 			if (m_LookedUp == null) Lookup();
 			m_Playing = true;
-			m_TimelinePosition = 0;
+			SetTimelinePosition(0);
 		}
 
 		public void Stop() { m_Playing = false; }
-		public bool IsPlaying() { return m_Playing; }
+
+		// The timeline runs on game time; the event ends once it passes the event's length.
+		public bool IsPlaying()
+		{
+			float length;
+			if (m_Playing && Lengths.TryGetValue(m_LookedUp, out length) && m_TimelinePosition + (Time.time - m_PositionSetAt) * 1000f > length * 1000f)
+				m_Playing = false;
+			return m_Playing;
+		}
+
 		public void SetParameter(string name, float value) { m_Parameters[name] = value; }
-		public void SetTimelinePosition(int position) { m_TimelinePosition = position; }
+		public void SetTimelinePosition(int position) { m_TimelinePosition = position; m_PositionSetAt = Time.time; }
 		public void SetVolume(float volume) { m_Volume = volume; }
 	}
 }
