@@ -1,7 +1,7 @@
 // The input script: lines of `FRAME ACTION ARGS`, applied before that frame runs. '#' starts a comment.
 //   tap X Y | hold X Y | move-touch X Y | release | swipe left|right|up|down
 //   key K | keydown K | keyup K | button NAME | axis NAME VALUE
-//   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME
+//   click NAME-OR-PATH | submit [NAME] | cancel | move up|down|left|right | select NAME | drag NAME X Y
 //   gui LABEL | type TEXT | screen | call OBJECT Component.Method [ARG] | dump OBJECT | quit
 //   pause-app | resume-app (the app sent to the background and back: OnApplicationPause) | low-memory (the OS warning)
 using System;
@@ -64,6 +64,7 @@ public class InputScript
 			case "cancel": At(frame, () => EventSystem.Cancel(null)); break;
 			case "move": At(frame, () => EventSystem.Move((MoveDirection)Enum.Parse(typeof(MoveDirection), args, true))); break;
 			case "select": At(frame, () => EventSystem.Select(Find(args))); break;
+			case "drag": { var p = args.Split(new[] { ' ' }, 2); At(frame, () => EventSystem.Drag(Find(p[0]), Point(p[1]))); break; }
 			case "gui": At(frame, () => GUI.Press(args)); break;
 			case "type": At(frame, () => GUI.Type(args)); break;
 			case "screen": At(frame, () => ScreenPrinter.Print()); break;

@@ -32,6 +32,7 @@ namespace UnityEngine.EventSystems
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 	public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 }

@@ -31,6 +31,8 @@ namespace UnityEngine.EventSystems
 	//   EventSystem.Submit(GameObject target = null)      submit to target (null: the current selection)
 	//   EventSystem.Cancel(GameObject target = null)      cancel to target (null: the current selection)
 	//   EventSystem.Move(MoveDirection dir)               move to the current selection
+	//   EventSystem.Drag(GameObject target, Vector2 pos)  a drag from target to screen position pos: drag to the first
+	//       drag handler from target upwards (refused as Click is)
 	//   EventSystem.Select(GameObject target)             select target (null clears): deselect to the old, select to the new
 	// Handlers are all active and enabled components of the object that implement the interface. Button and Toggle act only
 	// when active and interactable (their own interactable and every CanvasGroup above them); an exception in a handler
@@ -125,6 +127,14 @@ namespace UnityEngine.EventSystems
 			data.pointerPress = pressed;
 			Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
 			if (pressed != null && pressed == HandlerUp<IPointerClickHandler>(target)) Execute<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
+			return true;
+		}
+
+		public static bool Drag(GameObject target, Vector2 screenPosition)
+		{
+			if (target == null || !target.activeInHierarchy || !CanvasGroup.Allow(target.transform, g => g.blocksRaycasts)) return false;
+			var data = new PointerEventData(current) { position = screenPosition, button = PointerEventData.InputButton.Left };
+			Execute<IDragHandler>(HandlerUp<IDragHandler>(target), h => h.OnDrag(data));
 			return true;
 		}
 

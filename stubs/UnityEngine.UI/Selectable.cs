@@ -93,7 +93,7 @@ namespace UnityEngine.UI
 		internal void NotifyToggleOn(Toggle toggle) { foreach (var t in Toggles()) if (t != toggle) t.isOn = false; }
 	}
 
-	public class Slider : Selectable
+	public class Slider : Selectable, IMoveHandler, IDragHandler
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -112,6 +112,23 @@ namespace UnityEngine.UI
 				m_Value = v;
 				onValueChanged.Invoke(v);
 			}
+		}
+
+		// Selected, a move left or right steps the value a tenth of its range.
+		public virtual void OnMove(AxisEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			if (eventData.moveDir == MoveDirection.Left) value -= (maxValue - minValue) * 0.1f;
+			else if (eventData.moveDir == MoveDirection.Right) value += (maxValue - minValue) * 0.1f;
+		}
+
+		// A drag sets the value from the pointer's place across the slider's rect, left end the minimum.
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!IsActive() || !IsInteractable() || eventData.button != PointerEventData.InputButton.Left) return;
+			var rt = (RectTransform)transform;
+			Rect r = rt.rect;
+			value = Mathf.Lerp(minValue, maxValue, (rt.ScreenToLocal(eventData.position).x - r.x) / r.width);
 		}
 	}
 }
