@@ -150,6 +150,12 @@ public class MainMenu : MonoBehaviour
 
         if (state == 2)
         {
+            // The horizontal input steps the car row one car a slide; the slide hides the tutorial.
+            float horizontal = Input.GetAxis("Horizontal") + linkToControllerManager.LeftStick().x + Input.GetAxis("Mouse X");
+            int direction = horizontal > 0 ? 1 : -1;
+            if (horizontal != 0 && selectCar.CanChangeSelection(direction))
+                StartCoroutine(selectCar.ChangeSelection(direction, dialogueTutorial.transform.parent.gameObject));
+
             // In car selection, only 30 s with no stick or mouse movement returns to the
             // leaderboards.
             if (Input.GetAxis("Vertical") == 0 && Input.GetAxis("Horizontal") == 0 && linkToControllerManager.LeftStick().y == 0 && linkToControllerManager.LeftStick().x == 0 && Input.GetAxis("Mouse X") == 0)
