@@ -21,6 +21,7 @@ public static class Program
 				case "--set": options.Set.Add(args[++i]); break;
 				case "--permission": options.Permission = args[++i]; break;
 				case "--wiki": options.Wiki = args[++i]; break;
+				case "--arcade": options.Arcade = true; break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}

@@ -21,6 +21,8 @@ public class Runner
 		// `Type.field=value`: a static field of the game's code, as an earlier scene would have left it.
 		public List<string> Set = new List<string>();
 		public string Wiki;
+		// The arcade build: its MAINMENU is the arcade menu.
+		public bool Arcade;
 	}
 
 	readonly Options m_Options;
@@ -31,6 +33,7 @@ public class Runner
 		m_Options = options;
 		Engine.Reset();
 		Scenes.Register();
+		if (options.Arcade) Engine.Builders["MAINMENU"] = Engine.Builders["ARCADEMENU"];
 		Application.persistentDataPath = Path.GetFullPath(options.Data);
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Application.streamingAssetsPath = Path.Combine(AssetsFolder(), "StreamingAssets");

@@ -19,7 +19,7 @@ public class PlatformTests
 		try
 		{
 			var runner = new Runner(options);
-			Engine.Builders["MAINMENU"] = () => new GameObject("menu");
+			if (!options.Arcade) Engine.Builders["MAINMENU"] = () => new GameObject("menu");
 			before?.Invoke(runner);
 			runner.Start();
 			runner.RunFrames(frames);
@@ -80,25 +80,20 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void ArcadeStartRequestsTheLevelWithTheChosenCarAndKeepsTheOptions()
+	public void ArcadeBootsOnTheSaveAndStartsTheLevelWithTheCarSteppedTo()
 	{
-		var input = "10 button Accelerate\n20 call CarRow SelectCar.SetSelectedCarIndex 1\n21 axis Vertical 1\n22 axis Vertical 0\n"
-			+ "23 call Sensitivity Slider.set_value 0.4\n24 key M\n30 button Accelerate";
-		Run(new Runner.Options { Data = TestData.Folder(), Scene = "ARCADEMENU", Input = input }, 220, r => Engine.Builders["LEVEL"] = () => new GameObject("level"));
+		TestData.StartAsANewProcess();
+		var data = TestData.Folder();
+		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending1HS1=61\nstring Ending1HS1Name=BOB\nstring CitroenSM=unlocked\nfloat MouseSensitivity=0.3\n");
+		var input = "30 tap 540 960\n2000 axis Vertical 1\n2001 axis Vertical 0\n2100 screen\n2110 button Accelerate\n2115 button Accelerate\n"
+			+ "2130 select Sensitivity\n2131 move left\n2132 key M\n2150 axis Horizontal 1\n2151 axis Horizontal 0\n2200 button Accelerate\n2500 pause-app";
+		var log = Run(new Runner.Options { Data = data, Arcade = true, Input = input }, 2501);
+		Assert.Contains("  ArcadeCanvas/Leaderboard/Scores: ENDING A / BOB 01:01 / " + string.Concat(Enumerable.Repeat("AAA 99:59 / ", 8)), log);
 		Assert.Equal("LEVEL", SceneManager.GetActiveScene().name);
-		Assert.Equal((int)CARS.Datsun240z, SelectCar.selectedCar);
-		Assert.Equal(0.4f, LanleLia.Save.SaveMap.GetFloat("MouseSensitivity"));
+		Assert.Equal((int)CARS.CitroenSM, SelectCar.selectedCar);
+		Assert.Subset(File.ReadAllLines(Path.Combine(data, "save.txt")).ToHashSet(), new[] { "int Ending1HS1=61", "string Ending1HS1Name=BOB", "string CitroenSM=unlocked", "int SAVE_playerCar_selectedCar=3" }.ToHashSet());
+		Assert.Equal(0.2f, LanleLia.Save.SaveMap.GetFloat("MouseSensitivity"), 4);
 		Assert.True(Options.audioIsOff && AudioListener.pause);
 		Options.audioIsOff = false;
-	}
-
-	[Fact]
-	public void ArcadeLeaderboardsShowTheSavedTimesPerEnding()
-	{
-		var data = TestData.Folder();
-		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending2HS1=61\nstring Ending2HS1Name=BOB\n");
-		var input = "2 call LanleLiaManager SaveManager.Load\n1810 call ArcadeMenu MainMenu.AutoUpdateScores\n1900 axis Vertical 1\n1901 axis Vertical 0";
-		Run(new Runner.Options { Data = data, Scene = "ARCADEMENU", Input = input }, 1990);
-		Assert.Equal("ENDING B\nBOB 01:01\n" + string.Concat(Enumerable.Repeat("AAA 99:59\n", 8)), GameObject.Find("Scores").GetComponent<UnityEngine.UI.Text>().text);
 	}
 }

@@ -1,5 +1,6 @@
-// The arcade menu (started directly): attract mode, leaderboards per ending, car row and colour, start → LEVEL; options.
+// The arcade menu (the arcade build's MAINMENU, or started directly): attract mode, leaderboards per ending, car row and colour, start → LEVEL; options.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -7,7 +8,8 @@ public static partial class Scenes
 	[Scene("ARCADEMENU")]
 	static void ArcadeMenu()
 	{
-		LanleLiaManager();
+		if (GameObject.Find("LanleLiaManager") == null) LanleLiaManager();
+		Build.Add<EventSystem>("EventSystem");
 		var canvas = Build.Canvas("ArcadeCanvas").transform;
 		var menu = Build.Add<MainMenu>("ArcadeMenu");
 
