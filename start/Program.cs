@@ -22,6 +22,7 @@ public static class Program
 				case "--permission": options.Permission = args[++i]; break;
 				case "--wiki": options.Wiki = args[++i]; break;
 				case "--arcade": options.Arcade = true; break;
+				case "--signed-in": options.SignedIn = true; break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}

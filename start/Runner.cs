@@ -23,6 +23,8 @@ public class Runner
 		public string Wiki;
 		// The arcade build: its MAINMENU is the arcade menu.
 		public bool Arcade;
+		// Whether the platform's sign-in succeeds when the game asks for it.
+		public bool SignedIn;
 	}
 
 	readonly Options m_Options;
@@ -42,6 +44,8 @@ public class Runner
 		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
 		AndroidPermissionsManager.UserGrants = options.Permission == "granted";
 		AndroidPermissionsManager.Granted.Clear();
+		Social.SignInSucceeds = options.SignedIn;
+		GooglePlayGames.PlayGamesPlatform.Reported.Clear();
 		Scenes.WikiUrl = options.Wiki;
 		Script = new InputScript(options.Input);
 	}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LanleLia.Online.Trophy;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,7 +10,7 @@ using Xunit;
 [Collection("engine")]
 public class PlatformTests
 {
-	static List<string> Run(Runner.Options options, int frames, System.Action<Runner> before = null)
+	static List<string> Run(Runner.Options options, int frames)
 	{
 		var log = new List<string>();
 		var output = Engine.Output;
@@ -19,8 +18,6 @@ public class PlatformTests
 		try
 		{
 			var runner = new Runner(options);
-			if (!options.Arcade) Engine.Builders["MAINMENU"] = () => new GameObject("menu");
-			before?.Invoke(runner);
 			runner.Start();
 			runner.RunFrames(frames);
 		}
@@ -44,27 +41,16 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void AchievementsButtonSignsInAndListsWhatTheTrophyManagerReported()
+	public void AchievementsShowWhatTheEndingReportedOnlyWhenSignedIn()
 	{
-		new Runner(new Runner.Options { Data = TestData.Folder() });
-		var trophies = Scenes.LanleLiaManager().GetComponent<TrophyManager>();
-		var menu = new GameObject("menu");
-		menu.SetActive(false);
-		var button = menu.AddComponent<MainMenuManager>();
-		var log = new List<string>();
-		var output = Engine.Output;
-		Engine.Output = log.Add;
-		try
-		{
-			button.MainMenu_AchievementsButton();
-			Social.SignInSucceeds = true;
-			trophies.UnlockTrophy(7);
-			button.MainMenu_AchievementsButton();
-		}
-		finally { Engine.Output = output; Social.SignInSucceeds = false; }
-		Assert.Equal("Authentication failed", log[0]);
-		Assert.Contains("Authentication successful", log);
-		Assert.Matches(@"^\[achievements\] .*achievement7", log[log.Count - 1]);
+		var set = new List<string> { "EndingScreen.showEnding=true", "MissionManager.selectedEnding=1", "SelectCar.selectedCar=2" };
+		var input = "300 click PlayAgain\n400 click Button_MainMenu\n430 click Button_Achievements";
+		var failed = Run(new Runner.Options { Data = TestData.Folder(), Scene = "CREDITS", Set = set, Input = input }, 440);
+		LanleLia.Save.SaveMap.DeleteAll();
+		var shown = Run(new Runner.Options { Data = TestData.Folder(), Scene = "CREDITS", Set = set, Input = input, SignedIn = true }, 440);
+		EndingScreen.showEnding = false;
+		Assert.Equal("Authentication failed", failed[failed.Count - 1]);
+		Assert.Matches(@"^\[achievements\] achievement1, achievement2(,|$)", shown[shown.Count - 1]);
 	}
 
 	[Theory]
