@@ -54,15 +54,16 @@ public class PlatformTests
 	}
 
 	[Theory]
-	[InlineData(true, "MAINMENU")]
-	[InlineData(false, "CHANGEUSER")]
-	public void ChangeUserGoesToTheMainMenuAfterAGoodLoad(bool saved, string scene)
+	[InlineData("LanleLiaSave 1\n", "MAINMENU")]
+	[InlineData("corrupt\n", "CHANGEUSER")]
+	public void ChangeUserLoadsTheSignedInUsersSaveOnCross(string save, string scene)
 	{
 		var data = TestData.Folder();
-		if (saved) File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\n");
-		var log = Run(new Runner.Options { Data = data, Scene = "CHANGEUSER", Input = "3 screen\n5 call LanleLiaManager SaveManager.Load" }, 10);
+		File.WriteAllText(Path.Combine(data, "save.txt"), save);
+		var log = Run(new Runner.Options { Data = data, Scene = "CHANGEUSER", Input = "3 screen\n5 button Submit" }, 10);
 		Assert.Contains("  ChangeUserCanvas/PressA/ToStart: to start", log);
 		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+		Assert.Equal(scene == "CHANGEUSER", log.Contains("Errore di salvataggio"));
 	}
 
 	[Fact]

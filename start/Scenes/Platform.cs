@@ -1,4 +1,6 @@
 // Platform screens: the console user-change screen (after a user change the platform reloads the save).
+using LanleLia.Controller;
+using LanleLia.Save;
 using TMPro;
 using UnityEngine;
 
@@ -17,5 +19,17 @@ public static partial class Scenes
 		c.pressText = Build.Tmp("Press", c.pressACanvasGroup.transform);
 		c.toStartText = Build.Tmp("ToStart", c.pressACanvasGroup.transform);
 		Build.Tmp("GamerTag", canvas).gameObject.AddComponent<XboxGamerTag>();
+		Build.Add<UserPicker>("UserPicker");
+	}
+
+	// The console's user picker (the host's part): the cross button or a tap signs a user in, then the platform layer loads
+	// that user's save.
+	class UserPicker : MonoBehaviour
+	{
+		void Update()
+		{
+			var manager = GameObject.Find("LanleLiaManager");
+			if (manager.GetComponent<ControllerManager>().TriggeredCrossButton() || Input.GetMouseButtonDown(0)) manager.GetComponent<SaveManager>().Load();
+		}
 	}
 }
