@@ -47,6 +47,7 @@ public class PauseSaveTests
 	{
 		MissionManager.nextLevel = false;
 		MissionManager.loadingScene = false;
+		GameClass.musicVolume = 0;
 		var log = new List<string>();
 		var output = Engine.Output;
 		Engine.Output = log.Add;
