@@ -21,6 +21,10 @@ public class Runner
 		// `Type.field=value`: a static field of the game's code, as an earlier scene would have left it.
 		public List<string> Set = new List<string>();
 		public string Wiki;
+		// The arcade build: its MAINMENU is the arcade menu.
+		public bool Arcade;
+		// Whether the platform's sign-in succeeds when the game asks for it.
+		public bool SignedIn;
 	}
 
 	readonly Options m_Options;
@@ -31,6 +35,7 @@ public class Runner
 		m_Options = options;
 		Engine.Reset();
 		Scenes.Register();
+		if (options.Arcade) Engine.Builders["MAINMENU"] = Engine.Builders["ARCADEMENU"];
 		Application.persistentDataPath = Path.GetFullPath(options.Data);
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Application.streamingAssetsPath = Path.Combine(AssetsFolder(), "StreamingAssets");
@@ -39,6 +44,8 @@ public class Runner
 		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), options.Platform);
 		AndroidPermissionsManager.UserGrants = options.Permission == "granted";
 		AndroidPermissionsManager.Granted.Clear();
+		Social.SignInSucceeds = options.SignedIn;
+		GooglePlayGames.PlayGamesPlatform.Reported.Clear();
 		Scenes.WikiUrl = options.Wiki;
 		Script = new InputScript(options.Input);
 	}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LanleLia.Online.Trophy;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,7 +10,7 @@ using Xunit;
 [Collection("engine")]
 public class PlatformTests
 {
-	static List<string> Run(Runner.Options options, int frames, System.Action<Runner> before = null)
+	static List<string> Run(Runner.Options options, int frames)
 	{
 		var log = new List<string>();
 		var output = Engine.Output;
@@ -19,8 +18,6 @@ public class PlatformTests
 		try
 		{
 			var runner = new Runner(options);
-			Engine.Builders["MAINMENU"] = () => new GameObject("menu");
-			before?.Invoke(runner);
 			runner.Start();
 			runner.RunFrames(frames);
 		}
@@ -44,61 +41,46 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void AchievementsButtonSignsInAndListsWhatTheTrophyManagerReported()
+	public void AchievementsShowWhatTheEndingReportedOnlyWhenSignedIn()
 	{
-		new Runner(new Runner.Options { Data = TestData.Folder() });
-		var trophies = Scenes.LanleLiaManager().GetComponent<TrophyManager>();
-		var menu = new GameObject("menu");
-		menu.SetActive(false);
-		var button = menu.AddComponent<MainMenuManager>();
-		var log = new List<string>();
-		var output = Engine.Output;
-		Engine.Output = log.Add;
-		try
-		{
-			button.MainMenu_AchievementsButton();
-			Social.SignInSucceeds = true;
-			trophies.UnlockTrophy(7);
-			button.MainMenu_AchievementsButton();
-		}
-		finally { Engine.Output = output; Social.SignInSucceeds = false; }
-		Assert.Equal("Authentication failed", log[0]);
-		Assert.Contains("Authentication successful", log);
-		Assert.Matches(@"^\[achievements\] .*achievement7", log[log.Count - 1]);
+		var set = new List<string> { "EndingScreen.showEnding=true", "MissionManager.selectedEnding=1", "SelectCar.selectedCar=2" };
+		var input = "300 click PlayAgain\n400 click Button_MainMenu\n430 click Button_Achievements";
+		var failed = Run(new Runner.Options { Data = TestData.Folder(), Scene = "CREDITS", Set = set, Input = input }, 440);
+		LanleLia.Save.SaveMap.DeleteAll();
+		var shown = Run(new Runner.Options { Data = TestData.Folder(), Scene = "CREDITS", Set = set, Input = input, SignedIn = true }, 440);
+		EndingScreen.showEnding = false;
+		Assert.Equal("Authentication failed", failed[failed.Count - 1]);
+		Assert.Matches(@"^\[achievements\] achievement1, achievement2(,|$)", shown[shown.Count - 1]);
 	}
 
 	[Theory]
-	[InlineData(true, "MAINMENU")]
-	[InlineData(false, "CHANGEUSER")]
-	public void ChangeUserGoesToTheMainMenuAfterAGoodLoad(bool saved, string scene)
+	[InlineData("LanleLiaSave 1\n", "MAINMENU")]
+	[InlineData("corrupt\n", "CHANGEUSER")]
+	public void ChangeUserLoadsTheSignedInUsersSaveOnCross(string save, string scene)
 	{
 		var data = TestData.Folder();
-		if (saved) File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\n");
-		var log = Run(new Runner.Options { Data = data, Scene = "CHANGEUSER", Input = "3 screen\n5 call LanleLiaManager SaveManager.Load" }, 10);
+		File.WriteAllText(Path.Combine(data, "save.txt"), save);
+		var log = Run(new Runner.Options { Data = data, Scene = "CHANGEUSER", Input = "3 screen\n5 button Submit" }, 10);
 		Assert.Contains("  ChangeUserCanvas/PressA/ToStart: to start", log);
 		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+		Assert.Equal(scene == "CHANGEUSER", log.Contains("Errore di salvataggio"));
 	}
 
 	[Fact]
-	public void ArcadeStartRequestsTheLevelWithTheChosenCarAndKeepsTheOptions()
+	public void ArcadeBootsOnTheSaveAndStartsTheLevelWithTheCarSteppedTo()
 	{
-		var input = "10 button Accelerate\n20 call CarRow SelectCar.SetSelectedCarIndex 1\n21 axis Vertical 1\n22 axis Vertical 0\n"
-			+ "23 call Sensitivity Slider.set_value 0.4\n24 key M\n30 button Accelerate";
-		Run(new Runner.Options { Data = TestData.Folder(), Scene = "ARCADEMENU", Input = input }, 220, r => Engine.Builders["LEVEL"] = () => new GameObject("level"));
+		TestData.StartAsANewProcess();
+		var data = TestData.Folder();
+		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending1HS1=61\nstring Ending1HS1Name=BOB\nstring CitroenSM=unlocked\nfloat MouseSensitivity=0.3\n");
+		var input = "30 tap 540 960\n2000 axis Vertical 1\n2001 axis Vertical 0\n2100 screen\n2110 button Accelerate\n2115 button Accelerate\n"
+			+ "2130 select Sensitivity\n2131 move left\n2132 key M\n2150 axis Horizontal 1\n2151 axis Horizontal 0\n2200 button Accelerate\n2500 pause-app";
+		var log = Run(new Runner.Options { Data = data, Arcade = true, Input = input }, 2501);
+		Assert.Contains("  ArcadeCanvas/Leaderboard/Scores: ENDING A / BOB 01:01 / " + string.Concat(Enumerable.Repeat("AAA 99:59 / ", 8)), log);
 		Assert.Equal("LEVEL", SceneManager.GetActiveScene().name);
-		Assert.Equal((int)CARS.Datsun240z, SelectCar.selectedCar);
-		Assert.Equal(0.4f, LanleLia.Save.SaveMap.GetFloat("MouseSensitivity"));
+		Assert.Equal((int)CARS.CitroenSM, SelectCar.selectedCar);
+		Assert.Subset(File.ReadAllLines(Path.Combine(data, "save.txt")).ToHashSet(), new[] { "int Ending1HS1=61", "string Ending1HS1Name=BOB", "string CitroenSM=unlocked", "int SAVE_playerCar_selectedCar=3" }.ToHashSet());
+		Assert.Equal(0.2f, LanleLia.Save.SaveMap.GetFloat("MouseSensitivity"), 4);
 		Assert.True(Options.audioIsOff && AudioListener.pause);
 		Options.audioIsOff = false;
-	}
-
-	[Fact]
-	public void ArcadeLeaderboardsShowTheSavedTimesPerEnding()
-	{
-		var data = TestData.Folder();
-		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending2HS1=61\nstring Ending2HS1Name=BOB\n");
-		var input = "2 call LanleLiaManager SaveManager.Load\n1810 call ArcadeMenu MainMenu.AutoUpdateScores\n1900 axis Vertical 1\n1901 axis Vertical 0";
-		Run(new Runner.Options { Data = data, Scene = "ARCADEMENU", Input = input }, 1990);
-		Assert.Equal("ENDING B\nBOB 01:01\n" + string.Concat(Enumerable.Repeat("AAA 99:59\n", 8)), GameObject.Find("Scores").GetComponent<UnityEngine.UI.Text>().text);
 	}
 }
