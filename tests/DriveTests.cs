@@ -61,7 +61,7 @@ public class DriveTests
 		Drive(car =>
 		{
 			var mm = car.rg.mm;
-			if (stop == null && car.currentRBIndex == mm.stopBlocks[0].blockIndex - 1) { stop = mm.stopBlocks[0]; SteerRight(60); }
+			if (stop == null && car.currentRBIndex == mm.stopBlocks[0].blockIndex - 1) { stop = mm.stopBlocks[0]; SteerRight(120); }
 			stopped |= stop != null && car.stoppedAtBlock == stop;
 			if (stopped && !released) TapNow(60);
 			released = stopped && !car.stoppingCar;
@@ -85,6 +85,28 @@ public class DriveTests
 		}, 500);
 		offsets.Add(Player.currentOffset);
 		Assert.Equal(new[] { 0f, 2f, 0f }, offsets);
+	}
+
+	// A long van put a little ahead in the player's lane: the player brakes to its speed and follows it without a hit.
+	[Fact]
+	public void FollowingACarAheadInTheLaneCountsNoCollision()
+	{
+		Traffic ahead = null;
+		bool followed = false;
+		Drive(car =>
+		{
+			if (Time.frameCount == 200)
+			{
+				ahead = car.rg.aiCars1a[0];
+				ahead.carSystem.selectedCar = CARS.VolkswagenTransporter;
+				ahead.carSystem.CarSetup();
+				ahead.currentPathPercent = car.currentPathPercentRight + 2.5 / car.rg.splineSystem1a.distance;
+			}
+			followed |= ahead != null && car.trafficCarAhead == ahead;
+			return Time.frameCount < 1400;
+		}, 1500);
+		Assert.True(followed);
+		Assert.Equal(0, Player.rg.mm.collisionsCounter);
 	}
 
 	// A traffic car kept just ahead is hit again and again; the hits within two seconds count as one collision.

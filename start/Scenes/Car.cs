@@ -16,22 +16,23 @@ public static partial class Scenes
 		LayerMask.layerNames[CarsLayer] = "cars";
 	}
 
-	// Per model: top speed, min speed, acceleration time, sound type, body size (x, y, z).
+	// Per model: top speed, min speed, acceleration time, sound type, body size (x, y, z). A body is short enough that its
+	// front collision probe (car.SetCollisionPoints: 1.95 half-lengths ahead) stays off a car it brakes behind (centres some 0.5 apart).
 	static readonly (float top, float min, float accel, CarSoundType sound, Vector3 size)[] s_Models =
 	{
-		(3.4f, 1.6f, 4.0f, CarSoundType.Sporty, new Vector3(0.22f, 0.12f, 0.42f)),	// LanciaStratos
-		(3.0f, 1.5f, 5.0f, CarSoundType.Medium, new Vector3(0.22f, 0.15f, 0.48f)),	// LanciaAurelia
-		(2.6f, 1.4f, 5.5f, CarSoundType.Small, new Vector3(0.20f, 0.15f, 0.38f)),	// Fiat127
-		(3.2f, 1.6f, 4.5f, CarSoundType.Large, new Vector3(0.24f, 0.14f, 0.52f)),	// CitroenSM
-		(3.2f, 1.6f, 4.2f, CarSoundType.Sporty, new Vector3(0.22f, 0.13f, 0.44f)),	// Datsun240z
-		(3.5f, 1.6f, 4.0f, CarSoundType.Sporty, new Vector3(0.23f, 0.12f, 0.44f)),	// LotusEsprit
-		(3.0f, 1.5f, 4.8f, CarSoundType.Medium, new Vector3(0.23f, 0.14f, 0.46f)),	// FordCapri
-		(2.4f, 1.3f, 6.0f, CarSoundType.Small, new Vector3(0.21f, 0.17f, 0.40f)),	// Renault4GTL
-		(2.2f, 1.2f, 6.5f, CarSoundType.Small, new Vector3(0.21f, 0.18f, 0.40f)),	// Citroen2cv
-		(2.3f, 1.2f, 6.5f, CarSoundType.Large, new Vector3(0.25f, 0.25f, 0.50f)),	// VolkswagenTransporter
-		(2.6f, 1.4f, 5.0f, CarSoundType.Small, new Vector3(0.18f, 0.14f, 0.32f)),	// InnocentiMini
-		(2.0f, 1.1f, 7.0f, CarSoundType.Small, new Vector3(0.16f, 0.18f, 0.30f)),	// PiaggioApe
-		(3.2f, 1.6f, 4.5f, CarSoundType.Medium, new Vector3(0.23f, 0.15f, 0.46f)),	// Police
+		(3.4f, 1.6f, 4.0f, CarSoundType.Sporty, new Vector3(0.15f, 0.08f, 0.29f)),	// LanciaStratos
+		(3.0f, 1.5f, 5.0f, CarSoundType.Medium, new Vector3(0.15f, 0.10f, 0.34f)),	// LanciaAurelia
+		(2.6f, 1.4f, 5.5f, CarSoundType.Small, new Vector3(0.14f, 0.10f, 0.27f)),	// Fiat127
+		(3.2f, 1.6f, 4.5f, CarSoundType.Large, new Vector3(0.17f, 0.10f, 0.36f)),	// CitroenSM
+		(3.2f, 1.6f, 4.2f, CarSoundType.Sporty, new Vector3(0.15f, 0.09f, 0.31f)),	// Datsun240z
+		(3.5f, 1.6f, 4.0f, CarSoundType.Sporty, new Vector3(0.16f, 0.08f, 0.31f)),	// LotusEsprit
+		(3.0f, 1.5f, 4.8f, CarSoundType.Medium, new Vector3(0.16f, 0.10f, 0.32f)),	// FordCapri
+		(2.4f, 1.3f, 6.0f, CarSoundType.Small, new Vector3(0.15f, 0.12f, 0.28f)),	// Renault4GTL
+		(2.2f, 1.2f, 6.5f, CarSoundType.Small, new Vector3(0.15f, 0.13f, 0.28f)),	// Citroen2cv
+		(2.3f, 1.2f, 6.5f, CarSoundType.Large, new Vector3(0.17f, 0.17f, 0.35f)),	// VolkswagenTransporter
+		(2.6f, 1.4f, 5.0f, CarSoundType.Small, new Vector3(0.13f, 0.10f, 0.22f)),	// InnocentiMini
+		(2.0f, 1.1f, 7.0f, CarSoundType.Small, new Vector3(0.11f, 0.13f, 0.21f)),	// PiaggioApe
+		(3.2f, 1.6f, 4.5f, CarSoundType.Medium, new Vector3(0.16f, 0.10f, 0.32f)),	// Police
 	};
 
 	static readonly Color[] s_CarColors = { new Color(0.8f, 0.1f, 0.1f), new Color(0.1f, 0.3f, 0.8f), new Color(0.9f, 0.9f, 0.85f), new Color(0.2f, 0.6f, 0.3f), new Color(0.95f, 0.75f, 0.1f) };
