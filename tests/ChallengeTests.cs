@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using LanleLia.Save;
 using UnityEngine;
@@ -59,6 +60,21 @@ public class ChallengeTests
 		runner.RunFrames(10);
 		Assert.True(Mm.endingDone);
 		return Topic("challenge" + MissionManager.challenge + "Complete");
+	}
+
+	// A level played from the main menu as a player would: a save that reached the start point, an input script of
+	// tests/Scripts (menu clicks, accelerate, swipes), run to the arrival. Returns what the run printed.
+	static List<string> Drive(string script, string reached)
+	{
+		var dir = TestData.Folder();
+		File.WriteAllLines(Path.Combine(dir, "save.txt"), new[] { "LanleLiaSave 1", "bool tutorialPlayed=true", "bool " + reached + "=true" });
+		TestData.StartAsANewProcess();
+		using (var play = new Play(dir, File.ReadAllText(Path.Combine(Runner.AssetsFolder(), "..", "tests", "Scripts", script))))
+		{
+			for (int i = 0; i < 250 && !(Mm != null && Mm.endingDone); i++) play.Frames(60);
+			Assert.True(Mm.endingDone);
+			return play.Log.Select(l => l.Split(" (")[0]).ToList();
+		}
 	}
 
 	[Fact]
@@ -216,10 +232,19 @@ public class ChallengeTests
 		});
 	}
 
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void TheRaceStartsOnTheLightsAndTheFirstCarPastTheFinishLineWins(bool playerFirst)
+	// The race as a player drives it (tests/Scripts/race.txt): the menu's Siena postcard, the first car offered,
+	// accelerate at the lights, out from behind the racer ahead and back.
+	[Fact]
+	public void TheRaceIsWonByDrivingPastTheRacersFromTheMenu()
+	{
+		var log = Drive("race.txt", "reachedSienaAngelo");
+		Assert.Contains("[challenge] 8 in scene 5, stops ", log);
+		Assert.Contains("[challenge] race finished True player won True", log);
+		Assert.True(Topic("challenge8Complete"));
+	}
+
+	[Fact]
+	public void TheRaceStartsOnTheLightsAndIsLostWhenARacerCrossesFirst()
 	{
 		Quiet(() =>
 		{
@@ -233,12 +258,12 @@ public class ChallengeTests
 			Assert.Equal("....o", string.Concat(race.raceLights.Select(l => l.activeSelf ? "o" : ".")));
 			Assert.False(player.disabledCarInput || race.racers.Any(r => r.disabledCarInput));
 			var finish = Mm.rg.primary_road_length - Mm.endingRoadBlocs;
-			Place(player, finish - (playerFirst ? 1 : 3));
-			Place(race.racers[0], finish - (playerFirst ? 3 : 1));
+			Place(player, finish - 3);
+			Place(race.racers[0], finish - 1);
 			for (int i = 0; i < 200 && !race.checkRaceEnd.raceFinished; i++) runner.RunFrames(1);
 			Assert.True(race.checkRaceEnd.raceFinished);
-			Assert.Equal(playerFirst, race.checkRaceEnd.playerWon);
-			Assert.Equal(playerFirst, Arrive(runner, player));
+			Assert.False(race.checkRaceEnd.playerWon);
+			Assert.False(Arrive(runner, player));
 		});
 	}
 
