@@ -8,7 +8,8 @@ using Xunit;
 // Job 7 (challenges): each level's challenge set up, judged every frame and its result set as the topic
 // challenge<n>Complete at the arrival (issue 10), through the start program's level builders and the player loop. A
 // level is started as the menu or the last arrival leaves MissionManager; where a full drive is too slow the cars are
-// put where the drive would have left them.
+// put where the drive would have left them. The duel and the race are won by driving them from the main menu with the
+// input scripts in tests/Scripts.
 [Collection("engine")]
 public class ChallengeTests
 {
@@ -119,8 +120,18 @@ public class ChallengeTests
 		});
 	}
 
+	// The duel as a player drives it (tests/Scripts/duel.txt): the menu's Bracciano postcard, the Datsun 240Z, in and out
+	// of the oncoming lane past the traffic and the rival.
 	[Fact]
-	public void TheDuelIsWonByArrivingLevelWithOrAheadOfTheRival()
+	public void TheDuelIsWonByDrivingAheadOfTheRivalFromTheMenu()
+	{
+		var log = Drive("duel.txt", "reachedBracciano");
+		Assert.Contains("[challenge] 3 in scene 2, stops hitch3@57", log);
+		Assert.True(Topic("challenge3Complete"));
+	}
+
+	[Fact]
+	public void TheDuelIsLostArrivingBehindTheRival()
 	{
 		Quiet(() =>
 		{
@@ -133,8 +144,8 @@ public class ChallengeTests
 			Place(player, 50);
 			runner.RunFrames(5);
 			Assert.False(Mm.challengeWin);
-			Place(rival, 120);
-			Assert.True(Arrive(runner, player));
+			Place(rival, player.rg.primary_road_length - 2);
+			Assert.False(Arrive(runner, player));
 		});
 	}
 
