@@ -72,10 +72,12 @@ public class PlatformTests
 		TestData.StartAsANewProcess();
 		var data = TestData.Folder();
 		File.WriteAllText(Path.Combine(data, "save.txt"), "LanleLiaSave 1\nint Ending1HS1=61\nstring Ending1HS1Name=BOB\nstring CitroenSM=unlocked\nfloat MouseSensitivity=0.3\n");
-		var input = "30 tap 540 960\n2000 axis Vertical 1\n2001 axis Vertical 0\n2100 screen\n2110 button Accelerate\n2115 button Accelerate\n"
+		// No input in the 30 s of attract mode: the first board comes up by itself; the stick then steps to the next.
+		var input = "30 tap 540 960\n2100 screen\n2101 axis Vertical 1\n2102 axis Vertical 0\n2108 screen\n2110 button Accelerate\n2115 button Accelerate\n"
 			+ "2130 select Sensitivity\n2131 move left\n2132 key M\n2150 axis Horizontal 1\n2151 axis Horizontal 0\n2200 button Accelerate\n2500 pause-app";
 		var log = Run(new Runner.Options { Data = data, Arcade = true, Input = input }, 2501);
 		Assert.Contains("  ArcadeCanvas/Leaderboard/Scores: ENDING A / BOB 01:01 / " + string.Concat(Enumerable.Repeat("AAA 99:59 / ", 8)), log);
+		Assert.Contains("  ArcadeCanvas/Leaderboard/Scores: ENDING B / ", log);
 		Assert.Equal("LEVEL", SceneManager.GetActiveScene().name);
 		Assert.Equal((int)CARS.CitroenSM, SelectCar.selectedCar);
 		Assert.Subset(File.ReadAllLines(Path.Combine(data, "save.txt")).ToHashSet(), new[] { "int Ending1HS1=61", "string Ending1HS1Name=BOB", "string CitroenSM=unlocked", "int SAVE_playerCar_selectedCar=3" }.ToHashSet());

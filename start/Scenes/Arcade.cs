@@ -16,6 +16,9 @@ public static partial class Scenes
 		var attract = Build.Rect("AttractMode", canvas).gameObject;
 		var board = Build.Rect("Leaderboard", canvas).gameObject;
 		menu.leaderboard = Build.Text("Scores", board.transform);
+		// As the menu's scene would: the boards come up one after another by themselves. 5 s a board is a made-up
+		// period, long enough to read its nine lines.
+		menu.InvokeRepeating("AutoUpdateScores", 5f, 5f);
 
 		Build.Add<Light>("SUN");
 		var cars = Build.Object("CarSelection");
