@@ -28,13 +28,30 @@ public class BootTests
 	{
 		var dir = TestData.Folder();
 		File.WriteAllText(Path.Combine(dir, "save.txt"), "garbage\n");
-		using (var p = new Play(dir, "30 tap 540 960\n150 key Return\n250 key Escape\n").Frames(200))
+		using (var p = new Play(dir, "30 tap 540 960\n150 key Return\n195 tap 540 960\n250 key Escape\n").Frames(200))
 		{
 			Assert.Equal(StartStatus.load_error, UnityEngine.Object.FindObjectOfType<splash>().m_startStatus);
 			Assert.Equal(2, p.Log.Count(l => l == "Loading results: mode -> 3"));
 			p.Frames(100);
 			Assert.Equal("MAINMENU", Engine.ActiveScene);
 			Assert.Equal("LanleLiaSave 1", File.ReadLines(Path.Combine(dir, "save.txt")).First());
+		}
+	}
+
+	// A device that reports no dpi has no known size: it boots as a phone, not as a blocked tablet.
+	[Fact]
+	public void ADeviceReportingNoDpiBootsAsAPhone()
+	{
+		Screen.dpi = 0;
+		try
+		{
+			using (new Play(TestData.Folder(), "").Frames(500)) Assert.Equal("MAINMENU", Engine.ActiveScene);
+		}
+		finally
+		{
+			Screen.dpi = 400;
+			Screen.orientation = ScreenOrientation.Portrait;
+			splash.fixPortrait = true;
 		}
 	}
 }

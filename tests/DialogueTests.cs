@@ -65,7 +65,8 @@ public class DialogueTests
 		{ ""linecode"": ""ask"", ""character"": ""Lella"", ""priority"": 10, ""lineenglish"": ""Radio?"", ""antirequisites"": ""radioEnd"", ""topics"": ""radio"" },
 		{ ""linecode"": ""more"", ""character"": ""Lella"", ""priority"": 10, ""lineenglish"": ""Louder?"", ""prerequisites"": ""radio"", ""antirequisites"": ""radioEnd"" },
 		{ ""linecode"": ""late"", ""character"": ""Lella"", ""priority"": 20, ""lineenglish"": ""Late."" },
-		{ ""linecode"": ""yes"", ""character"": ""Olga"", ""priority"": 10, ""lineenglish"": ""Sure."", ""prerequisites"": ""radio"", ""antirequisites"": ""radioEnd"", ""topics"": ""radioEnd"" }
+		{ ""linecode"": ""yes"", ""character"": ""Olga"", ""priority"": 10, ""lineenglish"": ""Sure."", ""prerequisites"": ""radio"", ""antirequisites"": ""radioEnd"", ""topics"": ""radioEnd"" },
+		{ ""linecode"": ""nobody"", ""priority"": 1, ""lineenglish"": ""Who said that?"" }
 	] }";
 
 	[Fact]
@@ -87,7 +88,7 @@ public class DialogueTests
 				lm.textFile = new TextAsset(Lines);
 				new GameObject("Wheelspedia");
 			}
-			// Silence to the middle; "more" waits for its prerequisite, "late" is outranked.
+			// Silence to the middle; "more" waits for its prerequisite, "late" is outranked; a line with no character is nobody's.
 			Assert.Equal(new[] { "hi", "sil", "ask" }, lm.GetResponseLinecodes("Lella", string.Empty));
 			Assert.Equal(string.Empty, lm.GetCommentLinecode("Lella", "radioEnd"));
 			lm.ResponsePicked("ask");

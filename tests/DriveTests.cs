@@ -87,6 +87,21 @@ public class DriveTests
 		Assert.Equal(new[] { 0f, 2f, 0f }, offsets);
 	}
 
+	// A tap confirms on the frame of its release only, also when the next touch begins at once.
+	[Fact]
+	public void ATapConfirmsOnlyOnTheFrameOfItsRelease()
+	{
+		var taps = new List<bool>();
+		Drive(car =>
+		{
+			int f = Time.frameCount;
+			if (f == 200) { Add(1, "tap", "540 1300"); Add(3, "hold", "540 1300"); }
+			if (f > 200) taps.Add(GameObject.Find("LanleLiaManager").GetComponent<WoAInput>().IsTap());
+			return f < 206;
+		}, 300);
+		Assert.Equal(new[] { false, true, false, false, false, false }, taps);
+	}
+
 	// A long van put a little ahead in the player's lane: the player brakes to its speed and follows it without a hit.
 	[Fact]
 	public void FollowingACarAheadInTheLaneCountsNoCollision()

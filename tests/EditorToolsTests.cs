@@ -7,7 +7,7 @@ using Xunit;
 [Collection("engine")]
 public class EditorToolsTests
 {
-	static void Run(string input, int frames)
+	static void Run(string input, int frames, params string[] activeCars)
 	{
 		var output = Engine.Output;
 		Engine.Output = new List<string>().Add;
@@ -15,6 +15,7 @@ public class EditorToolsTests
 		{
 			var runner = new Runner(new Runner.Options { Input = input, Data = TestData.Folder(), Scene = "EDITORTOOLS" });
 			runner.Start();
+			foreach (var car in activeCars) GameObject.Find("Cars").transform.Find(car).gameObject.SetActive(true);
 			runner.RunFrames(frames);
 		}
 		finally { Engine.Output = output; }
@@ -39,6 +40,19 @@ public class EditorToolsTests
 		block.GetComponent<MeshCombineToolDecorations>().UncombineChildren();
 		Assert.Null(block.Find("CombinedMeshs"));
 		Assert.Equal(5, sources.Count(r => r.enabled));
+	}
+
+	// Two cars shown at once: each body is baked from its own car's parts only and stays shown.
+	[Fact]
+	public void CombineCarChildrenBakesEachCarFromItsOwnParts()
+	{
+		Run("1 call Cars MeshCombineToolDecorations.CombineCarChildren", 1, "Alfa1800", "Fiat127");
+		foreach (var name in new[] { "Alfa1800", "Fiat127", "LotusEsprit" })
+		{
+			var body = GameObject.Find("Cars").transform.Find(name + "/car_body");
+			Assert.Equal(new[] { 16, 104 }, Meshes(body).Select(m => m.vertexCount));
+			Assert.All(body.GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled));
+		}
 	}
 
 	[Fact]

@@ -65,20 +65,36 @@ public class MenuTests
 			foreach (var level in Engine.Builders.Keys.Where(k => k.StartsWith("LEVEL")).ToList()) Engine.Builders[level] = () => { };
 			p.Frames(205);
 			var row = Object.FindObjectOfType<SelectCar>();
-			int colours = row.unlockedCars[1].carsProperties[(int)CARS.Datsun240z].carColors.Length, before = SelectCar.colorIndex;
-			p.Frames(120);
+			// A body painted in two material slots, both listed as its alternate materials.
+			var datsun = row.unlockedCars[1];
+			var properties = datsun.carsProperties[(int)CARS.Datsun240z];
+			var body = datsun.carCollider.GetComponent<Renderer>();
+			body.sharedMaterials = new[] { body.sharedMaterial, body.sharedMaterial };
+			properties.alternateMaterialIndex = new[] { 0, 1 };
+			int colours = properties.carColors.Length, before = SelectCar.colorIndex;
+			p.Frames(8);
+			Assert.Equal((before + 1) % colours, SelectCar.colorIndex);
+			Assert.All(body.sharedMaterials, x => Assert.Equal(properties.carColors[SelectCar.colorIndex], x.color));
+			datsun.SetColor(before);
+			Assert.All(body.sharedMaterials, x => Assert.Equal(properties.carColors[before], x.color));
+			p.Frames(112);
 			Assert.Equal(new[] { "[scene] LEVEL_BRACCIANO" }, p.Log.Where(l => l.Contains("LEVEL")));
 			Assert.Equal((int)CARS.Datsun240z, SelectCar.selectedCar);
-			Assert.Equal((before + 1) % colours, SelectCar.colorIndex);
 			Assert.Equal(LOCATIONS.Bracciano_l2, MissionManager.startLocation);
 		}
 	}
 
 	[Fact]
-	public void ConfirmingTheOptionsKeepsTheSavedTextSize()
+	public void ConfirmingTheOptionsKeepsTheSavedTextSizeAndTheRowsAPhoneHidesStepThroughTheirValues()
 	{
 		var dir = Save("int bigText=1");
-		using (new Play(dir, Boot + "150 click Button_Options\n152 click Button_Apply\n").Frames(160)) { }
+		var moves = string.Concat(new[] { "TextSizeMove", "VSyncMove", "ResolutionMove", "FullscreenMove" }.Select(m => "153 call MainMenuManager MainMenuManager.Options_" + m + " 1\n"));
+		using (new Play(dir, Boot + "150 click Button_Options\n152 click Button_Apply\n" + moves).Frames(160))
+		{
+			var m = Object.FindObjectOfType<MainMenuManager>();
+			var values = new[] { m.Options_textSizeValueButtonText, m.Options_vsyncValueButtonText, m.Options_resolutionValueButtonText, m.Options_fullscreenValueButtonText };
+			Assert.Equal(new[] { "Small", "No", "1080x1920", "No" }, values.Select(t => t.text));
+		}
 		Assert.Contains("int bigText=1", File.ReadAllLines(Path.Combine(dir, "save.txt")));
 	}
 }

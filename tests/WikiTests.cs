@@ -33,7 +33,8 @@ public class WikiTests
 		File.WriteAllText(Path.Combine(pages, "it", "roma.txt"), "Roma\nLa capitale.\nSul Tevere.\n");
 		using (var server = new WikiServer(pages))
 		{
-			var log = Run(server.Url, "2 type roma\n3 gui en\n4 gui load data\n10 type nowhere\n11 gui load data\n20 screen\n", 20);
+			var log = Run(server.Url, "2 type roma\n3 gui en\n4 gui load first paragraph\n7 gui load data\n10 type nowhere\n11 gui load data\n20 screen\n", 20);
+			Assert.Contains("La capitale.", log);
 			Assert.Contains("La capitale.\nSul Tevere.", log);
 			Assert.Contains("Error: 404 Not Found", log);
 			Assert.Contains("No page \"nowhere\" in it.", log);

@@ -111,8 +111,7 @@ public class MeshCombineToolDecorations : MonoBehaviour {
 	}
     
     /// <summary>
-    /// Collects renderers from this whole object, not just tr; tr only chooses where the combined
-    /// output is parented.
+    /// Collects the renderers under tr and parents the combined output to it.
     /// </summary>
     void CombineChildren(Transform tr) {
         UncombineChildren();
@@ -124,7 +123,7 @@ public class MeshCombineToolDecorations : MonoBehaviour {
         combinedData.transform.parent = tr;
         var renderGroups = new RenderGroups(BlockSize, ConvertToVertexOnly);
 
-        var children = gameObject.GetComponentsInChildren<MeshRenderer>();
+        var children = tr.GetComponentsInChildren<MeshRenderer>();
 
         for (int i = 0; i < children.Length; i++) {
             try {

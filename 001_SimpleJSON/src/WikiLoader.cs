@@ -35,4 +35,9 @@ public class WikiLoader : MonoBehaviour {
             callback(answer["text"], answer["url"], locale, answer["title"]);
         }, url, key);
     }
+
+    // The same look-up, handing back only the text's first paragraph (up to its first line break).
+    public void getWikiFirstParagraph(string key, string locale, Action<string, string, string, string> callback) {
+        getWikiInfo(key, locale, (text, pageUrl, pageLocale, title) => callback(text.Split('\n')[0], pageUrl, pageLocale, title));
+    }
 }

@@ -40,7 +40,7 @@ public class example : MonoBehaviour {
         {
             label_text += "\n\nSearching for \"" + wiki_request_key + "\" in " + locale[locale_index] + " locale :\n\n";
             
-            WikiLoader.instance.getWikiInfo(wiki_request_key, locale[locale_index], wikiInfoDelegate);
+            WikiLoader.instance.getWikiFirstParagraph(wiki_request_key, locale[locale_index], wikiInfoDelegate);
         }
 
         if (GUI.Button(new Rect(10, 660, 190, 100), "clear log"))

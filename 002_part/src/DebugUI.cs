@@ -43,6 +43,11 @@ public class DebugUI : MonoBehaviour {
 		lowMemory = true;
 	}
 
+	public virtual void  OnDestroy (){
+
+		Application.lowMemory -= OnLowMemory;
+	}
+
 
 
 	public virtual void  OnGUI (){

@@ -53,7 +53,7 @@ public class Decoration : MonoBehaviour
             renderer = decorationMeshes[0].GetComponent<Renderer>();
             // The pooled material is built from the texture and the renderer's material, and
             // assigned as shared so renderers can reuse it.
-            renderer.sharedMaterial = MaterialPool.Instance.getMaterial(tex2D, renderer.material);
+            renderer.sharedMaterial = MaterialPool.Instance.getMaterial(tex2D, renderer.sharedMaterial);
 
 
         }
@@ -67,7 +67,7 @@ public class Decoration : MonoBehaviour
                 tex2D = decorationTextures[Mathf.FloorToInt(randomValue * decorationTextures.Length)];
 
             renderer = decorationMeshes[1].GetComponent<Renderer>();
-            renderer.sharedMaterial = MaterialPool.Instance.getMaterial(tex2D, renderer.material);
+            renderer.sharedMaterial = MaterialPool.Instance.getMaterial(tex2D, renderer.sharedMaterial);
 
             // The billboard's parent, not the mesh itself, is the transform that gets rotated.
             billTransform = decorationMeshes[1].transform.parent;

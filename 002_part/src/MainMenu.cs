@@ -87,6 +87,7 @@ public class MainMenu : MonoBehaviour
                 if (state < 2)
                 {
                     state++;
+                    waitState1 = 0;
                     ChangeState(state);
                 }
                 else

@@ -690,6 +690,20 @@ public class MainMenuManager : MonoBehaviour
             GameClass.textSpeed = TEXT_SPEEDS - 1;
         }        
 		Options_textSpeedValueButtonText.text = textSpeeds[textSpeedIndex];
+
+		//TEXT SIZE, VSYNC, FULLSCREEN, RESOLUTION
+		textSizes = new string[2];
+		textSizes[0] = textManager.GetText("TXT_SMALL");
+		textSizes[1] = textManager.GetText("TXT_BIG");
+		vsyncs = new string[2];
+		vsyncs[0] = textManager.GetText("No");
+		vsyncs[1] = textManager.GetText("Yes");
+		vsyncIndex = GameClass.vsync ? 1 : 0;
+		fullscreens = vsyncs;
+		fullscreenIndex = GameClass.fullscreen ? 1 : 0;
+		resolutions = new string[Screen.resolutions.Length];
+		for (int i = 0; i < resolutions.Length; i++)
+			resolutions[i] = Screen.resolutions[i].width + "x" + Screen.resolutions[i].height;
 		
 		//QUALITY
 		Options_qualityButtonText.text = textManager.GetText("Quality");

@@ -81,11 +81,10 @@ public class MovieCapture : MonoBehaviour
         yield return new WaitForEndOfFrame();
         RenderTexture rt = new RenderTexture(resWidth, resHeight, 24);
         RenderTexture.active = rt;
-        Texture2D screenShot = null;
+        Texture2D screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
         for (int i = 0; i < this.cameras.Length; i++)
         {
             this.cameras[i].targetTexture = rt;
-            screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
             this.cameras[i].Render();
             screenShot.ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
             this.cameras[i].targetTexture = null;
@@ -93,6 +92,7 @@ public class MovieCapture : MonoBehaviour
         RenderTexture.active = null;
         Destroy(rt);
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         string filename = ScreenShotName(resWidth, resHeight);
         File.WriteAllBytes(filename, bytes);
         Debug.Log(string.Format("Took screenshot to: {0}", filename));

@@ -83,7 +83,7 @@ public class NewCameraFollow : MonoBehaviour
                     Camera.main.fieldOfView = val;
                 }).id;
         }
-        this.oldTarget = (int)target;
+        this.oldTarget = target;
     }
     /// <summary>
     /// lerpFOV is a 0..1 position on the curve that moves by deltaTime/aTime each frame; with aTime
@@ -141,7 +141,7 @@ public class NewCameraFollow : MonoBehaviour
     public float rotY = -30;
     public bool zoomIn;
     public int fovTween = -1;
-    public int oldTarget = 0;
+    public float oldTarget = 0;
     public virtual void Main()
     {
     }

@@ -140,7 +140,7 @@ public class PaletteManager : MonoBehaviour
             this.rendertexture.Create();
         }
     }
-    public virtual void OnDestoy()
+    public virtual void OnDestroy()
     {
         if (this.useRenderTexture)
             this.rendertexture.Release();

@@ -148,14 +148,13 @@ public class SelectCar : MonoBehaviour {
 	}
 	
 	public virtual void ChangeColor ( car thisCar , int  carIndex ){
-		// The outer loop runs once per alternate material index, so the colour advances that many
-		// steps per call, and not at all when that array is empty.
+		int currentColor = colorsIndex[carIndex];
+		int newColor = currentColor + 1;
+		// Wraps round to the first colour after the last one.
+		if (newColor > thisCar.carsProperties[(int)thisCar.selectedCar].carColors.Length - 1) newColor = 0;
+		// Every alternate material index takes the next colour; a car without any keeps its colour.
 		for (int index = 0; index < thisCar.carsProperties[(int)thisCar.selectedCar].alternateMaterialIndex.Length; index++) {
-			int currentColor = colorsIndex[carIndex];
-			int newColor = currentColor + 1;
-			// Wraps round to the first colour after the last one.
-			if (newColor > thisCar.carsProperties[(int)thisCar.selectedCar].carColors.Length - 1) newColor = 0;
-			thisCar.carCollider.GetComponent<Renderer>().materials[0].color = thisCar.carsProperties[(int)thisCar.selectedCar].carColors[newColor];
+			thisCar.carCollider.GetComponent<Renderer>().materials[thisCar.carsProperties[(int)thisCar.selectedCar].alternateMaterialIndex[index]].color = thisCar.carsProperties[(int)thisCar.selectedCar].carColors[newColor];
 			colorsIndex[carIndex] = newColor;
 		}	
 	}

@@ -446,6 +446,7 @@ public class Tutorial : MonoBehaviour
             if (!playerCar.stoppedAtBlock)
             {
                 this.StopChangeLaneTutorial();
+                StopChangeDialogTutorial();
                 StopSelectDialogTutorial();
                 status = TutorialStatus.EndTutorial;
             }

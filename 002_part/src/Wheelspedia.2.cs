@@ -165,6 +165,10 @@ public partial class Wheelspedia : MonoBehaviour
 
 	public void OnEnable()
 	{
+		// A later copy destroys itself in Awake and never sets up its canvas.
+		if (Instance != this)
+			return;
+
 		canvas.alpha = 0;
 		canvas.interactable = false;
 		canvas.blocksRaycasts = false;
@@ -470,9 +474,7 @@ public partial class Wheelspedia : MonoBehaviour
 				AddTopic(string.Empty);
 		}
 
-		// GetKey, not GetKeyDown, calls BackToMenu on every frame the key is held, so in portrait
-		// one long press goes from definition to list to closed.
-		if (Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			BackToMenu();
 		}

@@ -137,6 +137,12 @@ public class WoAInput : MonoBehaviour
 		
 		if (!ignoreInput && Input.touchCount > 0) {
 			
+			// The release flags last only for the frame of the release, also while another finger
+			// stays down.
+			isTapConfirm = false;
+			isSwipeCompleted = false;
+			touchConfirmSelection = false;
+			
 			// Only the first touch is read; extra fingers are ignored.
 			var t = Input.touches[0];
 			touchPos = t.position;

@@ -391,7 +391,7 @@ public partial class car : MonoBehaviour
         if (colorsIndex >= thisCarProperties.carColors.Length)
             colorsIndex = thisCarProperties.carColors.Length - 1;
         for (var i = 0; i < thisCarProperties.alternateMaterialIndex.Length; i++)
-            thisCarProperties.carBodyRenderer.materials[0].color = thisCarProperties.carColors[colorsIndex];
+            thisCarProperties.carBodyRenderer.materials[thisCarProperties.alternateMaterialIndex[i]].color = thisCarProperties.carColors[colorsIndex];
     }
 
     public virtual void SetCollisionPoints(BoxCollider thisCarCollider)
@@ -1314,12 +1314,11 @@ public partial class car : MonoBehaviour
         for (var i = 0; i < currentTrackPoints.Length; i++)
         {
             var thisPoint = currentTrackPoints[i];
-            // The nearest point is chosen by distance from one unit ahead, but shortestDistance
-            // stores distance from the car's center, so the two measures differ.
+            // The nearest point is chosen by distance from one unit ahead.
             if (Vector3.Distance(transform.TransformPoint(new Vector3(0, 0, 1)), thisPoint.position) <
                 shortestDistance)
             {
-                shortestDistance = Vector3.Distance(transform.position, thisPoint.position);
+                shortestDistance = Vector3.Distance(transform.TransformPoint(new Vector3(0, 0, 1)), thisPoint.position);
                 shortestPathAngle = Quaternion.Euler(0, thisPoint.eulerAngles.y, 0) * new Vector3(0, 0, 1);
             }
         }
@@ -1800,7 +1799,7 @@ public partial class car : MonoBehaviour
                     d = -1 * hitCar.trafficScript.direction;
                 else if (currentRoadBlock)
                 {
-                    d = (int) Mathf.Sign(currentRoadBlock.transform.TransformPoint(transform.position).x);
+                    d = (int) Mathf.Sign(currentRoadBlock.transform.InverseTransformPoint(transform.position).x);
                 }
 
                 // if a hit occurs, pseudo-drifting effect for AI cars

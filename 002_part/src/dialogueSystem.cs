@@ -287,8 +287,8 @@ public class dialogueSystem : MonoBehaviour {
 		// The reply window grows with car speed. With min 5, max 10 and the car at half its top
 		// speed, the player gets 5 + 5 * 0.5 = 7.5 s.
 		timeToSelect = minTimeToSelect + (maxTimeToSelect - minTimeToSelect) * carReference.currentSpeed / carReference.topSpeed;
-		// silenceIndex is filled in UpdateOptions with the TOP reply at index 2 and the BOT reply
-		// at index 0. It is read here by currentSelectedOption as it stands.
+		// silenceIndex is filled in UpdateOptions in the order of the options, TOP at index 0 and
+		// BOT at index 2, and read here by currentSelectedOption.
 		if( ((0 <= currentSelectedOption) && silenceIndex[currentSelectedOption]) )
 			timeToSelect *= 3;
 		if (tutorial)
@@ -298,7 +298,7 @@ public class dialogueSystem : MonoBehaviour {
 		if (cutscene)
 		{
 			minDialogueDelay = 1.4f;
-			dialogueDelay = minDialogueDelay * (2 - textSpeed / 5);
+			dialogueDelay = minDialogueDelay * (2.0f - textSpeed / 5.0f);
 			timeToSelect = 3;
 			if (canSkipCutscene)
 			{
@@ -987,7 +987,7 @@ public class dialogueSystem : MonoBehaviour {
 			silenceIndex = new bool[3];
 
 			optionTOP.UpdateLine (responses [0], linecodeManager.GetLineByLinecode (responses [0]), linecodeManager.GetPriorityByLinecode (responses [0]));
-			if( linecodeManager.IsLinecodeSilence(responses[0]) ) silenceIndex[2] = true;
+			if( linecodeManager.IsLinecodeSilence(responses[0]) ) silenceIndex[0] = true;
 
 			optionDEF.UpdateLine(responses[1], linecodeManager.GetLineByLinecode(responses[1]), linecodeManager.GetPriorityByLinecode(responses[1]));
 			if( linecodeManager.IsLinecodeSilence(responses[1]) ) { 
@@ -1002,7 +1002,7 @@ public class dialogueSystem : MonoBehaviour {
 				totalResponses--;
 
 			optionBOT.UpdateLine (responses [totalResponses], linecodeManager.GetLineByLinecode (responses [totalResponses]), linecodeManager.GetPriorityByLinecode (responses [totalResponses]));
-			if( linecodeManager.IsLinecodeSilence(responses[totalResponses]) ) silenceIndex[0] = true;
+			if( linecodeManager.IsLinecodeSilence(responses[totalResponses]) ) silenceIndex[2] = true;
 		
 			// This raises the flag that Update uses to reset the option positions and start
 			// AutoSelect.

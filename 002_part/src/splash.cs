@@ -134,7 +134,9 @@ public class splash : MonoBehaviour
 
 	public virtual float GetDeviceDiagonalSizeInInches()
 	{
-		// Screen.dpi can be 0 on some devices, which makes these values infinite or NaN.
+		// Screen.dpi can be 0 on some devices; the size is then unknown and taken as 0, a phone.
+		if (Screen.dpi <= 0)
+			return 0;
 		float screenWidth = Screen.width / Screen.dpi;
 		float screenHeight = Screen.height / Screen.dpi;
 		float diagonalInches = Mathf.Sqrt( Mathf.Pow (screenWidth, 2) + Mathf.Pow (screenHeight, 2) );
@@ -146,9 +148,9 @@ public class splash : MonoBehaviour
 
 	public virtual void Update()
 	{
-		// A tap skips the logos, stops every running fade and jumps straight to loading; blocked
-		// apps ignore taps.
-		if (m_startStatus != StartStatus.loading && blockApp == false && Input.GetMouseButtonDown(0)) {
+		// Before loading, a tap skips the logos, stops every running fade and jumps straight to
+		// loading; blocked apps ignore taps.
+		if (m_startStatus < StartStatus.loading && blockApp == false && Input.GetMouseButtonDown(0)) {
 			time = 0;
 			m_startStatus = StartStatus.loading;
 

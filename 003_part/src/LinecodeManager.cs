@@ -632,9 +632,10 @@ public class LinecodeManager : MonoBehaviour
 		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
 		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in this.m_aCurrentLinecodes)
 		{
-			// An empty topic limit accepts every allowed line; otherwise only lines whose first
+			// A line with no character is nobody's, in this list and in the NOT list. An empty
+			// topic limit accepts every allowed line; otherwise only lines whose first
 			// antirequisite equals the limit. A null limit matches nothing here.
-			if (keyValuePair.Value.sCharacter.Equals(sCharacter) && this.IsEntryAllowed(keyValuePair.Value) && ((sLimitConversationToTopic == string.Empty) || (keyValuePair.Value.sConversationEndingAntirequisite != null && keyValuePair.Value.sConversationEndingAntirequisite.Equals(sLimitConversationToTopic))))
+			if (keyValuePair.Value.sCharacter != null && keyValuePair.Value.sCharacter.Equals(sCharacter) && this.IsEntryAllowed(keyValuePair.Value) && ((sLimitConversationToTopic == string.Empty) || (keyValuePair.Value.sConversationEndingAntirequisite != null && keyValuePair.Value.sConversationEndingAntirequisite.Equals(sLimitConversationToTopic))))
 			{
 				list.Add(keyValuePair.Value);
 			}
@@ -651,7 +652,7 @@ public class LinecodeManager : MonoBehaviour
 		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
 		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in this.m_aCurrentLinecodes)
 		{
-			if (!keyValuePair.Value.sCharacter.Equals(sCharacter) && this.IsEntryAllowed(keyValuePair.Value) && ((sLimitConversationToTopic == string.Empty) || (keyValuePair.Value.sConversationEndingAntirequisite != null && keyValuePair.Value.sConversationEndingAntirequisite.Equals(sLimitConversationToTopic))))
+			if (keyValuePair.Value.sCharacter != null && !keyValuePair.Value.sCharacter.Equals(sCharacter) && this.IsEntryAllowed(keyValuePair.Value) && ((sLimitConversationToTopic == string.Empty) || (keyValuePair.Value.sConversationEndingAntirequisite != null && keyValuePair.Value.sConversationEndingAntirequisite.Equals(sLimitConversationToTopic))))
 			{
 				list.Add(keyValuePair.Value);
 			}

@@ -31,6 +31,7 @@ namespace UnityEngine
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
+		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
