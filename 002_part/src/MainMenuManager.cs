@@ -701,9 +701,10 @@ public class MainMenuManager : MonoBehaviour
 		vsyncIndex = GameClass.vsync ? 1 : 0;
 		fullscreens = vsyncs;
 		fullscreenIndex = GameClass.fullscreen ? 1 : 0;
-		resolutions = new string[Screen.resolutions.Length];
+		Resolution[] screenResolutions = Screen.resolutions;
+		resolutions = new string[screenResolutions.Length];
 		for (int i = 0; i < resolutions.Length; i++)
-			resolutions[i] = Screen.resolutions[i].width + "x" + Screen.resolutions[i].height;
+			resolutions[i] = screenResolutions[i].width + "x" + screenResolutions[i].height;
 		
 		//QUALITY
 		Options_qualityButtonText.text = textManager.GetText("Quality");

@@ -1311,14 +1311,15 @@ public partial class car : MonoBehaviour
     {
         var shortestPathAngle = new Vector3();
         var shortestDistance = float.PositiveInfinity;
+        // The nearest point is chosen by distance from one unit ahead.
+        var ahead = transform.TransformPoint(new Vector3(0, 0, 1));
         for (var i = 0; i < currentTrackPoints.Length; i++)
         {
             var thisPoint = currentTrackPoints[i];
-            // The nearest point is chosen by distance from one unit ahead.
-            if (Vector3.Distance(transform.TransformPoint(new Vector3(0, 0, 1)), thisPoint.position) <
-                shortestDistance)
+            var distance = Vector3.Distance(ahead, thisPoint.position);
+            if (distance < shortestDistance)
             {
-                shortestDistance = Vector3.Distance(transform.TransformPoint(new Vector3(0, 0, 1)), thisPoint.position);
+                shortestDistance = distance;
                 shortestPathAngle = Quaternion.Euler(0, thisPoint.eulerAngles.y, 0) * new Vector3(0, 0, 1);
             }
         }
