@@ -135,13 +135,13 @@ public class WoAInput : MonoBehaviour
 			accelerateOldState = accelerateToggle.isOn;
 		}
 		
+		// The release flags last only for the frame of the release, also while another finger
+		// stays down.
+		isTapConfirm = false;
+		isSwipeCompleted = false;
+		touchConfirmSelection = false;
+		
 		if (!ignoreInput && Input.touchCount > 0) {
-			
-			// The release flags last only for the frame of the release, also while another finger
-			// stays down.
-			isTapConfirm = false;
-			isSwipeCompleted = false;
-			touchConfirmSelection = false;
 			
 			// Only the first touch is read; extra fingers are ignored.
 			var t = Input.touches[0];
@@ -220,17 +220,13 @@ public class WoAInput : MonoBehaviour
 			
 		} else {
 			
-			// With no touch or ignoreInput set, all per-gesture state resets so flags last only
+			// With no touch or ignoreInput set, the rest of the per-gesture state resets so flags last only
 			// while a finger is down or for the release frame.
 			isSwipe = false;
-			isSwipeCompleted = false;
-			
-			isTapConfirm = false;
 			
 			touchSelection = 0;
 			touchSteer = 0;
 			touchSteerTemp = 0;
-			touchConfirmSelection = false;
 			enableTouchSteer = false;
 			enableTouchSelection = false;
 			
