@@ -13,14 +13,14 @@ public class ClickOnLink : MonoBehaviour, IPointerClickHandler {
     public void OnPointerClick(PointerEventData eventData)
     {
         // Returns an index into linkInfo, or -1 when the click hits no link.
-        int cha_index = TMP_TextUtilities.FindIntersectingLink(
+        int linkIndex = TMP_TextUtilities.FindIntersectingLink(
             text,
             eventData.position,
             null);
 
-        if (cha_index != -1)
+        if (linkIndex != -1)
         {
-            string linkID = text.textInfo.linkInfo[cha_index].GetLinkID();
+            string linkID = text.textInfo.linkInfo[linkIndex].GetLinkID();
             // The link ID itself is used as the URL, so links in the text must carry full
             // addresses as their IDs.
             Application.OpenURL(linkID);

@@ -36,8 +36,7 @@ public class DownloadObbExample : MonoBehaviour {
     permissionMsg.gameObject.SetActive(false);
     missingFileButton.gameObject.SetActive(false);
     permissionButton.gameObject.SetActive(false);
-    logo.
-      SetActive(false);
+    logo.SetActive(false);
     background.SetActive(false);
 
     TextManager tm = TextManager.GetInstance();

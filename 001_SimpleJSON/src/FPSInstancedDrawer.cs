@@ -22,8 +22,8 @@ internal class RenderGroup : Dictionary<Material, InstanceGroup>
     /// </summary>
     public InstanceGroup Get(Material material)
     {
-        InstanceGroup list;
-        if (!this.TryGetValue(material, out list))
+        InstanceGroup group;
+        if (!this.TryGetValue(material, out group))
         {
             this[material] = new InstanceGroup(material, true);
         }
@@ -43,7 +43,7 @@ internal class RenderGroup : Dictionary<Material, InstanceGroup>
 internal class RenderGroups : Dictionary<Point3, RenderGroup>
 {
     private int _blockSize;
-    private int c;
+    private int groupCount;
     private bool noGrouping;
 
     public RenderGroups(int blockSize = 10, bool nogroup = false)
@@ -81,16 +81,16 @@ internal class RenderGroups : Dictionary<Point3, RenderGroup>
         {
             // The key is the counter, not the block, so groups are never shared; MyBlock still
             // records the real block.
-            c = c + 1;
+            groupCount = groupCount + 1;
             group = new RenderGroup();
             group.MyBlock = block;
-            this[new Point3(c, c, c)] = group;
+            this[new Point3(groupCount, groupCount, groupCount)] = group;
         }
         else
         {
             if (!this.TryGetValue(block, out group))
             {
-                c = c + 1;
+                groupCount = groupCount + 1;
                 group = new RenderGroup();
                 group.MyBlock = block;
                 this[block] = group;
@@ -147,7 +147,7 @@ public struct Point3
 
     public Vector3 ToVector3()
     {
-        return new Vector3((float)X, (float)Y, (float)Z);
+        return new Vector3(X, Y, Z);
     }
 
     /// <summary>

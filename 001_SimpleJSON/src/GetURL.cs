@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class GetURL : MonoBehaviour {
     public delegate void GetUrlDelegate(WWW www,string url,string title);
-    GetUrlDelegate d;
+    GetUrlDelegate callback;
     string url;
     string title;
     /// <summary>
@@ -16,7 +16,7 @@ public class GetURL : MonoBehaviour {
         var www = new WWW(url);
         this.url = originalUrl;
         this.title = title;
-        d= getUrlDelegate;
+        callback = getUrlDelegate;
         StartCoroutine(WaitForRequest(www));
     }
 
@@ -30,7 +30,7 @@ public class GetURL : MonoBehaviour {
             Debug.LogError(www.error);
         }
 
-        d(www,url,title);
+        callback(www,url,title);
     }
 
 }

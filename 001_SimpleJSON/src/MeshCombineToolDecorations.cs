@@ -49,7 +49,7 @@ public class MeshCombineToolDecorations : MonoBehaviour {
     /// </summary>
     public void CombineCarChildren()
     {
-        string[] letters = new string[] {"Alfa1800"
+        string[] carNames = new string[] {"Alfa1800"
             ,"Citroen2cv"
             ,"CitroenSM"
             ,"Datsun240z"
@@ -63,23 +63,22 @@ public class MeshCombineToolDecorations : MonoBehaviour {
             ,"Renault4Gtl"
             ,"VolkswagenTranspT1"}; 
                 
-        for (int i = 0; i < letters.Length; i++)
+        for (int i = 0; i < carNames.Length; i++)
         {
-            var car = transform.Find(letters[i] );
+            var car = transform.Find(carNames[i] );
             var isActive         = car.gameObject.activeSelf;
             car.gameObject.SetActive(true);
             CombineChildren(car);
             
             var body = car.Find("car_body");
             var combinedChild = car.Find("CombinedMeshs");
-            var value = 0;
 
             // With two or more combined parts, the one that is not the car body material is moved
             // under the body, so it survives when the CombinedMeshs object is destroyed below.
             if (combinedChild.childCount > 1)
             {
-                var tempMesh = combinedChild.GetChild(0).gameObject.GetComponent<MeshRenderer>().sharedMaterial.name;
-                if (tempMesh == "all10_CarBody")
+                var firstMaterialName = combinedChild.GetChild(0).gameObject.GetComponent<MeshRenderer>().sharedMaterial.name;
+                if (firstMaterialName == "all10_CarBody")
                 {
                     combinedChild.GetChild(1).parent = body;
                     body.GetChild(0).localPosition = Vector3.zero;
@@ -92,8 +91,8 @@ public class MeshCombineToolDecorations : MonoBehaviour {
             }
 
             // change visibility
-            body.gameObject.GetComponent<MeshFilter>().sharedMesh = combinedChild.GetChild(value).gameObject.GetComponent<MeshFilter>().sharedMesh;
-            body.gameObject.GetComponent<MeshRenderer>().sharedMaterials = combinedChild.GetChild(value).gameObject.GetComponent<MeshRenderer>().sharedMaterials;
+            body.gameObject.GetComponent<MeshFilter>().sharedMesh = combinedChild.GetChild(0).gameObject.GetComponent<MeshFilter>().sharedMesh;
+            body.gameObject.GetComponent<MeshRenderer>().sharedMaterials = combinedChild.GetChild(0).gameObject.GetComponent<MeshRenderer>().sharedMaterials;
             body.gameObject.GetComponent<MeshRenderer>().enabled = true;
 
             var wheels = car.Find("wheels");
@@ -266,23 +265,23 @@ public class MeshCombineToolDecorations : MonoBehaviour {
 
                         // The distance is measured from the world origin, or from the branch block
                         // on a branch.
-                        var distanceX = children[i].transform.position.magnitude;
+                        var distance = children[i].transform.position.magnitude;
                         if (isBranch)
                         {
-                            distanceX = (children[i].transform.position - branchRoadBlock.position).magnitude;
+                            distance = (children[i].transform.position - branchRoadBlock.position).magnitude;
                         }
                         // maxDistance is never reset, so repeated runs report the largest value
                         // seen across all of them.
-                        if (maxDistance < distanceX)
+                        if (maxDistance < distance)
                         {
-                            maxDistance = distanceX;
+                            maxDistance = distance;
                         }
                         
                         // Percentages above 1 are clamped by Color.Lerp, so anything beyond the
                         // road length gets the end colour.
-                        var percentage = distanceX / roadDistance;
+                        var percentage = distance / roadDistance;
                         if (isBranch) {
-                            percentage = distanceX / roadBranchDistance;
+                            percentage = distance / roadBranchDistance;
                         }
                         // This rewrites the shared palette materials on every mesh, so they end
                         // with the colour of the last mesh processed.
