@@ -20,12 +20,12 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	public bool SetCurrentScene(string sceneCode)
 	{
-		Dictionary<string, LinecodeManager.LineEntry> dictionary;
-		bool result = this.m_aLinecodesByScene.TryGetValue(sceneCode, out dictionary);
+		Dictionary<string, LinecodeManager.LineEntry> sceneLinecodes;
+		bool result = this.m_aLinecodesByScene.TryGetValue(sceneCode, out sceneLinecodes);
 		if (result)
 		{
 			this.m_sCurrentScene = sceneCode;
-			this.m_aCurrentLinecodes = dictionary;
+			this.m_aCurrentLinecodes = sceneLinecodes;
 		}
 		this.currentLanguage = TextManager.GetInstance().currLang;
 		return result;
@@ -48,11 +48,11 @@ public class LinecodeManager : MonoBehaviour
 	public string GetPlayedLinecodes()
 	{
 		StringBuilder stringBuilder = new StringBuilder();
-		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair3 in this.m_aCurrentLinecodes)
+		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in this.m_aCurrentLinecodes)
 		{
-			if (keyValuePair3.Value.bPlayedAlready)
+			if (keyValuePair.Value.bPlayedAlready)
 			{
-				stringBuilder.Append(keyValuePair3.Key);
+				stringBuilder.Append(keyValuePair.Key);
 				stringBuilder.Append("#");
 			}
 		}
@@ -65,7 +65,7 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	public void SetPlayedLinecodes(string playedLinecodes)
 	{
-		foreach (string key in playedLinecodes.Split("#"[0]))
+		foreach (string key in playedLinecodes.Split('#'))
 		{
 			if (this.m_aCurrentLinecodes.ContainsKey(key))
 			{
@@ -77,15 +77,13 @@ public class LinecodeManager : MonoBehaviour
 	public bool IsLinecodeSilence(string sLinecode)
 	{
 		LinecodeManager.LineEntry rLineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out rLineEntry);
-		return lineEntryByLinecode && this.IsSilence(rLineEntry);
+		return this.GetLineEntryByLinecode(sLinecode, out rLineEntry) && this.IsSilence(rLineEntry);
 	}
 
 	public bool IsLinecodeThrowaway(string sLinecode)
 	{
 		LinecodeManager.LineEntry rLineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out rLineEntry);
-		return lineEntryByLinecode && this.IsThrowaway(rLineEntry);
+		return this.GetLineEntryByLinecode(sLinecode, out rLineEntry) && this.IsThrowaway(rLineEntry);
 	}
 
 	/// <summary>
@@ -95,9 +93,8 @@ public class LinecodeManager : MonoBehaviour
 	public string GetLineByLinecode(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
 		string result;
-		if (lineEntryByLinecode)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry))
 		{
 			switch (this.currentLanguage)
 			{
@@ -137,9 +134,8 @@ public class LinecodeManager : MonoBehaviour
 	public int GetPriorityByLinecode(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
 		int result;
-		if (lineEntryByLinecode)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry))
 		{
 			result = lineEntry.priority;
 		}
@@ -155,9 +151,8 @@ public class LinecodeManager : MonoBehaviour
 	public string GetExpressionByLinecode(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
 		string result;
-		if (lineEntryByLinecode)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry))
 		{
 			result = lineEntry.sExpression;
 		}
@@ -171,9 +166,8 @@ public class LinecodeManager : MonoBehaviour
 	public string GetCharacterByLinecode(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
 		string result;
-		if (lineEntryByLinecode)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry))
 		{
 			result = lineEntry.sCharacter;
 		}
@@ -194,7 +188,7 @@ public class LinecodeManager : MonoBehaviour
 		this.GetLineEntriesByCharacter(sCharacter, string.Empty, out list);
 		if (list.Count > 0)
 		{
-			list.Shuffle<LinecodeManager.LineEntry>();
+			list.Shuffle();
 			foreach (LinecodeManager.LineEntry lineEntry in list)
 			{
 				if (lineEntry.aSetTopicList != null && lineEntry.aSetTopicList.Count > 0)
@@ -218,7 +212,7 @@ public class LinecodeManager : MonoBehaviour
 		this.GetLineEntriesNOTByCharacter(sCharacter, string.Empty, out list);
 		if (list.Count > 0)
 		{
-			list.Shuffle<LinecodeManager.LineEntry>();
+			list.Shuffle();
 			foreach (LinecodeManager.LineEntry lineEntry in list)
 			{
 				if (lineEntry.aSetTopicList != null && lineEntry.aSetTopicList.Count > 0)
@@ -244,24 +238,24 @@ public class LinecodeManager : MonoBehaviour
 	{
 		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
 		this.GetLineEntriesByCharacter(sCharacter, sLimitConversationToTopic, out list);
-		bool flag = true;
+		bool padWithBuffer = true;
 		// Without a topic limit, fewer than three candidates disables buffer padding, so short
 		// lists are returned as is.
 		if (sLimitConversationToTopic == null || sLimitConversationToTopic.Equals(string.Empty))
 		{
 			if (list.Count < 3)
 			{
-				flag = false;
+				padWithBuffer = false;
 			}
 		}
-		string[] array = new string[3];
-		List<LinecodeManager.LineEntry> list2;
-		if (this.GetRandomizedPotentials(ref list, 3, out list2))
+		string[] linecodes = new string[3];
+		List<LinecodeManager.LineEntry> potentials;
+		if (this.GetRandomizedPotentials(ref list, 3, out potentials))
 		{
 			// Caps buffer padding at five attempts so a scene with no buffer line for this
 			// character cannot loop forever.
-			int num = 4;
-			while (list2.Count < 3 && flag)
+			int attemptsLeft = 4;
+			while (potentials.Count < 3 && padWithBuffer)
 			{
 				// Padding may add the same buffer line more than once, since nothing here marks it
 				// played.
@@ -270,35 +264,35 @@ public class LinecodeManager : MonoBehaviour
 				{
 					LinecodeManager.LineEntry rLineEntry;
 					this.GetLineEntryByLinecode(linecodeThatSetsTopicByCharacter, out rLineEntry);
-					list2.Add(rLineEntry);
+					potentials.Add(rLineEntry);
 				}
-				num--;
-				if (num < 0)
+				attemptsLeft--;
+				if (attemptsLeft < 0)
 				{
 					Debug.LogError("buffer topic " + this.m_sBufferTopic + " not found for character " + sCharacter + " scene " + this.m_sCurrentScene);
 					break;
 				}
 			}
-			int num2 = 0;
-			int num3 = -1;
-			foreach (LinecodeManager.LineEntry lineEntry in list2)
+			int slot = 0;
+			int middleSlotCandidate = -1;
+			foreach (LinecodeManager.LineEntry lineEntry in potentials)
 			{
 				// If several entries qualify, the last one wins the middle slot.
 				if (this.IsSilence(lineEntry) || lineEntry.priority < 0)
 				{
-					num3 = num2;
+					middleSlotCandidate = slot;
 				}
-				array[num2] = lineEntry.sLinecode;
-				num2++;
+				linecodes[slot] = lineEntry.sLinecode;
+				slot++;
 			}
-			if (num3 > -1 && num3 != 1)
+			if (middleSlotCandidate > -1 && middleSlotCandidate != 1)
 			{
-				string text = array[1];
-				array[1] = array[num3];
-				array[num3] = text;
+				string swapped = linecodes[1];
+				linecodes[1] = linecodes[middleSlotCandidate];
+				linecodes[middleSlotCandidate] = swapped;
 			}
 		}
-		return array;
+		return linecodes;
 	}
 
 	/// <summary>
@@ -309,25 +303,25 @@ public class LinecodeManager : MonoBehaviour
 	{
 		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
 		this.GetLineEntriesNOTByCharacter(sCharacter, sLimitConversationToTopic, out list);
-		List<LinecodeManager.LineEntry> list2;
-		if (list.Count > 0 && this.GetRandomizedPotentials(ref list, 1, out list2))
+		List<LinecodeManager.LineEntry> potentials;
+		if (list.Count > 0 && this.GetRandomizedPotentials(ref list, 1, out potentials))
 		{
 			// GetRandomizedPotentials returns at least one item whenever the input is non-empty,
 			// so this fallback only matters when itemsNeeded yields nothing.
-			if (list2.Count < 1)
+			if (potentials.Count < 1)
 			{
 				string linecodeThatSetsTopicNOTByCharacter = this.GetLinecodeThatSetsTopicNOTByCharacter(sCharacter, this.m_sBufferTopic);
 				if (linecodeThatSetsTopicNOTByCharacter != string.Empty)
 				{
 					LinecodeManager.LineEntry rLineEntry;
 					this.GetLineEntryByLinecode(linecodeThatSetsTopicNOTByCharacter, out rLineEntry);
-					list2.Add(rLineEntry);
+					potentials.Add(rLineEntry);
 				}
 			}
-			this.SetTopicsForEntry(list2[0]);
-			this.SetLinePlayed(list2[0]);
-			this.lastPassengerLineCode = list2[0].sLinecode;
-			return list2[0].sLinecode;
+			this.SetTopicsForEntry(potentials[0]);
+			this.SetLinePlayed(potentials[0]);
+			this.lastPassengerLineCode = potentials[0].sLinecode;
+			return potentials[0].sLinecode;
 		}
 		return string.Empty;
 	}
@@ -335,8 +329,7 @@ public class LinecodeManager : MonoBehaviour
 	public void ResponsePicked(string sLinecode)
 	{
 		LinecodeManager.LineEntry rLineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out rLineEntry);
-		if (lineEntryByLinecode)
+		if (this.GetLineEntryByLinecode(sLinecode, out rLineEntry))
 		{
 			// Idle is set before the entry's own topics so that an entry listing idle can override
 			// it.
@@ -351,8 +344,7 @@ public class LinecodeManager : MonoBehaviour
 	public bool IsTopicEnder(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.aSetTopicList != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.aSetTopicList != null)
 		{
 			foreach (KeyValuePair<string, bool> keyValuePair in lineEntry.aSetTopicList)
 			{
@@ -369,31 +361,29 @@ public class LinecodeManager : MonoBehaviour
 	public string TopicContains(string sLinecode, string sContains)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.aSetTopicList != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.aSetTopicList != null)
 		{
 			foreach (KeyValuePair<string, bool> keyValuePair in lineEntry.aSetTopicList)
 			{
-				string text = keyValuePair.Key.ToUpper();
-				if (text.Contains(sContains.ToUpper()))
+				string topic = keyValuePair.Key.ToUpper();
+				if (topic.Contains(sContains.ToUpper()))
 				{
-					return text;
+					return topic;
 				}
 			}
 		}
 		return string.Empty;
 	}
 
-	public bool TopicStartsWith(string sLinecode, string sContains)
+	public bool TopicStartsWith(string sLinecode, string sPrefix)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.aSetTopicList != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.aSetTopicList != null)
 		{
 			foreach (KeyValuePair<string, bool> keyValuePair in lineEntry.aSetTopicList)
 			{
-				string text = keyValuePair.Key.ToUpper();
-				if (text.StartsWith(sContains.ToUpper()))
+				string topic = keyValuePair.Key.ToUpper();
+				if (topic.StartsWith(sPrefix.ToUpper()))
 				{
 					return true;
 				}
@@ -405,8 +395,7 @@ public class LinecodeManager : MonoBehaviour
 	public bool HasTopic(string sLinecode, string sTopic)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.aSetTopicList != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.aSetTopicList != null)
 		{
 			foreach (KeyValuePair<string, bool> keyValuePair in lineEntry.aSetTopicList)
 			{
@@ -422,8 +411,7 @@ public class LinecodeManager : MonoBehaviour
 	public void TurnOffTopicFor(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.sConversationEndingAntirequisite != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.sConversationEndingAntirequisite != null)
 		{
 			this.m_gTopicManager.SetTopicTo(lineEntry.sConversationEndingAntirequisite, true);
 		}
@@ -437,17 +425,15 @@ public class LinecodeManager : MonoBehaviour
 	public bool IsConversationDoneFor(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
 		// A conversation counts as done once its ending antirequisite topic is true in the topic
 		// manager.
-		return lineEntryByLinecode && lineEntry.sConversationEndingAntirequisite != null && this.m_gTopicManager.GetTopicValue(lineEntry.sConversationEndingAntirequisite, false);
+		return this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.sConversationEndingAntirequisite != null && this.m_gTopicManager.GetTopicValue(lineEntry.sConversationEndingAntirequisite, false);
 	}
 
 	public string GetConversationEnderFor(string sLinecode)
 	{
 		LinecodeManager.LineEntry lineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out lineEntry);
-		if (lineEntryByLinecode && lineEntry.sConversationEndingAntirequisite != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out lineEntry) && lineEntry.sConversationEndingAntirequisite != null)
 		{
 			return lineEntry.sConversationEndingAntirequisite;
 		}
@@ -505,42 +491,42 @@ public class LinecodeManager : MonoBehaviour
 		aOut = new List<LinecodeManager.LineEntry>();
 		if (aPrioritizedList.Count > 0)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
-			while (num3 < itemsNeeded && num < aPrioritizedList.Count)
+			int index = 0;
+			int next = 0;
+			int taken = 0;
+			List<LinecodeManager.LineEntry> equalPriorityRun = new List<LinecodeManager.LineEntry>();
+			while (taken < itemsNeeded && index < aPrioritizedList.Count)
 			{
-				num2 = num + 1;
-				if (num2 < aPrioritizedList.Count && aPrioritizedList[num].priority < aPrioritizedList[num2].priority)
+				next = index + 1;
+				if (next < aPrioritizedList.Count && aPrioritizedList[index].priority < aPrioritizedList[next].priority)
 				{
-					aOut.Add(aPrioritizedList[num]);
-					num3++;
+					aOut.Add(aPrioritizedList[index]);
+					taken++;
 				}
 				else
 				{
-					list.Clear();
-					list.Add(aPrioritizedList[num]);
-					while (num2 < aPrioritizedList.Count && aPrioritizedList[num].priority == aPrioritizedList[num2].priority)
+					equalPriorityRun.Clear();
+					equalPriorityRun.Add(aPrioritizedList[index]);
+					while (next < aPrioritizedList.Count && aPrioritizedList[index].priority == aPrioritizedList[next].priority)
 					{
-						list.Add(aPrioritizedList[num2]);
-						num2++;
+						equalPriorityRun.Add(aPrioritizedList[next]);
+						next++;
 					}
-					// Jumps to the last entry of the equal-priority run so the num++ below lands
+					// Jumps to the last entry of the equal-priority run so the index++ below lands
 					// on the next distinct priority.
-					num = num2 - 1;
-					list.Shuffle<LinecodeManager.LineEntry>();
-					foreach (LinecodeManager.LineEntry item in list)
+					index = next - 1;
+					equalPriorityRun.Shuffle();
+					foreach (LinecodeManager.LineEntry item in equalPriorityRun)
 					{
 						aOut.Add(item);
-						num3++;
-						if (num3 > itemsNeeded - 1)
+						taken++;
+						if (taken > itemsNeeded - 1)
 						{
 							break;
 						}
 					}
 				}
-				num++;
+				index++;
 			}
 			return true;
 		}
@@ -572,8 +558,7 @@ public class LinecodeManager : MonoBehaviour
 	public void SetWheelspediaTopicsFromLinecode(string sLinecode)
 	{
 		LinecodeManager.LineEntry rLineEntry;
-		bool lineEntryByLinecode = this.GetLineEntryByLinecode(sLinecode, out rLineEntry);
-		if (lineEntryByLinecode && rLineEntry.aSetTopicList != null)
+		if (this.GetLineEntryByLinecode(sLinecode, out rLineEntry) && rLineEntry.aSetTopicList != null)
 		{
 			this.SetWheelspediaTopicsForEntry(rLineEntry);
 		}
@@ -644,7 +629,7 @@ public class LinecodeManager : MonoBehaviour
 		// stable for equal priorities.
 		aOut = (from rLineEntry in list
 		orderby rLineEntry.priority
-		select rLineEntry).ToList<LinecodeManager.LineEntry>();
+		select rLineEntry).ToList();
 	}
 
 	private void GetLineEntriesNOTByCharacter(string sCharacter, string sLimitConversationToTopic, out List<LinecodeManager.LineEntry> aOut)
@@ -659,7 +644,7 @@ public class LinecodeManager : MonoBehaviour
 		}
 		aOut = (from rLineEntry in list
 		orderby rLineEntry.priority
-		select rLineEntry).ToList<LinecodeManager.LineEntry>();
+		select rLineEntry).ToList();
 	}
 
 	private bool GetLineEntryByLinecode(string sLinecode, out LinecodeManager.LineEntry rLineEntry)
@@ -694,9 +679,9 @@ public class LinecodeManager : MonoBehaviour
 		}
 		if (rLineEntry.aAntireqList != null)
 		{
-			foreach (KeyValuePair<string, bool> keyValuePair2 in rLineEntry.aAntireqList)
+			foreach (KeyValuePair<string, bool> keyValuePair in rLineEntry.aAntireqList)
 			{
-				if (this.m_gTopicManager.GetTopicValue(keyValuePair2.Key, false).Equals(keyValuePair2.Value))
+				if (this.m_gTopicManager.GetTopicValue(keyValuePair.Key, false).Equals(keyValuePair.Value))
 				{
 					return false;
 				}
@@ -712,52 +697,52 @@ public class LinecodeManager : MonoBehaviour
 	private void LoadLinecodes()
 	{
 		JSONNode jsonnode = JSONNode.Parse(this.m_sJSONContent);
-		string str = "S";
-		int num = 0;
-		string text = "S0";
-		while (jsonnode[text] != null)
+		string scenePrefix = "S";
+		int sceneIndex = 0;
+		string sceneKey = "S0";
+		while (jsonnode[sceneKey] != null)
 		{
-			Dictionary<string, LinecodeManager.LineEntry> dictionary = new Dictionary<string, LinecodeManager.LineEntry>();
-			for (int i = 0; i < jsonnode[text].Count; i++)
+			Dictionary<string, LinecodeManager.LineEntry> sceneLinecodes = new Dictionary<string, LinecodeManager.LineEntry>();
+			for (int i = 0; i < jsonnode[sceneKey].Count; i++)
 			{
 				LinecodeManager.LineEntry lineEntry = new LinecodeManager.LineEntry();
-				lineEntry.sLinecode = (string)jsonnode[text][i]["linecode"];
-				string text2 = (string)jsonnode[text][i]["lineenglish"];
-				if (text2 != null)
+				lineEntry.sLinecode = jsonnode[sceneKey][i]["linecode"];
+				string english = jsonnode[sceneKey][i]["lineenglish"];
+				if (english != null)
 				{
-					lineEntry.sLineEnglishJalrano = text2;
+					lineEntry.sLineEnglishJalrano = english;
 				}
-				string text3 = (string)jsonnode[text][i]["lineitalian"];
-				if (text3 != null)
+				string italian = jsonnode[sceneKey][i]["lineitalian"];
+				if (italian != null)
 				{
-					lineEntry.sLineItalian = text3;
+					lineEntry.sLineItalian = italian;
 				}
-				string text4 = (string)jsonnode[text][i]["linefrench"];
-				if (text4 != null)
+				string french = jsonnode[sceneKey][i]["linefrench"];
+				if (french != null)
 				{
-					lineEntry.sLineFrench = text4;
+					lineEntry.sLineFrench = french;
 				}
-				string text5 = (string)jsonnode[text][i]["linespanish"];
-				if (text5 != null)
+				string spanish = jsonnode[sceneKey][i]["linespanish"];
+				if (spanish != null)
 				{
-					lineEntry.sLineSpanish = text5;
+					lineEntry.sLineSpanish = spanish;
 				}
-				string text6 = (string)jsonnode[text][i]["linegerman"];
-				if (text6 != null)
+				string german = jsonnode[sceneKey][i]["linegerman"];
+				if (german != null)
 				{
-					lineEntry.sLineGerman = text6;
+					lineEntry.sLineGerman = german;
 				}
-				string text7 = (string)jsonnode[text][i]["linerussian"];
-				if (text7 != null)
+				string russian = jsonnode[sceneKey][i]["linerussian"];
+				if (russian != null)
 				{
-					lineEntry.sLineRussian = text7;
+					lineEntry.sLineRussian = russian;
 				}
-				string text8 = (string)jsonnode[text][i]["linebportuguese"];
-				if (text8 != null)
+				string portuguese = jsonnode[sceneKey][i]["linebportuguese"];
+				if (portuguese != null)
 				{
-					lineEntry.sLinePortuguese = text8;
+					lineEntry.sLinePortuguese = portuguese;
 				}
-				lineEntry.sCharacter = (string)jsonnode[text][i]["character"];
+				lineEntry.sCharacter = jsonnode[sceneKey][i]["character"];
 				if (lineEntry.sCharacter == null)
 				{
 					Debug.LogError("Character is null for linecode " + lineEntry.sLinecode);
@@ -768,17 +753,17 @@ public class LinecodeManager : MonoBehaviour
 					// loading; the result itself is discarded.
 					Convert.ToInt32(Enum.Parse(typeof(LinecodeManager.CHARACTERS), lineEntry.sCharacter));
 				}
-				lineEntry.sExpression = (string)jsonnode[text][i]["expression"];
-				lineEntry.priority = jsonnode[text][i]["priority"].AsInt;
+				lineEntry.sExpression = jsonnode[sceneKey][i]["expression"];
+				lineEntry.priority = jsonnode[sceneKey][i]["priority"].AsInt;
 				lineEntry.bPlayedAlready = false;
 				// Condition and topic lists are split on any run of non-word characters, so
 				// commas, spaces and mixed separators all work.
 				string pattern = "\\W+";
-				if (jsonnode[text][i]["prerequisites"] != null && !jsonnode[text][i]["prerequisites"].Equals(string.Empty))
+				if (jsonnode[sceneKey][i]["prerequisites"] != null && !jsonnode[sceneKey][i]["prerequisites"].Equals(string.Empty))
 				{
-					string[] array = Regex.Split((string)jsonnode[text][i]["prerequisites"], pattern);
+					string[] prerequisites = Regex.Split(jsonnode[sceneKey][i]["prerequisites"], pattern);
 					lineEntry.aPrereqList = new Dictionary<string, bool>();
-					foreach (string key in array)
+					foreach (string key in prerequisites)
 					{
 						try
 						{
@@ -790,50 +775,50 @@ public class LinecodeManager : MonoBehaviour
 						}
 					}
 				}
-				if (jsonnode[text][i]["antirequisites"] != null && !jsonnode[text][i]["antirequisites"].Equals(string.Empty))
+				if (jsonnode[sceneKey][i]["antirequisites"] != null && !jsonnode[sceneKey][i]["antirequisites"].Equals(string.Empty))
 				{
-					string[] array3 = Regex.Split((string)jsonnode[text][i]["antirequisites"], pattern);
+					string[] antirequisites = Regex.Split(jsonnode[sceneKey][i]["antirequisites"], pattern);
 					lineEntry.aAntireqList = new Dictionary<string, bool>();
-					if (array3.Length > 0)
+					if (antirequisites.Length > 0)
 					{
 						// The first listed antirequisite becomes the topic that ends this line's
 						// conversation and is used to limit conversations.
-						lineEntry.sConversationEndingAntirequisite = array3[0];
+						lineEntry.sConversationEndingAntirequisite = antirequisites[0];
 					}
-					foreach (string key2 in array3)
+					foreach (string key in antirequisites)
 					{
 						try
 						{
-							lineEntry.aAntireqList.Add(key2, true);
+							lineEntry.aAntireqList.Add(key, true);
 						}
 						catch (ArgumentException)
 						{
-							Debug.LogError("An antirequisite with Key = " + key2 + " already exists.");
+							Debug.LogError("An antirequisite with Key = " + key + " already exists.");
 						}
 					}
 				}
-				if (jsonnode[text][i]["topics"] != null && !jsonnode[text][i]["topics"].Equals(string.Empty))
+				if (jsonnode[sceneKey][i]["topics"] != null && !jsonnode[sceneKey][i]["topics"].Equals(string.Empty))
 				{
-					string[] array5 = Regex.Split((string)jsonnode[text][i]["topics"], pattern);
+					string[] topics = Regex.Split(jsonnode[sceneKey][i]["topics"], pattern);
 					lineEntry.aSetTopicList = new Dictionary<string, bool>();
-					foreach (string key3 in array5)
+					foreach (string key in topics)
 					{
 						try
 						{
-							lineEntry.aSetTopicList.Add(key3, true);
+							lineEntry.aSetTopicList.Add(key, true);
 						}
 						catch (ArgumentException)
 						{
-							Debug.LogError("An topic with Key = " + key3 + " already exists.");
+							Debug.LogError("An topic with Key = " + key + " already exists.");
 						}
 					}
 				}
 				// Duplicate linecodes within one scene throw here and stop loading.
-				dictionary.Add(lineEntry.sLinecode, lineEntry);
+				sceneLinecodes.Add(lineEntry.sLinecode, lineEntry);
 			}
-			this.m_aLinecodesByScene.Add(text, dictionary);
-			num++;
-			text = str + num.ToString();
+			this.m_aLinecodesByScene.Add(sceneKey, sceneLinecodes);
+			sceneIndex++;
+			sceneKey = scenePrefix + sceneIndex.ToString();
 		}
 		// Starts in S1, not S0; if S1 is absent the current scene stays empty.
 		this.SetCurrentScene("S1");
@@ -845,51 +830,51 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	private void SetConversationEndingsComplex(ref Dictionary<string, LinecodeManager.LineEntry> aLinecodes)
 	{
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> antireqCounts = new Dictionary<string, int>();
 		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in aLinecodes)
 		{
-			LinecodeManager.LineEntry value = keyValuePair.Value;
-			if (value.aAntireqList != null)
+			LinecodeManager.LineEntry lineEntry = keyValuePair.Value;
+			if (lineEntry.aAntireqList != null)
 			{
-				foreach (KeyValuePair<string, bool> keyValuePair2 in value.aAntireqList)
+				foreach (KeyValuePair<string, bool> antireq in lineEntry.aAntireqList)
 				{
-					string key = keyValuePair2.Key;
-					int num;
-					if (dictionary.TryGetValue(key, out num))
+					string key = antireq.Key;
+					int count;
+					if (antireqCounts.TryGetValue(key, out count))
 					{
-						dictionary[key] = ++num;
+						antireqCounts[key] = ++count;
 					}
 					else
 					{
-						dictionary.Add(key, 1);
+						antireqCounts.Add(key, 1);
 					}
 				}
 			}
 		}
-		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair3 in aLinecodes)
+		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in aLinecodes)
 		{
-			LinecodeManager.LineEntry value2 = keyValuePair3.Value;
-			if (value2.aAntireqList != null)
+			LinecodeManager.LineEntry lineEntry = keyValuePair.Value;
+			if (lineEntry.aAntireqList != null)
 			{
-				int num2 = 0;
+				int highestCount = 0;
 				string sConversationEndingAntirequisite = null;
-				foreach (KeyValuePair<string, bool> keyValuePair4 in value2.aAntireqList)
+				foreach (KeyValuePair<string, bool> antireq in lineEntry.aAntireqList)
 				{
-					int num3;
-					if (dictionary.TryGetValue(keyValuePair4.Key, out num3))
+					int count;
+					if (antireqCounts.TryGetValue(antireq.Key, out count))
 					{
-						if (num2 < num3)
+						if (highestCount < count)
 						{
-							num2 = num3;
-							sConversationEndingAntirequisite = keyValuePair4.Key;
+							highestCount = count;
+							sConversationEndingAntirequisite = antireq.Key;
 						}
 					}
 					else
 					{
-						Debug.Log("ERROR: could not find antireq count for " + keyValuePair4.Key);
+						Debug.Log("ERROR: could not find antireq count for " + antireq.Key);
 					}
 				}
-				value2.sConversationEndingAntirequisite = sConversationEndingAntirequisite;
+				lineEntry.sConversationEndingAntirequisite = sConversationEndingAntirequisite;
 			}
 		}
 	}

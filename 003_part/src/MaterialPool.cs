@@ -36,7 +36,6 @@ public class MaterialPool {
         }
     }
 
-    bool createAsset = true;
     bool debugLog = true;
     
     /// <summary>
@@ -53,7 +52,6 @@ public class MaterialPool {
         {
             var newMat = new Material(currentMaterial);
             newMat.mainTexture = texture;
-            if(createAsset){}
             cachedMaterials.Add(texture.name, newMat);
             if (debugLog) Debug.Log("MaterialPool: created new material "+texture.name);
             return newMat;
