@@ -41,7 +41,7 @@ public class ExpressionsManager : MonoBehaviour
 		currentPassenger = "Olga";
 	}
 
-	public virtual new void Start()
+	public virtual void Start()
 	{
 		currentPassenger = "Olga";
 		// Passenger setup runs in order, so a later switch topic overrides an earlier one, with
@@ -60,13 +60,13 @@ public class ExpressionsManager : MonoBehaviour
 		// Picks the portrait positions for one of two layouts, the P or the L set.
 		if (splash.fixPortrait)
 		{
-			((Graphic)driverPortrait).rectTransform.anchoredPosition = portraitLeftP;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = portraitRightP;
+			driverPortrait.rectTransform.anchoredPosition = portraitLeftP;
+			passengerPortrait.rectTransform.anchoredPosition = portraitRightP;
 		}
 		else
 		{
-			((Graphic)driverPortrait).rectTransform.anchoredPosition = portraitLeftL;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = portraitRightL;
+			driverPortrait.rectTransform.anchoredPosition = portraitLeftL;
+			passengerPortrait.rectTransform.anchoredPosition = portraitRightL;
 		}
 	}
 
@@ -108,7 +108,7 @@ public class ExpressionsManager : MonoBehaviour
 
 	public virtual void ChangeCharacter(string charName)
 	{
-		((MonoBehaviour)this).StartCoroutine(ChangeCharacter(charName, "idle"));
+		StartCoroutine(ChangeCharacter(charName, "idle"));
 	}
 
 	public virtual IEnumerator ChangeCharacter(string charName, string expName)
@@ -117,8 +117,8 @@ public class ExpressionsManager : MonoBehaviour
 		// running; the name is updated halfway, at the 0.25 second turning point.
 		if (charName != currentPassenger && !animatingSprite)
 		{
-			((MonoBehaviour)this).StartCoroutine(AnimateSprite());
-			yield return (object)new WaitForSeconds(0.25f);
+			StartCoroutine(AnimateSprite());
+			yield return new WaitForSeconds(0.25f);
 			currentPassenger = charName;
 		}
 		// Enum.Parse throws if charName is not a CHARACTERS member.
@@ -133,13 +133,13 @@ public class ExpressionsManager : MonoBehaviour
 		// An unknown expression falls back to element 0, which needs at least one expression per
 		// character.
 		CHARACTERSEXPRESSIONS cHARACTERSEXPRESSIONS = charactersExpressions[characterIndex];
-		for (int i = 0; i < ((Array)cHARACTERSEXPRESSIONS.expressions).Length; i++)
+		for (int i = 0; i < cHARACTERSEXPRESSIONS.expressions.Length; i++)
 			if (cHARACTERSEXPRESSIONS.expressions[i].expressionName == expName)
 			{
 				result = cHARACTERSEXPRESSIONS.expressions[i].expressionTexture;
 				break;
 			}
-		if ((UnityEngine.Object)result == (UnityEngine.Object)null)
+		if (result == null)
 			result = cHARACTERSEXPRESSIONS.expressions[0].expressionTexture;
 		return result;
 	}
@@ -151,7 +151,7 @@ public class ExpressionsManager : MonoBehaviour
 		animatingSprite = true;
 		float t = 0f;
 		float animationT = 0.25f;
-		float currentX = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		float currentX = passengerPortrait.rectTransform.anchoredPosition.x;
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
@@ -162,11 +162,11 @@ public class ExpressionsManager : MonoBehaviour
 			// t / animationT can pass 1 on the last frame, and Lerp clamps it, so the end position
 			// is exact.
 			num = (x = Mathf.Lerp(currentX, 0f - currentX, t / animationT));
-			val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
 			x = x;
 			anchoredPosition = anchoredPosition;
 			val.x = x;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+			passengerPortrait.rectTransform.anchoredPosition = val;
 			yield return null;
 		}
 		t = 0f;
@@ -178,11 +178,11 @@ public class ExpressionsManager : MonoBehaviour
 			Vector2 val2;
 			Vector2 anchoredPosition2;
 			num2 = (x2 = Mathf.Lerp(0f - currentX, currentX, t / animationT));
-			val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
 			x2 = x2;
 			anchoredPosition2 = anchoredPosition2;
 			val2.x = x2;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+			passengerPortrait.rectTransform.anchoredPosition = val2;
 			yield return null;
 		}
 		animatingSprite = false;
@@ -197,7 +197,7 @@ public class ExpressionsManager : MonoBehaviour
 		float t = 0f;
 		float animationT = 0.25f;
 		// The on-screen x is stored so SpriteEnter can slide back to it.
-		portraitX = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		portraitX = passengerPortrait.rectTransform.anchoredPosition.x;
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
@@ -206,11 +206,11 @@ public class ExpressionsManager : MonoBehaviour
 			Vector2 val;
 			Vector2 anchoredPosition;
 			num = (x = Mathf.Lerp(portraitX, 0f - portraitX, t / animationT));
-			val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
 			x = x;
 			anchoredPosition = anchoredPosition;
 			val.x = x;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+			passengerPortrait.rectTransform.anchoredPosition = val;
 			yield return null;
 		}
 		animatingSprite = false;
@@ -233,11 +233,11 @@ public class ExpressionsManager : MonoBehaviour
 				Vector2 val;
 				Vector2 anchoredPosition;
 				num = (x = Mathf.Lerp(0f - portraitX, portraitX, t / animationT));
-				val = (anchoredPosition = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
 				x = x;
 				anchoredPosition = anchoredPosition;
 				val.x = x;
-				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val;
+				passengerPortrait.rectTransform.anchoredPosition = val;
 				yield return null;
 			}
 			animatingSprite = false;
@@ -247,11 +247,11 @@ public class ExpressionsManager : MonoBehaviour
 			Vector2 anchoredPosition2;
 			// The stored x is set exactly at the end.
 			num2 = (x2 = portraitX);
-			val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+			val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
 			x2 = x2;
 			anchoredPosition2 = anchoredPosition2;
 			val2.x = x2;
-			((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+			passengerPortrait.rectTransform.anchoredPosition = val2;
 		}
 		spriteExited = false;
 	}
@@ -264,8 +264,8 @@ public class ExpressionsManager : MonoBehaviour
 		animatingSprite = true;
 		float t = 0f;
 		float animationT = 0.25f;
-		float currentX1p = ((Graphic)driverPortrait).rectTransform.anchoredPosition.x;
-		float currentX2p = ((Graphic)passengerPortrait).rectTransform.anchoredPosition.x;
+		float currentX1p = driverPortrait.rectTransform.anchoredPosition.x;
+		float currentX2p = passengerPortrait.rectTransform.anchoredPosition.x;
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
@@ -278,21 +278,21 @@ public class ExpressionsManager : MonoBehaviour
 				// Ending moves each portrait one eighth of the way toward x = 0, for example 400
 				// becomes 350; starting reverses this.
 				num = (x = Mathf.Lerp(currentX1p, currentX1p - currentX1p / 8f, t / animationT));
-				val = (anchoredPosition = ((Graphic)driverPortrait).rectTransform.anchoredPosition);
+				val = (anchoredPosition = driverPortrait.rectTransform.anchoredPosition);
 				x = x;
 				anchoredPosition = anchoredPosition;
 				val.x = x;
-				((Graphic)driverPortrait).rectTransform.anchoredPosition = val;
+				driverPortrait.rectTransform.anchoredPosition = val;
 				float num2;
 				float x2;
 				Vector2 val2;
 				Vector2 anchoredPosition2;
 				num2 = (x2 = Mathf.Lerp(currentX2p, currentX2p - currentX2p / 8f, t / animationT));
-				val2 = (anchoredPosition2 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
 				x2 = x2;
 				anchoredPosition2 = anchoredPosition2;
 				val2.x = x2;
-				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val2;
+				passengerPortrait.rectTransform.anchoredPosition = val2;
 			}
 			else
 			{
@@ -301,21 +301,21 @@ public class ExpressionsManager : MonoBehaviour
 				Vector2 val3;
 				Vector2 anchoredPosition3;
 				num3 = (x3 = Mathf.Lerp(currentX1p - currentX1p / 8f, currentX1p, t / animationT));
-				val3 = (anchoredPosition3 = ((Graphic)driverPortrait).rectTransform.anchoredPosition);
+				val3 = (anchoredPosition3 = driverPortrait.rectTransform.anchoredPosition);
 				x3 = x3;
 				anchoredPosition3 = anchoredPosition3;
 				val3.x = x3;
-				((Graphic)driverPortrait).rectTransform.anchoredPosition = val3;
+				driverPortrait.rectTransform.anchoredPosition = val3;
 				float num4;
 				float x4;
 				Vector2 val4;
 				Vector2 anchoredPosition4;
 				num4 = (x4 = Mathf.Lerp(currentX2p - currentX2p / 8f, currentX2p, t / animationT));
-				val4 = (anchoredPosition4 = ((Graphic)passengerPortrait).rectTransform.anchoredPosition);
+				val4 = (anchoredPosition4 = passengerPortrait.rectTransform.anchoredPosition);
 				x4 = x4;
 				anchoredPosition4 = anchoredPosition4;
 				val4.x = x4;
-				((Graphic)passengerPortrait).rectTransform.anchoredPosition = val4;
+				passengerPortrait.rectTransform.anchoredPosition = val4;
 			}
 			yield return null;
 		}
@@ -330,19 +330,19 @@ public class ExpressionsManager : MonoBehaviour
 		float num2 = 1.2f;
 		if (end)
 		{
-			LeanTween.scale(((Graphic)driverPortrait).rectTransform, ((Transform)((Graphic)driverPortrait).rectTransform).localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
-			LeanTween.scale(((Graphic)passengerPortrait).rectTransform, ((Transform)((Graphic)passengerPortrait).rectTransform).localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
+			LeanTween.scale(driverPortrait.rectTransform, driverPortrait.rectTransform.localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
+			LeanTween.scale(passengerPortrait.rectTransform, passengerPortrait.rectTransform.localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
 			return;
 		}
-		Vector3 localScale = ((Transform)((Graphic)driverPortrait).rectTransform).localScale;
-		Vector3 localScale2 = ((Transform)((Graphic)passengerPortrait).rectTransform).localScale;
-		((Transform)((Graphic)driverPortrait).rectTransform).localScale = ((Transform)((Graphic)driverPortrait).rectTransform).localScale * num2;
-		((Transform)((Graphic)passengerPortrait).rectTransform).localScale = ((Transform)((Graphic)passengerPortrait).rectTransform).localScale * num2;
-		LeanTween.scale(((Graphic)driverPortrait).rectTransform, localScale, num).setEase(LeanTweenType.easeOutCubic);
-		LeanTween.scale(((Graphic)passengerPortrait).rectTransform, localScale2, num).setEase(LeanTweenType.easeOutCubic);
+		Vector3 localScale = driverPortrait.rectTransform.localScale;
+		Vector3 localScale2 = passengerPortrait.rectTransform.localScale;
+		driverPortrait.rectTransform.localScale = driverPortrait.rectTransform.localScale * num2;
+		passengerPortrait.rectTransform.localScale = passengerPortrait.rectTransform.localScale * num2;
+		LeanTween.scale(driverPortrait.rectTransform, localScale, num).setEase(LeanTweenType.easeOutCubic);
+		LeanTween.scale(passengerPortrait.rectTransform, localScale2, num).setEase(LeanTweenType.easeOutCubic);
 	}
 
-	public virtual new void Main()
+	public virtual void Main()
 	{
 	}
 }
