@@ -84,26 +84,26 @@ public class ExpressionsManager : MonoBehaviour
 	public virtual void ChangeExpression(bool isPassenger)
 	{
 		// The driver always uses character index 0.
-		int num = 0;
+		int characterIndex = 0;
 		if (isPassenger)
 		{
-			num = currentPassengerIndex;
-			passengerPortrait.sprite = GetSprite(num, "idle");
+			characterIndex = currentPassengerIndex;
+			passengerPortrait.sprite = GetSprite(characterIndex, "idle");
 		}
 		else
-			driverPortrait.sprite = GetSprite(num, "idle");
+			driverPortrait.sprite = GetSprite(characterIndex, "idle");
 	}
 
 	public virtual void ChangeExpression(string expName, bool isPassenger)
 	{
-		int num = 0;
+		int characterIndex = 0;
 		if (isPassenger)
 		{
-			num = currentPassengerIndex;
-			passengerPortrait.sprite = GetSprite(num, expName);
+			characterIndex = currentPassengerIndex;
+			passengerPortrait.sprite = GetSprite(characterIndex, expName);
 		}
 		else
-			driverPortrait.sprite = GetSprite(num, expName);
+			driverPortrait.sprite = GetSprite(characterIndex, expName);
 	}
 
 	public virtual void ChangeCharacter(string charName)
@@ -132,15 +132,15 @@ public class ExpressionsManager : MonoBehaviour
 		Sprite result = null;
 		// An unknown expression falls back to element 0, which needs at least one expression per
 		// character.
-		CHARACTERSEXPRESSIONS cHARACTERSEXPRESSIONS = charactersExpressions[characterIndex];
-		for (int i = 0; i < cHARACTERSEXPRESSIONS.expressions.Length; i++)
-			if (cHARACTERSEXPRESSIONS.expressions[i].expressionName == expName)
+		CHARACTERSEXPRESSIONS characterExpressions = charactersExpressions[characterIndex];
+		for (int i = 0; i < characterExpressions.expressions.Length; i++)
+			if (characterExpressions.expressions[i].expressionName == expName)
 			{
-				result = cHARACTERSEXPRESSIONS.expressions[i].expressionTexture;
+				result = characterExpressions.expressions[i].expressionTexture;
 				break;
 			}
 		if (result == null)
-			result = cHARACTERSEXPRESSIONS.expressions[0].expressionTexture;
+			result = characterExpressions.expressions[0].expressionTexture;
 		return result;
 	}
 
@@ -155,34 +155,20 @@ public class ExpressionsManager : MonoBehaviour
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
-			float num;
-			float x;
-			Vector2 val;
-			Vector2 anchoredPosition;
 			// t / animationT can pass 1 on the last frame, and Lerp clamps it, so the end position
 			// is exact.
-			num = (x = Mathf.Lerp(currentX, 0f - currentX, t / animationT));
-			val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
-			x = x;
-			anchoredPosition = anchoredPosition;
-			val.x = x;
-			passengerPortrait.rectTransform.anchoredPosition = val;
+			Vector2 position = passengerPortrait.rectTransform.anchoredPosition;
+			position.x = Mathf.Lerp(currentX, -currentX, t / animationT);
+			passengerPortrait.rectTransform.anchoredPosition = position;
 			yield return null;
 		}
 		t = 0f;
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
-			float num2;
-			float x2;
-			Vector2 val2;
-			Vector2 anchoredPosition2;
-			num2 = (x2 = Mathf.Lerp(0f - currentX, currentX, t / animationT));
-			val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
-			x2 = x2;
-			anchoredPosition2 = anchoredPosition2;
-			val2.x = x2;
-			passengerPortrait.rectTransform.anchoredPosition = val2;
+			Vector2 position = passengerPortrait.rectTransform.anchoredPosition;
+			position.x = Mathf.Lerp(-currentX, currentX, t / animationT);
+			passengerPortrait.rectTransform.anchoredPosition = position;
 			yield return null;
 		}
 		animatingSprite = false;
@@ -201,16 +187,9 @@ public class ExpressionsManager : MonoBehaviour
 		while (t < animationT)
 		{
 			t = t + Time.deltaTime;
-			float num;
-			float x;
-			Vector2 val;
-			Vector2 anchoredPosition;
-			num = (x = Mathf.Lerp(portraitX, 0f - portraitX, t / animationT));
-			val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
-			x = x;
-			anchoredPosition = anchoredPosition;
-			val.x = x;
-			passengerPortrait.rectTransform.anchoredPosition = val;
+			Vector2 position = passengerPortrait.rectTransform.anchoredPosition;
+			position.x = Mathf.Lerp(portraitX, -portraitX, t / animationT);
+			passengerPortrait.rectTransform.anchoredPosition = position;
 			yield return null;
 		}
 		animatingSprite = false;
@@ -228,30 +207,16 @@ public class ExpressionsManager : MonoBehaviour
 			while (t < animationT)
 			{
 				t = t + Time.deltaTime;
-				float num;
-				float x;
-				Vector2 val;
-				Vector2 anchoredPosition;
-				num = (x = Mathf.Lerp(0f - portraitX, portraitX, t / animationT));
-				val = (anchoredPosition = passengerPortrait.rectTransform.anchoredPosition);
-				x = x;
-				anchoredPosition = anchoredPosition;
-				val.x = x;
-				passengerPortrait.rectTransform.anchoredPosition = val;
+				Vector2 position = passengerPortrait.rectTransform.anchoredPosition;
+				position.x = Mathf.Lerp(-portraitX, portraitX, t / animationT);
+				passengerPortrait.rectTransform.anchoredPosition = position;
 				yield return null;
 			}
 			animatingSprite = false;
-			float num2;
-			float x2;
-			Vector2 val2;
-			Vector2 anchoredPosition2;
 			// The stored x is set exactly at the end.
-			num2 = (x2 = portraitX);
-			val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
-			x2 = x2;
-			anchoredPosition2 = anchoredPosition2;
-			val2.x = x2;
-			passengerPortrait.rectTransform.anchoredPosition = val2;
+			Vector2 endPosition = passengerPortrait.rectTransform.anchoredPosition;
+			endPosition.x = portraitX;
+			passengerPortrait.rectTransform.anchoredPosition = endPosition;
 		}
 		spriteExited = false;
 	}
@@ -271,51 +236,23 @@ public class ExpressionsManager : MonoBehaviour
 			t = t + Time.deltaTime;
 			if (end)
 			{
-				float num;
-				float x;
-				Vector2 val;
-				Vector2 anchoredPosition;
 				// Ending moves each portrait one eighth of the way toward x = 0, for example 400
 				// becomes 350; starting reverses this.
-				num = (x = Mathf.Lerp(currentX1p, currentX1p - currentX1p / 8f, t / animationT));
-				val = (anchoredPosition = driverPortrait.rectTransform.anchoredPosition);
-				x = x;
-				anchoredPosition = anchoredPosition;
-				val.x = x;
-				driverPortrait.rectTransform.anchoredPosition = val;
-				float num2;
-				float x2;
-				Vector2 val2;
-				Vector2 anchoredPosition2;
-				num2 = (x2 = Mathf.Lerp(currentX2p, currentX2p - currentX2p / 8f, t / animationT));
-				val2 = (anchoredPosition2 = passengerPortrait.rectTransform.anchoredPosition);
-				x2 = x2;
-				anchoredPosition2 = anchoredPosition2;
-				val2.x = x2;
-				passengerPortrait.rectTransform.anchoredPosition = val2;
+				Vector2 driverPosition = driverPortrait.rectTransform.anchoredPosition;
+				driverPosition.x = Mathf.Lerp(currentX1p, currentX1p - currentX1p / 8f, t / animationT);
+				driverPortrait.rectTransform.anchoredPosition = driverPosition;
+				Vector2 passengerPosition = passengerPortrait.rectTransform.anchoredPosition;
+				passengerPosition.x = Mathf.Lerp(currentX2p, currentX2p - currentX2p / 8f, t / animationT);
+				passengerPortrait.rectTransform.anchoredPosition = passengerPosition;
 			}
 			else
 			{
-				float num3;
-				float x3;
-				Vector2 val3;
-				Vector2 anchoredPosition3;
-				num3 = (x3 = Mathf.Lerp(currentX1p - currentX1p / 8f, currentX1p, t / animationT));
-				val3 = (anchoredPosition3 = driverPortrait.rectTransform.anchoredPosition);
-				x3 = x3;
-				anchoredPosition3 = anchoredPosition3;
-				val3.x = x3;
-				driverPortrait.rectTransform.anchoredPosition = val3;
-				float num4;
-				float x4;
-				Vector2 val4;
-				Vector2 anchoredPosition4;
-				num4 = (x4 = Mathf.Lerp(currentX2p - currentX2p / 8f, currentX2p, t / animationT));
-				val4 = (anchoredPosition4 = passengerPortrait.rectTransform.anchoredPosition);
-				x4 = x4;
-				anchoredPosition4 = anchoredPosition4;
-				val4.x = x4;
-				passengerPortrait.rectTransform.anchoredPosition = val4;
+				Vector2 driverPosition = driverPortrait.rectTransform.anchoredPosition;
+				driverPosition.x = Mathf.Lerp(currentX1p - currentX1p / 8f, currentX1p, t / animationT);
+				driverPortrait.rectTransform.anchoredPosition = driverPosition;
+				Vector2 passengerPosition = passengerPortrait.rectTransform.anchoredPosition;
+				passengerPosition.x = Mathf.Lerp(currentX2p - currentX2p / 8f, currentX2p, t / animationT);
+				passengerPortrait.rectTransform.anchoredPosition = passengerPosition;
 			}
 			yield return null;
 		}
@@ -326,20 +263,20 @@ public class ExpressionsManager : MonoBehaviour
 	{
 		// Scales by 1.2 over 1.5 seconds; starting jumps to the enlarged size and eases back to
 		// the saved scale.
-		float num = 1.5f;
-		float num2 = 1.2f;
+		float duration = 1.5f;
+		float scaleFactor = 1.2f;
 		if (end)
 		{
-			LeanTween.scale(driverPortrait.rectTransform, driverPortrait.rectTransform.localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
-			LeanTween.scale(passengerPortrait.rectTransform, passengerPortrait.rectTransform.localScale * num2, num).setEase(LeanTweenType.easeOutCubic);
+			LeanTween.scale(driverPortrait.rectTransform, driverPortrait.rectTransform.localScale * scaleFactor, duration).setEase(LeanTweenType.easeOutCubic);
+			LeanTween.scale(passengerPortrait.rectTransform, passengerPortrait.rectTransform.localScale * scaleFactor, duration).setEase(LeanTweenType.easeOutCubic);
 			return;
 		}
-		Vector3 localScale = driverPortrait.rectTransform.localScale;
-		Vector3 localScale2 = passengerPortrait.rectTransform.localScale;
-		driverPortrait.rectTransform.localScale = driverPortrait.rectTransform.localScale * num2;
-		passengerPortrait.rectTransform.localScale = passengerPortrait.rectTransform.localScale * num2;
-		LeanTween.scale(driverPortrait.rectTransform, localScale, num).setEase(LeanTweenType.easeOutCubic);
-		LeanTween.scale(passengerPortrait.rectTransform, localScale2, num).setEase(LeanTweenType.easeOutCubic);
+		Vector3 driverScale = driverPortrait.rectTransform.localScale;
+		Vector3 passengerScale = passengerPortrait.rectTransform.localScale;
+		driverPortrait.rectTransform.localScale = driverPortrait.rectTransform.localScale * scaleFactor;
+		passengerPortrait.rectTransform.localScale = passengerPortrait.rectTransform.localScale * scaleFactor;
+		LeanTween.scale(driverPortrait.rectTransform, driverScale, duration).setEase(LeanTweenType.easeOutCubic);
+		LeanTween.scale(passengerPortrait.rectTransform, passengerScale, duration).setEase(LeanTweenType.easeOutCubic);
 	}
 
 	public virtual void Main()
