@@ -176,7 +176,7 @@ public class MissionManager : MonoBehaviour
     public int isInEpilogue = -1;
     bool changedMusic;
 
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         // Outside debug builds, a scene chosen in the inspector is ignored.
         if (!scene.Equals(SCENES.Default) && !Debug.isDebugBuild)
@@ -275,7 +275,7 @@ public class MissionManager : MonoBehaviour
         }
     }
 
-    public new virtual void Start()
+    public virtual void Start()
     {
         ds.linecodeManager.SetUseJalranoLines(useChrisLines);
 
@@ -1164,7 +1164,7 @@ public class MissionManager : MonoBehaviour
                 // CheckTrafficCollisions and sees the other traffic cars.
                 List<Traffic> currentTraffic = new List<Traffic>(rg.aiCars1a);
                 currentTraffic.Add(tailCarChallenge.terrorist);
-                rg.aiCars1a = (Traffic[])currentTraffic.ToArray();
+                rg.aiCars1a = currentTraffic.ToArray();
                 tailCarChallenge.terrorist.localTraffic = rg.aiCars1a;
                 return;
             case 6: // Burglary
