@@ -447,10 +447,9 @@ public class MissionManager : MonoBehaviour
         // [/ CHALLENGE ]
 
         // [ DIALOGUES ]
-        Dictionary<string, bool> tempDict = TopicManager.m_aTopicSettings;
         StringBuilder topicList = new StringBuilder();
 
-        foreach (KeyValuePair<string, bool> pair in tempDict)
+        foreach (KeyValuePair<string, bool> pair in TopicManager.m_aTopicSettings)
         {
             if (pair.Key != string.Empty)
             {
@@ -461,9 +460,7 @@ public class MissionManager : MonoBehaviour
             }
         }
 
-        string temptopicList = topicList.ToString();
-
-        SaveMap.SetString("SAVE_dialogues", temptopicList);
+        SaveMap.SetString("SAVE_dialogues", topicList.ToString());
 
         SaveMap.SetBool("SAVE_showingOptions", ds.showingOptions);
 
@@ -1817,9 +1814,8 @@ public class MissionManager : MonoBehaviour
         while (!ds.linecodeManager.m_gTopicManager.GetTopicValue(stopTopic + "Go", false))
             yield return null;
 
-        string tempTopic = stopTopic;
         for (int i = 0; i < stopBlocks.Count; i++)
-            if (stopBlocks[i].stopTopic == tempTopic)
+            if (stopBlocks[i].stopTopic == stopTopic)
             {
                 stopBlocks[i].stopTopic = string.Empty;
                 stopBlocks[i].isStop = false;
@@ -2112,8 +2108,7 @@ public class MissionManager : MonoBehaviour
 
         if (splash.iPhoneX)
         {
-            int i = 550;
-            epilogueText.GetComponent<RectTransform>().sizeDelta = new Vector2(i, epilogueText.GetComponent<RectTransform>().sizeDelta.y);
+            epilogueText.GetComponent<RectTransform>().sizeDelta = new Vector2(550, epilogueText.GetComponent<RectTransform>().sizeDelta.y);
             epilogueText.fontSize = 45;
         }
         epilogueImageShadow.enabled = false;
