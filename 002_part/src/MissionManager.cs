@@ -1078,14 +1078,12 @@ public class MissionManager : MonoBehaviour
 
     public virtual void SelectNewCar()
     {
-        bool deactivateGraphic = true;
-
         // Scans the first 12 CARS values for the first car whose "<name>Select" topic is true and
         // which differs from the current one.
         for (int i = 0; i < 12; i++)
         {
             string carTopic = Enum.GetName(typeof(CARS), i);
-            if (ds.linecodeManager.m_gTopicManager.GetTopicValue(carTopic + "Select", false) == deactivateGraphic && !(SelectCar.selectedCar == i))
+            if (ds.linecodeManager.m_gTopicManager.GetTopicValue(carTopic + "Select", false) && !(SelectCar.selectedCar == i))
             {
                 SelectCar.selectedCar = i;
                 SelectCar.colorIndex = 0;
@@ -1094,7 +1092,7 @@ public class MissionManager : MonoBehaviour
         }
 
         // A set Renault4GTLSelect topic overrides the scan and forces car index 7.
-        if (ds.linecodeManager.m_gTopicManager.GetTopicValue("Renault4GTLSelect", false) == deactivateGraphic)
+        if (ds.linecodeManager.m_gTopicManager.GetTopicValue("Renault4GTLSelect", false))
         {
             SelectCar.selectedCar = 7;
             SelectCar.colorIndex = 0;
@@ -1184,7 +1182,7 @@ public class MissionManager : MonoBehaviour
                 rg.playerCar.CarSetup();
                 rg.playerCar.aiCar = true;
                 rg.playerCar.autostart = false;
-                int n = 0;
+                int racerColor = 0;
                 for (int i = 0; i < raceChallenge.racers.Length; i++)
                 {
                     raceChallenge.racers[i].gameObject.SetActive(true);
@@ -1198,10 +1196,10 @@ public class MissionManager : MonoBehaviour
                     
                     // Racer colours skip the player's colour index. For example, with player
                     // colour 1 the racers get colours 0, 2 and 3.
-                    if (n == SelectCar.colorIndex)
-                        n = n + 1;
-                    raceChallenge.racers[i].SetColor(n);
-                    n = n + 1;
+                    if (racerColor == SelectCar.colorIndex)
+                        racerColor = racerColor + 1;
+                    raceChallenge.racers[i].SetColor(racerColor);
+                    racerColor = racerColor + 1;
                 }
 
                 raceChallenge.raceStart.SetActive(true);
@@ -1820,9 +1818,9 @@ public class MissionManager : MonoBehaviour
                 stopBlocks[i].stopTopic = string.Empty;
                 stopBlocks[i].isStop = false;
 
-                HitchHiker hithchiker = stopBlocks[i].gameObject.GetComponentInChildren<HitchHiker>();
-                if (hithchiker != null)
-                    hithchiker.gameObject.SetActive(false);
+                HitchHiker hitchHiker = stopBlocks[i].gameObject.GetComponentInChildren<HitchHiker>();
+                if (hitchHiker != null)
+                    hitchHiker.gameObject.SetActive(false);
             }
         linkToWoaInput.SetAccelerateToggle(true);
         FMODIntegration.SetMusicVolume(1f * musicVolume / 5);
@@ -1832,7 +1830,7 @@ public class MissionManager : MonoBehaviour
 
     public virtual void AddDialoguePOI()
     {
-        POI temp = null;
+        POI passedPOI = null;
         for (int i = 0; i < poiList.Count; i++)
         {
             POI currentPOI = poiList[i];
@@ -1840,7 +1838,7 @@ public class MissionManager : MonoBehaviour
                 if (currentRBIndex > currentPOI.roadBlockIndex)
                 {
                     ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic + "Passed", true);
-                    temp = currentPOI;
+                    passedPOI = currentPOI;
                 }
                 else if (currentRBIndex > (currentPOI.roadBlockIndex - (distancePOIDialogue / 2)))
                     ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic, false);
@@ -1855,13 +1853,13 @@ public class MissionManager : MonoBehaviour
             if (onBranch && !currentPOI.isBranch)
             {
                 ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic + "Passed", true);
-                temp = currentPOI;
+                passedPOI = currentPOI;
             }
 
         }
         // Only one passed POI is removed per call. The rest are removed on later repeating calls.
-        if (temp != null)
-            poiList.Remove(temp);
+        if (passedPOI != null)
+            poiList.Remove(passedPOI);
     }
 
     public virtual void AddDialogueStop()
@@ -2092,10 +2090,10 @@ public class MissionManager : MonoBehaviour
         Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("cars"));
     }
 
-    public virtual IEnumerator DoEpilogue(int sEnding)
+    public virtual IEnumerator DoEpilogue(int ending)
     {
         // The epilogue index is saved so that resuming replays this epilogue.
-        isInEpilogue = sEnding;
+        isInEpilogue = ending;
         fadeTotal.FadeIn();
         ds.SetDialogSystemVisible(false, true, true);
         backgroundFade.FadeOut();
@@ -2122,12 +2120,12 @@ public class MissionManager : MonoBehaviour
         for (int i = 1; i < 3; i++)
         {
             postcardImage.texture = null;
-            enumString = "ENDING_" + GetCharForNumber(sEnding) + i;
+            enumString = "ENDING_" + GetCharForNumber(ending) + i;
 
             epilogueText.text = TextManager.GetInstance().GetText(enumString);
-            // The epilogues array is indexed from 1 here, so sEnding 0 (the debug slot) would go
+            // The epilogues array is indexed from 1 here, so ending 0 (the debug slot) would go
             // out of range. Each epilogue needs at least two background images.
-            epilogueImage.texture = epilogues[sEnding - 1].backgrounds[i - 1];
+            epilogueImage.texture = epilogues[ending - 1].backgrounds[i - 1];
 
             epilogueImage.rectTransform.anchoredPosition = new Vector2(1223, epilogueImage.rectTransform.anchoredPosition.y);
 
