@@ -1094,7 +1094,7 @@ public class MissionManager : MonoBehaviour
         // A set Renault4GTLSelect topic overrides the scan and forces car index 7.
         if (ds.linecodeManager.m_gTopicManager.GetTopicValue("Renault4GTLSelect", false))
         {
-            SelectCar.selectedCar = 7;
+            SelectCar.selectedCar = (int)CARS.Renault4GTL;
             SelectCar.colorIndex = 0;
         }
     }
@@ -1407,7 +1407,7 @@ public class MissionManager : MonoBehaviour
         fadeTotal.FadeIn();
         // Car index 12 is set before CarSetup so the player's car is rebuilt as that model after
         // the arrest.
-        SelectCar.selectedCar = 12;
+        SelectCar.selectedCar = (int)CARS.Police;
         rg.playerCar.breaksSound.Stop();
         rg.playerCar.dust.gameObject.SetActive(false);
         rg.playerCar.CarSetup();
@@ -1442,7 +1442,7 @@ public class MissionManager : MonoBehaviour
         policeChallenge.police.aiCar = false;
         policeChallenge.police.gameObject.SetActive(false);
 
-        SelectCar.selectedCar = 12;
+        SelectCar.selectedCar = (int)CARS.Police;
         rg.playerCar.breaksSound.Stop();
         rg.playerCar.dust.gameObject.SetActive(false);
         rg.playerCar.CarSetup();
