@@ -147,7 +147,7 @@ public class WoAInput : MonoBehaviour
 			var t = Input.touches[0];
 			touchPos = t.position;
 			
-			Vector2 position = new Vector2();
+			Vector2 deltaPosition = new Vector2();
 			
 			if(t.phase == TouchPhase.Began) 
 			{
@@ -159,7 +159,7 @@ public class WoAInput : MonoBehaviour
 				
 			} else if(t.phase == TouchPhase.Moved)
 			{
-				position = t.deltaPosition;
+				deltaPosition = t.deltaPosition;
 				
 				// Horizontal steering is checked before vertical selection, and once selection
 				// starts steering can no longer take over.
@@ -175,10 +175,10 @@ public class WoAInput : MonoBehaviour
 						isTap = false;
 					}
 				
-				if (enableTouchSteer && Mathf.Abs(position.x) > minSteerSwipeDist * screenDPI)
+				if (enableTouchSteer && Mathf.Abs(deltaPosition.x) > minSteerSwipeDist * screenDPI)
 				{
 					isSwipe = true;
-					swipeDirection = position.x >= 0 ? Direction.Right : Direction.Left;
+					swipeDirection = deltaPosition.x >= 0 ? Direction.Right : Direction.Left;
 				}
 				
 			} else if (t.phase == TouchPhase.Stationary)
