@@ -552,7 +552,7 @@ public class dialogueSystem : MonoBehaviour {
 					lastAlpha = dialogueOptionsBG [back].color.a;
 					// The background is recoloured to black, or to the night colour, while keeping
 					// its previous alpha. The alpha is then blended separately.
-					dialogueOptionsBG [back].color = dialogueOptionsBG [back].color = PaletteManager.isNightTime == true ? optionGFXNightColor : Color.black;
+					dialogueOptionsBG [back].color = PaletteManager.isNightTime == true ? optionGFXNightColor : Color.black;
 					dialogueOptionsBG [back].color = new Color (dialogueOptionsBG [back].color.r, dialogueOptionsBG [back].color.g, dialogueOptionsBG [back].color.b, lastAlpha);
 					dialogueOptionsBG [back].color = new Color (dialogueOptionsBG [back].color.r, dialogueOptionsBG [back].color.g, dialogueOptionsBG [back].color.b, Mathf.Lerp (dialogueOptionsBG [back].color.a, Mathf.Lerp (0.7f, 0.9f, distButton), newAlpha));
 				}
@@ -560,7 +560,7 @@ public class dialogueSystem : MonoBehaviour {
 				int softBack = currentOffset <= 0 ? (currentSelectedOption + 1) % 3 : (currentSelectedOption + 2) % 3;
 				if (animationEnded) {
 					lastAlpha = dialogueOptionsBG [softBack].color.a;
-					dialogueOptionsBG [softBack].color = dialogueOptionsBG [softBack].color = !PaletteManager.isNightTime ? Color.black : optionGFXNightColor;
+					dialogueOptionsBG [softBack].color = !PaletteManager.isNightTime ? Color.black : optionGFXNightColor;
 					dialogueOptionsBG [softBack].color = new Color (dialogueOptionsBG [softBack].color.r, dialogueOptionsBG [softBack].color.g, dialogueOptionsBG [softBack].color.b, lastAlpha);
 					dialogueOptionsBG [softBack].color = new Color (dialogueOptionsBG [softBack].color.r, dialogueOptionsBG [softBack].color.g, dialogueOptionsBG [softBack].color.b, Mathf.Lerp (dialogueOptionsBG [softBack].color.a, Mathf.Lerp (0.3f, 0.5f, distButton), newAlpha));
 				} 
@@ -955,8 +955,7 @@ public class dialogueSystem : MonoBehaviour {
 	{
 		ClearOptions();
 
-		string[] responses = null;
-		responses = linecodeManager.GetResponseLinecodes(this.driverName, this.sLimitConversationToTopic);
+		string[] responses = linecodeManager.GetResponseLinecodes(this.driverName, this.sLimitConversationToTopic);
 
 		int totalResponses = 0;
 
@@ -1152,8 +1151,8 @@ public class dialogueSystem : MonoBehaviour {
 			acceleratehaloSprite.localScale = haloOldScale;
 			((RawImage)acceleratehaloSprite.GetComponent (typeof(RawImage))).enabled = true;
 			SetAlpha (acceleratehaloSprite, 1);
-			LeanTween.scale ((RectTransform)acceleratehaloSprite.transform, haloOldScale * 1.3f, 1).setEase (LeanTweenType.easeOutQuart);
-			LeanTween.alpha ((RectTransform)acceleratehaloSprite.transform, 0, 1).setEase (LeanTweenType.easeOutQuart);
+			LeanTween.scale (acceleratehaloSprite, haloOldScale * 1.3f, 1).setEase (LeanTweenType.easeOutQuart);
+			LeanTween.alpha (acceleratehaloSprite, 0, 1).setEase (LeanTweenType.easeOutQuart);
 			hintNum ++;
 		}
 		yield return new WaitForSeconds(1.5f);
