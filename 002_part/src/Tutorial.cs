@@ -207,9 +207,7 @@ public class Tutorial : MonoBehaviour
                 // reached.
                 secondCar.tutorialStartPosition = 0;
 
-                float newStopPath = StopTextTutPathPercent;
-
-                if (playerCar.currentPathPercentRight > newStopPath)
+                if (playerCar.currentPathPercentRight > StopTextTutPathPercent)
                 {
                     status = TutorialStatus.StopTobacco;
                     elapsedTime = 0;
