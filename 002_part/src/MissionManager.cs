@@ -176,7 +176,7 @@ public class MissionManager : MonoBehaviour
     public int isInEpilogue = -1;
     bool changedMusic;
 
-    public new virtual void Awake()
+    public virtual void Awake()
     {
         // Outside debug builds, a scene chosen in the inspector is ignored.
         if (!scene.Equals(SCENES.Default) && !Debug.isDebugBuild)
@@ -275,7 +275,7 @@ public class MissionManager : MonoBehaviour
         }
     }
 
-    public new virtual void Start()
+    public virtual void Start()
     {
         ds.linecodeManager.SetUseJalranoLines(useChrisLines);
 
@@ -447,10 +447,9 @@ public class MissionManager : MonoBehaviour
         // [/ CHALLENGE ]
 
         // [ DIALOGUES ]
-        Dictionary<string, bool> tempDict = TopicManager.m_aTopicSettings;
         StringBuilder topicList = new StringBuilder();
 
-        foreach (KeyValuePair<string, bool> pair in tempDict)
+        foreach (KeyValuePair<string, bool> pair in TopicManager.m_aTopicSettings)
         {
             if (pair.Key != string.Empty)
             {
@@ -461,9 +460,7 @@ public class MissionManager : MonoBehaviour
             }
         }
 
-        string temptopicList = topicList.ToString();
-
-        SaveMap.SetString("SAVE_dialogues", temptopicList);
+        SaveMap.SetString("SAVE_dialogues", topicList.ToString());
 
         SaveMap.SetBool("SAVE_showingOptions", ds.showingOptions);
 
@@ -1081,14 +1078,12 @@ public class MissionManager : MonoBehaviour
 
     public virtual void SelectNewCar()
     {
-        bool deactivateGraphic = true;
-
         // Scans the first 12 CARS values for the first car whose "<name>Select" topic is true and
         // which differs from the current one.
         for (int i = 0; i < 12; i++)
         {
             string carTopic = Enum.GetName(typeof(CARS), i);
-            if (ds.linecodeManager.m_gTopicManager.GetTopicValue(carTopic + "Select", false) == deactivateGraphic && !(SelectCar.selectedCar == i))
+            if (ds.linecodeManager.m_gTopicManager.GetTopicValue(carTopic + "Select", false) && !(SelectCar.selectedCar == i))
             {
                 SelectCar.selectedCar = i;
                 SelectCar.colorIndex = 0;
@@ -1097,9 +1092,9 @@ public class MissionManager : MonoBehaviour
         }
 
         // A set Renault4GTLSelect topic overrides the scan and forces car index 7.
-        if (ds.linecodeManager.m_gTopicManager.GetTopicValue("Renault4GTLSelect", false) == deactivateGraphic)
+        if (ds.linecodeManager.m_gTopicManager.GetTopicValue("Renault4GTLSelect", false))
         {
-            SelectCar.selectedCar = 7;
+            SelectCar.selectedCar = (int)CARS.Renault4GTL;
             SelectCar.colorIndex = 0;
         }
     }
@@ -1164,7 +1159,7 @@ public class MissionManager : MonoBehaviour
                 // CheckTrafficCollisions and sees the other traffic cars.
                 List<Traffic> currentTraffic = new List<Traffic>(rg.aiCars1a);
                 currentTraffic.Add(tailCarChallenge.terrorist);
-                rg.aiCars1a = (Traffic[])currentTraffic.ToArray();
+                rg.aiCars1a = currentTraffic.ToArray();
                 tailCarChallenge.terrorist.localTraffic = rg.aiCars1a;
                 return;
             case 6: // Burglary
@@ -1187,7 +1182,7 @@ public class MissionManager : MonoBehaviour
                 rg.playerCar.CarSetup();
                 rg.playerCar.aiCar = true;
                 rg.playerCar.autostart = false;
-                int n = 0;
+                int racerColor = 0;
                 for (int i = 0; i < raceChallenge.racers.Length; i++)
                 {
                     raceChallenge.racers[i].gameObject.SetActive(true);
@@ -1201,10 +1196,10 @@ public class MissionManager : MonoBehaviour
                     
                     // Racer colours skip the player's colour index. For example, with player
                     // colour 1 the racers get colours 0, 2 and 3.
-                    if (n == SelectCar.colorIndex)
-                        n = n + 1;
-                    raceChallenge.racers[i].SetColor(n);
-                    n = n + 1;
+                    if (racerColor == SelectCar.colorIndex)
+                        racerColor = racerColor + 1;
+                    raceChallenge.racers[i].SetColor(racerColor);
+                    racerColor = racerColor + 1;
                 }
 
                 raceChallenge.raceStart.SetActive(true);
@@ -1412,7 +1407,7 @@ public class MissionManager : MonoBehaviour
         fadeTotal.FadeIn();
         // Car index 12 is set before CarSetup so the player's car is rebuilt as that model after
         // the arrest.
-        SelectCar.selectedCar = 12;
+        SelectCar.selectedCar = (int)CARS.Police;
         rg.playerCar.breaksSound.Stop();
         rg.playerCar.dust.gameObject.SetActive(false);
         rg.playerCar.CarSetup();
@@ -1447,7 +1442,7 @@ public class MissionManager : MonoBehaviour
         policeChallenge.police.aiCar = false;
         policeChallenge.police.gameObject.SetActive(false);
 
-        SelectCar.selectedCar = 12;
+        SelectCar.selectedCar = (int)CARS.Police;
         rg.playerCar.breaksSound.Stop();
         rg.playerCar.dust.gameObject.SetActive(false);
         rg.playerCar.CarSetup();
@@ -1817,16 +1812,15 @@ public class MissionManager : MonoBehaviour
         while (!ds.linecodeManager.m_gTopicManager.GetTopicValue(stopTopic + "Go", false))
             yield return null;
 
-        string tempTopic = stopTopic;
         for (int i = 0; i < stopBlocks.Count; i++)
-            if (stopBlocks[i].stopTopic == tempTopic)
+            if (stopBlocks[i].stopTopic == stopTopic)
             {
                 stopBlocks[i].stopTopic = string.Empty;
                 stopBlocks[i].isStop = false;
 
-                HitchHiker hithchiker = stopBlocks[i].gameObject.GetComponentInChildren<HitchHiker>();
-                if (hithchiker != null)
-                    hithchiker.gameObject.SetActive(false);
+                HitchHiker hitchHiker = stopBlocks[i].gameObject.GetComponentInChildren<HitchHiker>();
+                if (hitchHiker != null)
+                    hitchHiker.gameObject.SetActive(false);
             }
         linkToWoaInput.SetAccelerateToggle(true);
         FMODIntegration.SetMusicVolume(1f * musicVolume / 5);
@@ -1836,7 +1830,7 @@ public class MissionManager : MonoBehaviour
 
     public virtual void AddDialoguePOI()
     {
-        POI temp = null;
+        POI passedPOI = null;
         for (int i = 0; i < poiList.Count; i++)
         {
             POI currentPOI = poiList[i];
@@ -1844,7 +1838,7 @@ public class MissionManager : MonoBehaviour
                 if (currentRBIndex > currentPOI.roadBlockIndex)
                 {
                     ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic + "Passed", true);
-                    temp = currentPOI;
+                    passedPOI = currentPOI;
                 }
                 else if (currentRBIndex > (currentPOI.roadBlockIndex - (distancePOIDialogue / 2)))
                     ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic, false);
@@ -1859,13 +1853,13 @@ public class MissionManager : MonoBehaviour
             if (onBranch && !currentPOI.isBranch)
             {
                 ds.linecodeManager.m_gTopicManager.SetTopicTo(currentPOI.topic + "Passed", true);
-                temp = currentPOI;
+                passedPOI = currentPOI;
             }
 
         }
         // Only one passed POI is removed per call. The rest are removed on later repeating calls.
-        if (temp != null)
-            poiList.Remove(temp);
+        if (passedPOI != null)
+            poiList.Remove(passedPOI);
     }
 
     public virtual void AddDialogueStop()
@@ -2096,10 +2090,10 @@ public class MissionManager : MonoBehaviour
         Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("cars"));
     }
 
-    public virtual IEnumerator DoEpilogue(int sEnding)
+    public virtual IEnumerator DoEpilogue(int ending)
     {
         // The epilogue index is saved so that resuming replays this epilogue.
-        isInEpilogue = sEnding;
+        isInEpilogue = ending;
         fadeTotal.FadeIn();
         ds.SetDialogSystemVisible(false, true, true);
         backgroundFade.FadeOut();
@@ -2112,8 +2106,7 @@ public class MissionManager : MonoBehaviour
 
         if (splash.iPhoneX)
         {
-            int i = 550;
-            epilogueText.GetComponent<RectTransform>().sizeDelta = new Vector2(i, epilogueText.GetComponent<RectTransform>().sizeDelta.y);
+            epilogueText.GetComponent<RectTransform>().sizeDelta = new Vector2(550, epilogueText.GetComponent<RectTransform>().sizeDelta.y);
             epilogueText.fontSize = 45;
         }
         epilogueImageShadow.enabled = false;
@@ -2127,12 +2120,12 @@ public class MissionManager : MonoBehaviour
         for (int i = 1; i < 3; i++)
         {
             postcardImage.texture = null;
-            enumString = "ENDING_" + GetCharForNumber(sEnding) + i;
+            enumString = "ENDING_" + GetCharForNumber(ending) + i;
 
             epilogueText.text = TextManager.GetInstance().GetText(enumString);
-            // The epilogues array is indexed from 1 here, so sEnding 0 (the debug slot) would go
+            // The epilogues array is indexed from 1 here, so ending 0 (the debug slot) would go
             // out of range. Each epilogue needs at least two background images.
-            epilogueImage.texture = epilogues[sEnding - 1].backgrounds[i - 1];
+            epilogueImage.texture = epilogues[ending - 1].backgrounds[i - 1];
 
             epilogueImage.rectTransform.anchoredPosition = new Vector2(1223, epilogueImage.rectTransform.anchoredPosition.y);
 
