@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using LanleLia.Online.Trophy;
 using LanleLia.Save;
 using LanleLia.Text;
@@ -84,108 +83,100 @@ public class EndingScreen : MonoBehaviour
 	{
 	}
 
-	public virtual new void Awake()
+	public virtual void Awake()
 	{
 		// Only in the editor can the inspector flag force the screen on; otherwise the object
 		// stays hidden unless showEnding was set before load.
 		if (!showEnding && Debug.isDebugBuild && Application.isEditor)
 			showEnding = debugShowEnding;
-		((Component)this).gameObject.SetActive(showEnding);
+		gameObject.SetActive(showEnding);
 		// The postcard background is faded out at once so it does not cover the ending screen.
-		GameObject val = GameObject.Find("PostcardBackground");
-		if ((bool)(UnityEngine.Object)val)
+		GameObject postcardBackground = GameObject.Find("PostcardBackground");
+		if (postcardBackground)
 		{
-			CanvasFadeInOut canvasFadeInOut = (CanvasFadeInOut)(object)val.GetComponent(typeof(CanvasFadeInOut));
-			((Behaviour)canvasFadeInOut).enabled = false;
-			CanvasGroup canvasGroup = (CanvasGroup)(object)val.GetComponent(typeof(CanvasGroup));
+			CanvasFadeInOut canvasFadeInOut = (CanvasFadeInOut)postcardBackground.GetComponent(typeof(CanvasFadeInOut));
+			canvasFadeInOut.enabled = false;
+			CanvasGroup canvasGroup = (CanvasGroup)postcardBackground.GetComponent(typeof(CanvasGroup));
 			canvasGroup.alpha = 0f;
 		}
 	}
 
 	public virtual void ShowAchievements()
 	{
-		int num = 0;
+		int unlockedCount = 0;
 		// Slot 0 is counted but never shown, and the all-achievements trophy needs 24 of the 25
 		// slots, so achievementsObj must hold at least 25 entries.
 		for (int i = 0; i < 25; i++)
-			if (SaveMap.GetBool(RuntimeServices.op_Addition("achievement", i)))
+			if (SaveMap.GetBool("achievement" + i))
 			{
-				num++;
+				unlockedCount++;
 				if (i != 0)
 					achievementsObj[i].SetActive(true);
 			}
 			else
 				achievementsObj[i].SetActive(false);
-		if (num == 24)
+		if (unlockedCount == 24)
 			trophyManager.UnlockTrophy(0);
 	}
 
-	public virtual new void Start()
+	public virtual void Start()
 	{
 		// Clears the in-progress save marker, since the run has finished.
 		SaveMap.SetBool("SAVE_isPresent", false);
-		GameObject val = GameObject.Find("LanleLiaManager");
-		linkToControllerManager = (LanleLia.Controller.ControllerManager)(object)val.GetComponent(typeof(LanleLia.Controller.ControllerManager));
-		linkToWoaInput = (WoAInput)(object)val.GetComponent(typeof(WoAInput));
-		trophyManager = (TrophyManager)(object)val.GetComponent("TrophyManager");
+		GameObject lanleLiaManager = GameObject.Find("LanleLiaManager");
+		linkToControllerManager = (LanleLia.Controller.ControllerManager)lanleLiaManager.GetComponent(typeof(LanleLia.Controller.ControllerManager));
+		linkToWoaInput = (WoAInput)lanleLiaManager.GetComponent(typeof(WoAInput));
+		trophyManager = (TrophyManager)lanleLiaManager.GetComponent("TrophyManager");
 		textmanager = TextManager.GetInstance();
 		if (textmanager.needSpecialFont())
 		{
-			ChangeFont[] componentsInChildren = ((Component)this).GetComponentsInChildren<ChangeFont>(true);
-			ChangeFont[] array = componentsInChildren;
-			int i = 0;
-			int length = ((Array)array).Length;
-			while (i < length)
-			{
-				array[i].ChangeFontToArial();
-				i++;
-			}
+			foreach (ChangeFont changeFont in GetComponentsInChildren<ChangeFont>(true))
+				changeFont.ChangeFontToArial();
 		}
 		if (Options.audioIsOff)
 			AudioListener.pause = true;
 		else
 			AudioListener.pause = false;
-		float num = 0f;
+		float completionTime = 0f;
 		// A negative debugTime means use the real completion time; a debug time is honoured only
-		// in debug builds, otherwise num stays 0.
+		// in debug builds, otherwise completionTime stays 0.
 		if (debugTime < 0)
-			num = Mathf.Floor(MissionManager.completionTime);
+			completionTime = Mathf.Floor(MissionManager.completionTime);
 		else if (Debug.isDebugBuild)
-			num = debugTime;
+			completionTime = debugTime;
 		// Splits whole seconds into minutes and seconds, for example 754 seconds gives "12" and
 		// "34".
-		string value = Mathf.Floor(num / 60f).ToString("00");
-		string value2 = (num % 60f).ToString("00");
-		Debug.Log((object)RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("COMPLETION TIME ", value), ":"), value2));
-		int num2 = 0;
+		string minutes = Mathf.Floor(completionTime / 60f).ToString("00");
+		string seconds = (completionTime % 60f).ToString("00");
+		Debug.Log("COMPLETION TIME " + minutes + ":" + seconds);
+		int endingNumber = 0;
 		if (debugEnding < 0)
-			num2 = MissionManager.selectedEnding;
+			endingNumber = MissionManager.selectedEnding;
 		else if (Debug.isDebugBuild)
-			num2 = debugEnding;
+			endingNumber = debugEnding;
 		// One extra slot so ending numbers index directly, with index 0 left unused.
 		endings = new bool[MissionManager.ENDINGS_NUM + 1];
 		// The ending just reached is recorded before the count, so it is included in
 		// completedEndings.
-		SaveMap.SetInt(RuntimeServices.op_Addition("ending", num2), 1);
-		int j;
-		for (j = 1; j < MissionManager.ENDINGS_NUM + 1; j++)
+		SaveMap.SetInt("ending" + endingNumber, 1);
+		for (int j = 1; j < MissionManager.ENDINGS_NUM + 1; j++)
 		{
-			endings[j] = ((SaveMap.GetInt(RuntimeServices.op_Addition("ending", j), 0) == 1) ? true : false);
+			endings[j] = SaveMap.GetInt("ending" + j, 0) == 1;
 			if (endings[j])
 				completedEndings++;
 		}
 		SaveMap.SetInt("completedEndings", completedEndings);
-		endingText.text = textmanager.GetText("ENDING_X").Replace("[xxx]", ending[num2]);
-		((Component)hintText).gameObject.SetActive(false);
+		endingText.text = textmanager.GetText("ENDING_X").Replace("[xxx]", ending[endingNumber]);
+		hintText.gameObject.SetActive(false);
 		// The hint appears only while some ending is still unseen.
 		if (completedEndings < MissionManager.ENDINGS_NUM)
 		{
 			hintText.text = GetHint();
-			((MonoBehaviour)this).StartCoroutine(SetVisibleIn(((Component)hintText).gameObject, showHintAfter, hintText, fadeInTime));
+			StartCoroutine(SetVisibleIn(hintText.gameObject, showHintAfter, hintText, fadeInTime));
 		}
 		playAgainText.text = textmanager.GetText("PLAY_AGAIN");
-		((Component)((Graphic)playAgainText).transform.parent).gameObject.SetActive(false);
-		((MonoBehaviour)this).StartCoroutine(SetVisibleIn(((Component)((Graphic)playAgainText).transform.parent).gameObject, showButtonAfter, (Graphic)(Image)((Component)((Graphic)playAgainText).transform.parent).gameObject.GetComponent(typeof(Image)), fadeInTime));
+		playAgainText.transform.parent.gameObject.SetActive(false);
+		StartCoroutine(SetVisibleIn(playAgainText.transform.parent.gameObject, showButtonAfter, (Image)playAgainText.transform.parent.gameObject.GetComponent(typeof(Image)), fadeInTime));
 		// Car 12 is skipped here; it is unlocked only through the ten-endings reward below.
 		if (SelectCar.selectedCar != 12)
 		{
@@ -194,7 +185,7 @@ public class EndingScreen : MonoBehaviour
 		}
 		trophyManager.UnlockTrophy(1);
 		// Ending trophies sit at offset one, so ending N unlocks trophy N + 1.
-		trophyManager.UnlockTrophy(num2 + 1);
+		trophyManager.UnlockTrophy(endingNumber + 1);
 		if (completedEndings == MissionManager.ENDINGS_NUM)
 			trophyManager.UnlockTrophy(21);
 		if (completedEndings >= 10)
@@ -203,32 +194,31 @@ public class EndingScreen : MonoBehaviour
 			SaveMap.SetString("Police", "unlocked");
 			SaveMap.SetInt("LastUsedCar", 12);
 		}
-		int num3 = 0;
+		int unlockedCars = 0;
 		// All 13 car values, 0 to 12, must be unlocked for this trophy.
-		for (j = 0; j < 13; j++)
+		for (int j = 0; j < 13; j++)
 			if (SaveMap.GetString(Enum.GetName(typeof(CARS), j), "locked") == "unlocked")
-				num3++;
-		if (num3 == 13)
+				unlockedCars++;
+		if (unlockedCars == 13)
 			trophyManager.UnlockTrophy(19);
 		if (car.notGameAchievement)
 			trophyManager.UnlockTrophy(22);
 		if (dialogueSystem.silentSageAchievement)
 			trophyManager.UnlockTrophy(23);
 		// Finishing in under ten whole minutes earns this trophy.
-		if (!(Mathf.Floor(num / 60f) >= 10f))
+		if (!(Mathf.Floor(completionTime / 60f) >= 10f))
 		{
-			Debug.Log((object)RuntimeServices.op_Addition(RuntimeServices.op_Addition("game finished in ", Mathf.Floor(num / 60f)), " min"));
+			Debug.Log("game finished in " + Mathf.Floor(completionTime / 60f) + " min");
 			trophyManager.UnlockTrophy(24);
 		}
 		// Saving happens after every unlock and progress write above, so all of them persist
 		// together.
-		val.GetComponent<SaveManager>().Save();
+		lanleLiaManager.GetComponent<SaveManager>().Save();
 		ShowAchievements();
 	}
 
 	public virtual string GetHint()
 	{
-		bool flag = true;
 		string text = string.Empty;
 		// Unreached locations are hinted first, in this fixed order, before any per-character
 		// hint.
@@ -240,9 +230,9 @@ public class EndingScreen : MonoBehaviour
 			text = textmanager.GetText("ENDGAME_HINT_CIVITAVECCHIA");
 		else if (!SaveMap.GetBool("reachedSiena", false))
 			text = textmanager.GetText("ENDGAME_HINT_SIENA");
-		else if (SaveMap.GetBool("reachedCivitavecchia", false) == flag && !endings[5] && !endings[6] && !endings[7] && !endings[12] && !endings[13])
+		else if (SaveMap.GetBool("reachedCivitavecchia", false) && !endings[5] && !endings[6] && !endings[7] && !endings[12] && !endings[13])
 			text = textmanager.GetText("ENDGAME_HINT_ANGELO");
-		else if (SaveMap.GetBool("reachedSiena", false) == flag && !endings[8] && !endings[9] && !endings[10] && !endings[15] && !endings[16])
+		else if (SaveMap.GetBool("reachedSiena", false) && !endings[8] && !endings[9] && !endings[10] && !endings[15] && !endings[16])
 			text = textmanager.GetText("ENDGAME_HINT_EDOARDO");
 		// With no location hint, the character tied to the current ending is tried first, then the
 		// other two in turn; an ending outside these cases leaves the hint empty.
@@ -324,7 +314,6 @@ public class EndingScreen : MonoBehaviour
 
 	public virtual string GetHintEdoardo()
 	{
-		bool flag = true;
 		string result = string.Empty;
 		// The first match wins; the last check depends on reaching Siena and not on other endings.
 		if ((endings[9] || endings[15] || endings[16]) && !endings[8])
@@ -333,7 +322,7 @@ public class EndingScreen : MonoBehaviour
 			result = textmanager.GetText("ENDGAME_HINT_H");
 		else if ((endings[9] || endings[8] || endings[15]) && !endings[16])
 			result = textmanager.GetText("ENDGAME_HINT_O");
-		else if (SaveMap.GetBool("reachedSiena", false) == flag && !endings[10])
+		else if (SaveMap.GetBool("reachedSiena", false) && !endings[10])
 			result = textmanager.GetText("ENDGAME_HINT_P");
 		return result;
 	}
@@ -341,28 +330,26 @@ public class EndingScreen : MonoBehaviour
 	public virtual void FadeText()
 	{
 		// Alpha bounces between 0 and 1 once per second.
-		float num = Mathf.PingPong(Time.time, 1f);
-		Color color = ((TMP_Text)endingText).color;
-		float num2;
-		color.a = num2 = num;
-		((TMP_Text)endingText).color = color;
+		Color color = endingText.color;
+		color.a = Mathf.PingPong(Time.time, 1f);
+		endingText.color = color;
 	}
 
 	public virtual IEnumerator SetVisibleIn(GameObject go, float wait, TextMeshProUGUI text, float fadeTime)
 	{
-		Color color = ((TMP_Text)text).color;
+		Color color = text.color;
 		color.a = 0f;
-		((TMP_Text)text).color = color;
-		yield return (object)new WaitForSeconds(wait);
+		text.color = color;
+		yield return new WaitForSeconds(wait);
 		go.SetActive(true);
 		// Alpha rises by deltaTime / fadeTime each frame, so a 0.5 second fade takes about 0.5
 		// seconds; it may end slightly above 1.
-		while (((TMP_Text)text).color.a < 1f)
+		while (text.color.a < 1f)
 		{
-			float alpha = ((TMP_Text)text).color.a + Time.deltaTime / fadeTime;
-			Color faded = ((TMP_Text)text).color;
+			float alpha = text.color.a + Time.deltaTime / fadeTime;
+			Color faded = text.color;
 			faded.a = alpha;
-			((TMP_Text)text).color = faded;
+			text.color = faded;
 			yield return null;
 		}
 	}
@@ -375,7 +362,7 @@ public class EndingScreen : MonoBehaviour
 		Color color = graphic.color;
 		color.a = 0f;
 		graphic.color = color;
-		yield return (object)new WaitForSeconds(wait);
+		yield return new WaitForSeconds(wait);
 		go.SetActive(true);
 		while (graphic.color.a < 1f)
 		{
@@ -396,7 +383,7 @@ public class EndingScreen : MonoBehaviour
 		SceneManager.LoadSceneAsync("MAINMENU");
 	}
 
-	public virtual new void Main()
+	public virtual void Main()
 	{
 	}
 }
