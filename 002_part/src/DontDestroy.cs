@@ -10,17 +10,17 @@ public class DontDestroy : MonoBehaviour
 	{
 	}
 
-	public virtual new void Awake()
+	public virtual void Awake()
 	{
 		// In non-debug builds a debug-only object is deactivated instead of persisting across
 		// scene loads.
 		if (debugOnly && !Debug.isDebugBuild)
-			((Component)this).gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		else
-			Object.DontDestroyOnLoad((Object)((Component)this).gameObject);
+			Object.DontDestroyOnLoad(gameObject);
 	}
 
-	public virtual new void Main()
+	public virtual void Main()
 	{
 	}
 }

@@ -11,20 +11,20 @@ public class DontDestroyUnique : MonoBehaviour
 	{
 	}
 
-	public virtual new void Awake()
+	public virtual void Awake()
 	{
 		// The first instance to wake wins; any later copy, such as the one reloaded with its
 		// scene, destroys its whole GameObject.
-		if ((Object)s_instance != (Object)null)
-			Object.Destroy((Object)((Component)this).gameObject);
+		if (s_instance != null)
+			Object.Destroy(gameObject);
 		else
 		{
 			s_instance = this;
-			Object.DontDestroyOnLoad((Object)((Component)this).gameObject);
+			Object.DontDestroyOnLoad(gameObject);
 		}
 	}
 
-	public virtual new void Main()
+	public virtual void Main()
 	{
 	}
 }
