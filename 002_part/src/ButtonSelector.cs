@@ -35,14 +35,14 @@ public class ButtonSelector : MonoBehaviour
 		// TextMesh Pro text is preferred; the legacy Text is looked up only when no TMP child
 		// exists, so at most one is set.
 		text = (TMPro.TextMeshProUGUI)GetComponentInChildren(typeof(TMPro.TextMeshProUGUI));
-		if (text == (UnityEngine.Object)null)
+		if (text == null)
 		{
 			uiText = (Text)GetComponentInChildren(typeof(Text));
 		}
 		// Start throws unless this object has a Button with a target graphic.
 		canvasRenderer = ((Button)GetComponent(typeof(Button))).targetGraphic.canvasRenderer;
 		horizontalLayoutGroup = (HorizontalLayoutGroup)GetComponentInChildren(typeof(HorizontalLayoutGroup));
-		if (horizontalLayoutGroup != (UnityEngine.Object)null)
+		if (horizontalLayoutGroup != null)
 		{
 			// Keeps the original left padding; stays zero when there is no layout group.
 			startingPadding = horizontalLayoutGroup.padding.left;

@@ -37,7 +37,7 @@ public class CanvasFadeInOut : MonoBehaviour
 	{
 		// A fadeDir of -1 lowers alpha and +1 raises it; at 0.3 per second a full fade takes about
 		// 3.3 seconds.
-		alpha += (float)fadeDir * fadeSpeed * Time.deltaTime;
+		alpha += fadeDir * fadeSpeed * Time.deltaTime;
 		// Clamping holds alpha in 0..1, so Update can keep running after a fade ends.
 		alpha = Mathf.Clamp01(alpha);
 		graphic.alpha = alpha;
@@ -47,7 +47,7 @@ public class CanvasFadeInOut : MonoBehaviour
 	{
 		alpha = 1f;
 		// FadeIn can be called before Start, so the CanvasGroup is fetched here if needed.
-		if (graphic == (UnityEngine.Object)null)
+		if (graphic == null)
 		{
 			graphic = (CanvasGroup)GetComponent(typeof(CanvasGroup));
 		}

@@ -57,9 +57,9 @@ public class Credits : MonoBehaviour {
 		textmanager=TextManager.GetInstance();
 		if (textmanager.needSpecialFont())
 		{
-			ChangeFont[] components = GetComponentsInChildren<ChangeFont>(true) as ChangeFont[];
-			foreach( ChangeFont i in components) 
-			{ i.ChangeFontToArial();}
+			ChangeFont[] components = GetComponentsInChildren<ChangeFont>(true);
+			foreach( ChangeFont component in components) 
+			{ component.ChangeFontToArial();}
 		}
 
 		creditsText.text=textmanager.GetCredits();

@@ -117,9 +117,8 @@ public class DebugUI : MonoBehaviour {
 
 				if (GUILayout.Button("Remove PAUSE BUTTON"))
 				{
-					int x = 0;
 					Color color = GameObject.Find("PauseButton").GetComponent<UnityEngine.UI.Image>().color;
-					color.a = x;
+					color.a = 0;
 					GameObject.Find("PauseButton").GetComponent<UnityEngine.UI.Image>().color = color;
 				}
 

@@ -20,18 +20,18 @@ public class MBMDebug : MonoBehaviour
 			// a duplicate.
 			if (GameObject.Find ("LanleLiaManager") == null) 
 			{
-				newMBM = Instantiate (MBM, Vector3.zero, Quaternion.identity) as GameObject;
+				newMBM = Instantiate (MBM, Vector3.zero, Quaternion.identity);
 				newMBM.name = "LanleLiaManager";
 				StartCoroutine (DebugLoad ());
 			}
 			
 			// Popup and main window are created together, keyed only on the main object's name.
 			if (GameObject.Find ("Wheelspedia") == null) {
-				GameObject WPop = Instantiate (whelspediaPopup, Vector3.zero, Quaternion.identity) as GameObject;
-				WPop.name = "WheelspediaPopup";
+				GameObject popup = Instantiate (whelspediaPopup, Vector3.zero, Quaternion.identity);
+				popup.name = "WheelspediaPopup";
 				
-				GameObject W = Instantiate (whelspedia, Vector3.zero, Quaternion.identity) as GameObject;
-				W.name = "Wheelspedia";
+				GameObject wheelspedia = Instantiate (whelspedia, Vector3.zero, Quaternion.identity);
+				wheelspedia.name = "Wheelspedia";
 			}
 		}
 	}

@@ -90,7 +90,7 @@ public class TitleSequenceManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(waitTime);
 
-		currentChar = (GameObject)Instantiate(character, new Vector3(charPositionX, 0, 0), Quaternion.identity);
+		currentChar = Instantiate(character, new Vector3(charPositionX, 0, 0), Quaternion.identity);
 		currentChar.transform.parent = this.transform;
 		currentAnim = currentChar.GetComponent<titleSeqAnimation>();
 

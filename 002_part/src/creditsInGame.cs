@@ -31,9 +31,9 @@ public class creditsInGame : MonoBehaviour
 		title.text=title.text.Replace("<br>","\n");
 		if (textManager.needSpecialFont())
 		{
-			ChangeFont[] components = GetComponentsInChildren<ChangeFont>(true) as ChangeFont[];
-			foreach( ChangeFont i in components) 
-			{ i.ChangeFontToArial();}
+			ChangeFont[] components = GetComponentsInChildren<ChangeFont>(true);
+			foreach( ChangeFont component in components) 
+			{ component.ChangeFontToArial();}
 		}
 	}
 	
