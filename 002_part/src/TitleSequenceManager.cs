@@ -123,29 +123,22 @@ public class TitleSequenceManager : MonoBehaviour {
 			if(i<10){
 				if(right){
 					currentChar.transform.localScale = new Vector3(charLocalScaleX,charLocalScaleY,1);
-					float x;
-					Vector3 v;
-					v = currentChar.transform.position;
-					x = charPositionX;
-					v.x = x;
+					Vector3 v = currentChar.transform.position;
+					v.x = charPositionX;
 					currentChar.transform.position = v;
 				}
 				else{
 					// A negative X scale mirrors the portrait on alternate entries.
 					currentChar.transform.localScale = new Vector3(-charLocalScaleX,charLocalScaleY,1);
-					float x;
-					Vector3 v;
-					v = currentChar.transform.position;
-					x = -charPositionX;
-					v.x = x;
+					Vector3 v = currentChar.transform.position;
+					v.x = -charPositionX;
 					currentChar.transform.position = v;
 				}
 			}
 
 			else{
 				currentChar.transform.localScale = new Vector3(charLocalScaleX,charLocalScaleY,1);
-				Vector3 v;
-				v = currentChar.transform.position;
+				Vector3 v = currentChar.transform.position;
 				v.x = 0;
 				currentChar.transform.position = v;
 			}
@@ -225,11 +218,8 @@ public class TitleSequenceManager : MonoBehaviour {
 		{
 			openingCreditsText.text = textmanager.GetText(charsProperties[i].titString).ToUpper()+ "\n<size=+18><b>"+charsProperties[i].titName+"</b></size>";
 			openingCreditsText.text = openingCreditsText.text.Replace("<br>","\n");
-			float x;
-			Vector3 v;
-			v = openingCreditsText.rectTransform.position;
-			x = textPosY;
-			v.y = x;
+			Vector3 v = openingCreditsText.rectTransform.position;
+			v.y = textPosY;
 			openingCreditsText.rectTransform.position = v;
 			
 			if (right)
