@@ -358,26 +358,20 @@ public class MainMenuManager : MonoBehaviour
 		{
 			var menuCanvAndroid = MainMenu_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler;
 			menuCanvAndroid.matchWidthOrHeight = 0.9f;
-			var menuCanvScreenH = 1550;
-			var tmpV2 = (StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
-			var referenceVector2 = tmpV2;
-			referenceVector2.y = menuCanvScreenH;
-			(StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = referenceVector2;
-			var menuCanvScreenH1 = 1550;
-			var tmpV2_1 = (Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
-			var referenceVector2_1 = tmpV2_1;
-			referenceVector2_1.y = menuCanvScreenH1;
-			(Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = referenceVector2_1;
+			var startGameResolution = (StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
+			startGameResolution.y = 1550;
+			(StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = startGameResolution;
+			var optionsResolution = (Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
+			optionsResolution.y = 1550;
+			(Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = optionsResolution;
 			for(var i=0; i<enableIfiPhoneX.Length; i++)
 			{
 			    enableIfiPhoneX[i].gameObject.SetActive(true);
 			}
-			var textWSptr = wheelspediaButton.GetComponent("RectTransform") as RectTransform;
-			var desiredAnchoredPosition1 = -46;
-			var tmpV2_2 = textWSptr.anchoredPosition;
-			var referenceVector2_2 = tmpV2_2;
-			referenceVector2_2.y = desiredAnchoredPosition1;
-			textWSptr.anchoredPosition = referenceVector2_2;
+			var wheelspediaButtonRect = wheelspediaButton.GetComponent("RectTransform") as RectTransform;
+			var buttonPosition = wheelspediaButtonRect.anchoredPosition;
+			buttonPosition.y = -46;
+			wheelspediaButtonRect.anchoredPosition = buttonPosition;
 		}
 	}
     
@@ -834,10 +828,8 @@ public class MainMenuManager : MonoBehaviour
 	
 	public virtual void MoveMenu(AxisEventData eventData)
     {
-    	string goName = null;
-    	goName = eventData.selectedObject.name;
-        int moveID;
-        moveID = 0;
+    	string goName = eventData.selectedObject.name;
+        int moveID = 0;
         if (eventData.moveDir == MoveDirection.Left)
         {
             moveID = -1;
@@ -911,8 +903,7 @@ public class MainMenuManager : MonoBehaviour
     	{
     		Sound_clacson[UnityEngine.Random.Range(0, Sound_clacson.Length)].Play();
     	
-	     	int startLocationCont;
-	     	startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_startLocation");
+	     	int startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_startLocation");
 	     	if(LanleLia.Save.SaveMap.GetBool("SAVE_isCutscene") || LanleLia.Save.SaveMap.GetInt("SAVE_isEpilogue", -1) != -1)
 	     	{
 				startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_endingLocation");
@@ -1030,8 +1021,7 @@ public class MainMenuManager : MonoBehaviour
     
 	public virtual void StartGame_ChooseYourCarMove(AxisEventData eventData)
     {
-    	int moveID;
-        moveID = 0;
+    	int moveID = 0;
         if (eventData.moveDir == MoveDirection.Left)
         {
             moveID = -1;
