@@ -1,5 +1,4 @@
 using UnityEngine;
-#pragma warning disable 219 // CS0219: variable is assigned but its value is never used
 
 [System.Serializable]
 public class pauseMenu : MonoBehaviour {
@@ -86,15 +85,13 @@ public class pauseMenu : MonoBehaviour {
 		// Sets the scaler reference height to 1600 and lowers the pause button to y = -20. The
 		// other axis of each vector is read first so that it is kept.
 		if (splash.iPhoneX) {
-			int paramH = 1600;	
 			Vector2 oldParam = ((UnityEngine.UI.CanvasScaler)GetComponent(typeof(UnityEngine.UI.CanvasScaler))).referenceResolution;
-			oldParam.y = paramH;
+			oldParam.y = 1600;
 			((UnityEngine.UI.CanvasScaler)GetComponent(typeof(UnityEngine.UI.CanvasScaler))).referenceResolution = oldParam;
 
 			backgroundTopX.gameObject.SetActive (true);
-			int topParamH = -20;
 			Vector2 oldTopParam = ((RectTransform)GameObject.Find("PauseButton").GetComponent (typeof(RectTransform))).anchoredPosition;
-            		oldTopParam.y = topParamH;
+			oldTopParam.y = -20;
 			((RectTransform)GameObject.Find("PauseButton").GetComponent (typeof(RectTransform))).anchoredPosition = oldTopParam;			
 		}
 	}
@@ -106,8 +103,8 @@ public class pauseMenu : MonoBehaviour {
 		{		
 			ChangeFont[] arrayOfText = GetComponentsInChildren<ChangeFont>(true);
 
-			foreach (ChangeFont key in arrayOfText)
-				key.ChangeFontToArial();
+			foreach (ChangeFont changeFont in arrayOfText)
+				changeFont.ChangeFontToArial();
 						
 		}
 		
@@ -397,9 +394,7 @@ public class pauseMenu : MonoBehaviour {
 	/// selection sound plays even for up and down moves.
 	/// </summary>
 	public void MoveMenu(UnityEngine.EventSystems.AxisEventData eventData) {
-		string tmpSelectedObject=null;
-
-		tmpSelectedObject = eventData.selectedObject.name;
+		string tmpSelectedObject = eventData.selectedObject.name;
 		int modifier = 0;
 		if (eventData.moveDir == UnityEngine.EventSystems.MoveDirection.Left)
 			modifier = -1;
