@@ -93,8 +93,7 @@ public partial class Wheelspedia : MonoBehaviour
 
 			if (!popup)
 			{
-				GameObject t = GameObject.Find("WheelspediaPopup").transform.Find("Popup").gameObject;
-				popup = t;
+				popup = GameObject.Find("WheelspediaPopup").transform.Find("Popup").gameObject;
 				popupText = (TextMeshProUGUI)GameObject.Find("PopupText").GetComponent(typeof(TextMeshProUGUI));
 			}
 			popup.SetActive(false);
@@ -109,19 +108,16 @@ public partial class Wheelspedia : MonoBehaviour
 
 			backButton.onClick.AddListener(BackToMenu);
 
-			GameObject currentSelection = null;
-			WheelspediaEntryType e = WheelspediaEntryType.All;
-
-			categoryLabels = new string[5];
-			// Five categories are assumed here, in NextCategory and in UpdateLabels;
+			categoryLabels = new string[(int)WheelspediaEntryType.Count];
+			// WheelspediaEntryType.Count categories, as in NextCategory and in UpdateLabels;
 			// WheelspediaEntryType.All must have value 0 so that index 0 means "All".
-			for (e = WheelspediaEntryType.All; (int)e < 5; e = (WheelspediaEntryType)((int)e + 1))
+			for (WheelspediaEntryType e = WheelspediaEntryType.All; e < WheelspediaEntryType.Count; e++)
 				categoryLabels[(int)e] = e.ToString();
 
 			for (int i = 0; i < Database.Count; i++)
 			{
 
-				currentSelection = Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
+				GameObject currentSelection = Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
 				currentSelection.transform.SetParent(titleScrollView.content, false);
 
 				if (splash.fixPortrait)
@@ -228,10 +224,10 @@ public partial class Wheelspedia : MonoBehaviour
 
 		previousSelection = EventSystem.current.currentSelectedGameObject;
 
-		var cL = TextManager.GetInstance().currLang;
+		var currLang = TextManager.GetInstance().currLang;
 		// IndexOf gives -1 for a language code not in WheelspediaLang, and the next definitions
 		// lookup then throws.
-		currentLanguageIndex = Array.IndexOf(WheelspediaLang, cL);
+		currentLanguageIndex = Array.IndexOf(WheelspediaLang, currLang);
 
 		UpdateLabels();
 		definition.text = string.Empty;
@@ -303,10 +299,9 @@ public partial class Wheelspedia : MonoBehaviour
 
 	public void UpdateLabels()
 	{
-		Wheelspedia self_ = this;
 		FilterBy("All");
 
-		for (WheelspediaEntryType e = WheelspediaEntryType.All; (int)e < 5; e = (WheelspediaEntryType)((int)e + 1))
+		for (WheelspediaEntryType e = WheelspediaEntryType.All; e < WheelspediaEntryType.Count; e++)
 			categoryLabels[(int)e] = TextManager.GetInstance().GetText(e.ToString());
 
 		categoryButton.text = categoryLabels[currentCategory];
@@ -322,15 +317,15 @@ public partial class Wheelspedia : MonoBehaviour
 			topBar.GetComponentInChildren<ChangeFont>().ChangeFontToNormal();
 		}
 
-		foreach (Transform i in titleScrollView.content)
+		foreach (Transform titleButton in titleScrollView.content)
 		{
-			int j = int.Parse(i.name);
-			((TextMeshProUGUI)i.GetComponentInChildren(typeof(TextMeshProUGUI))).text = self_.GetTitle(j);
+			int index = int.Parse(titleButton.name);
+			((TextMeshProUGUI)titleButton.GetComponentInChildren(typeof(TextMeshProUGUI))).text = GetTitle(index);
 
 			if (TextManager.GetInstance().needSpecialFont())
-				i.GetComponentInChildren<ChangeFont>().ChangeFontToArial();
+				titleButton.GetComponentInChildren<ChangeFont>().ChangeFontToArial();
 			else
-				i.GetComponentInChildren<ChangeFont>().ChangeFontToNormal();
+				titleButton.GetComponentInChildren<ChangeFont>().ChangeFontToNormal();
 		}
 	}
 
@@ -354,7 +349,7 @@ public partial class Wheelspedia : MonoBehaviour
 	public void NextCategory()
 	{
 		currentCategory += 1;
-		if (currentCategory == 5)
+		if (currentCategory == (int)WheelspediaEntryType.Count)
 			currentCategory = 0;
 
 		CategoryPressed();
@@ -382,7 +377,7 @@ public partial class Wheelspedia : MonoBehaviour
 	{
 		if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null)
 		{
-			int index = default(int);
+			int index;
 
 			// Title buttons are named by their Database index, so a selected object whose name is
 			// not a number is not a title button and focus falls back to the first category.
@@ -394,7 +389,7 @@ public partial class Wheelspedia : MonoBehaviour
 				if (splash.fixPortrait)
 				{
 					// In portrait the bold heading is cut off because the top bar shows the title
-					// instead. The +5 skips the five characters of "</b>"; if the tag is absent
+					// instead. The +5 skips "</b>" and the character after it; if the tag is absent
 					// IndexOf gives -1 and the cut starts at index 4.
 					definition.text = definition.text.Substring(definition.text.IndexOf("</b>") + 5);
 					definitionScrollView.gameObject.SetActive(true);
@@ -414,9 +409,9 @@ public partial class Wheelspedia : MonoBehaviour
 	public void FilterBy(string type)
 	{
 		int index = 0;
-		foreach (Transform i in titleScrollView.content)
+		foreach (Transform titleButton in titleScrollView.content)
 		{
-			index = int.Parse(i.name);
+			index = int.Parse(titleButton.name);
 
 			WheelspediaEntry wiki = Database[index];
 
@@ -437,14 +432,14 @@ public partial class Wheelspedia : MonoBehaviour
 							// straight onto it through TitlePressed.
 							if (lastTopic == wiki.topic[j])
 							{
-								EventSystem.current.SetSelectedGameObject(i.gameObject);
+								EventSystem.current.SetSelectedGameObject(titleButton.gameObject);
 							}
-							i.gameObject.SetActive(true);
+							titleButton.gameObject.SetActive(true);
 							break;
 						}
 					}
 				}
-				i.gameObject.SetActive(false);
+				titleButton.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -554,18 +549,18 @@ public partial class Wheelspedia : MonoBehaviour
 		if (SceneManager.GetActiveScene().name == "LEVEL_TUTORIAL")
 			return false;
 
-		bool b = false;
+		bool found = false;
 		int index = 0;
 
 		// The outer loop stops at the first entry holding the topic; if two entries share a topic,
 		// only the earlier one is unlocked.
-		for (int j = 0; !b && j < Database.Count; j++)
+		for (int j = 0; !found && j < Database.Count; j++)
 		{
 			for (int e = 0; e < Database[j].topic.Length; e++)
 			{
 				if (Database[j].topic[e] == newTopic)
 				{
-					b = true;
+					found = true;
 					// Every topic of the matched entry is unlocked together, so a later AddTopic
 					// with any sibling topic finds it in Unlocked and shows no second popup.
 					index = j;
@@ -575,7 +570,7 @@ public partial class Wheelspedia : MonoBehaviour
 		}
 
 
-		if (b && !Unlocked.Contains(newTopic))
+		if (found && !Unlocked.Contains(newTopic))
 		{
 			for (int e = 0; e < Database[index].topic.Length; e++)
 				Unlocked.Add(Database[index].topic[e]);
