@@ -37,7 +37,7 @@ public class MainMenu : MonoBehaviour
     /// <summary>
     /// Index into ending. It only cycles through 1 and up, so "DEBUG" at 0 is never shown.
     /// </summary>
-    private int j;
+    private int currentEnding;
     private bool updatingScores;
 
     private string boardS = "";
@@ -101,13 +101,13 @@ public class MainMenu : MonoBehaviour
         {
             if (!updatingScores && state == 0)
             {
-                j++;
+                currentEnding++;
 
                 // Wraps back to 1, so the board cycles endings A..L.
-                if (j > ending.Length - 1)
-                    j = 1;
+                if (currentEnding > ending.Length - 1)
+                    currentEnding = 1;
 
-                StartCoroutine(UpdateScores(j));
+                StartCoroutine(UpdateScores(currentEnding));
 
                 // While the stick is held, the next board fills with no delay. Releasing the stick
                 // puts back the 0.1 s pacing.
@@ -235,21 +235,21 @@ public class MainMenu : MonoBehaviour
     {
         if (state == 0 && !updatingScores)
         {
-            j++;
+            currentEnding++;
 
             // After the last ending, switches to attract mode and resets to the first ending.
-            if (j > ending.Length - 1)
+            if (currentEnding > ending.Length - 1)
             {
                 state = 1;
                 ChangeState(state);
-                j = 1;
+                currentEnding = 1;
             }
 
-            StartCoroutine(UpdateScores(j));
+            StartCoroutine(UpdateScores(currentEnding));
         }
     }
 
-    public virtual IEnumerator UpdateScores(int j)
+    public virtual IEnumerator UpdateScores(int endingIndex)
     {
         updatingScores = true;
 
@@ -260,14 +260,14 @@ public class MainMenu : MonoBehaviour
 
         boardS = "";
 
-        boardS += "ENDING " + ending[j] + "\n";
+        boardS += "ENDING " + ending[endingIndex] + "\n";
 
         yield return new WaitForSeconds(scoreWait);
 
         for (int i = 0; i < highScores.Length; i++)
         {
             // Key looks like "Ending3HS1", with a matching "Ending3HS1Name" for the name.
-            string highScoreKey = "Ending" + j + "HS" + (i + 1);
+            string highScoreKey = "Ending" + endingIndex + "HS" + (i + 1);
 
             // Times are stored in seconds. An empty slot defaults to 5999, which shows as 99:59.
             int thisScore = SaveMap.GetInt(highScoreKey, 5999);
