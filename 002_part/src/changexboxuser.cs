@@ -43,8 +43,7 @@ public class changexboxuser : MonoBehaviour {
 	public virtual void Update () 
 	{
 		// Only the loading status is tested, and that branch does nothing yet.
-		ChangeUserStatus _switch = m_startStatus;
-		if( _switch == ChangeUserStatus.loading )
+		if( m_startStatus == ChangeUserStatus.loading )
 		{
 			
 		}
@@ -55,9 +54,8 @@ public class changexboxuser : MonoBehaviour {
                 		// Debug
 		OnScreenLog.Add("Loading results: mode -> " + linkToSaveManager.saveMode);
 
-		int _switch = linkToSaveManager.saveMode;
 		// Only save mode 2 continues to the main menu; any other value just logs.
-		if(_switch == 2)
+		if(linkToSaveManager.saveMode == 2)
 		{
 			Application.LoadLevel("MAINMENU");
 		}
