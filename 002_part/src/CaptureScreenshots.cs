@@ -31,10 +31,10 @@ public class CaptureScreenshots : MonoBehaviour
 	{
 		if (Application.isEditor && Input.GetKeyDown("c"))
 		{
-			string path = RuntimeServices.op_Addition(Directory.GetCurrentDirectory(), "/");
+			string path = Directory.GetCurrentDirectory() + "/";
 			// This gives, for example, <cwd>//WOA1.png. The count restarts at 1 each session, so
 			// file names repeat across runs.
-			string filename = string.Format(RuntimeServices.op_Addition(RuntimeServices.op_Addition("{0}/WOA", count), ".png"), path);
+			string filename = string.Format("{0}/WOA" + count + ".png", path);
 			ScreenCapture.CaptureScreenshot(filename, scaleFactor);
 			count++;
 		}
