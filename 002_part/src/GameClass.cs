@@ -58,7 +58,7 @@ public static class GameClass
 
         // halfRes is rebuilt from quality and the saved "HalfRes" key is not read back. Every
         // quality other than 0 gives true.
-        halfRes = quality == 0 ? false : true;
+        halfRes = quality != 0;
 
         if (quality == -1)
         {
