@@ -407,7 +407,7 @@ public class MainMenuManager : MonoBehaviour
        	
        	if(!LanleLia.Save.SaveMap.GetBool("reachedSienaAngelo")) 
        	{
-       		startFromAvailable[5] = false;
+       		startFromAvailable[(int)StartFrom.SienaAngelo] = false;
        		if(startFrom == StartFrom.SienaAngelo)
        		{
        			startFrom = StartFrom.Roma;
@@ -415,7 +415,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedSienaOlga")) 
        	{
-       		startFromAvailable[6] = false;
+       		startFromAvailable[(int)StartFrom.SienaOlga] = false;
        		if(startFrom == StartFrom.SienaOlga)
        		{
        			startFrom = StartFrom.Roma;
@@ -423,7 +423,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedPiombinoAngelo")) 
        	{
-       		startFromAvailable[4] = false;
+       		startFromAvailable[(int)StartFrom.Piombino] = false;
        		if(startFrom == StartFrom.Piombino)
        		{
        			startFrom = StartFrom.Roma;
@@ -431,7 +431,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedBracciano")) 
        	{
-       		startFromAvailable[3] = false;
+       		startFromAvailable[(int)StartFrom.Bracciano] = false;
        		if(startFrom == StartFrom.Bracciano)
        		{
        			startFrom = StartFrom.Roma;
@@ -439,7 +439,7 @@ public class MainMenuManager : MonoBehaviour
        	}
         if(!LanleLia.Save.SaveMap.GetBool("reachedCivitavecchia")) 
         {
-			startFromAvailable[2] = false;
+			startFromAvailable[(int)StartFrom.Civitavecchia] = false;
         	if(startFrom == StartFrom.Civitavecchia)
         	{
 				startFrom = StartFrom.Roma;
@@ -450,7 +450,7 @@ public class MainMenuManager : MonoBehaviour
         {
         	startFrom = StartFrom.Intro;
 			goToPostcard = StartFrom.Intro;
-        	startFromAvailable[1] = false;
+        	startFromAvailable[(int)StartFrom.Roma] = false;
         }
        	
        	if(splash.unlockEverything)
