@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -31,10 +28,10 @@ public class CaptureScreenshots : MonoBehaviour
 	{
 		if (Application.isEditor && Input.GetKeyDown("c"))
 		{
-			string path = RuntimeServices.op_Addition(Directory.GetCurrentDirectory(), "/");
+			string path = Directory.GetCurrentDirectory() + "/";
 			// This gives, for example, <cwd>//WOA1.png. The count restarts at 1 each session, so
 			// file names repeat across runs.
-			string filename = string.Format(RuntimeServices.op_Addition(RuntimeServices.op_Addition("{0}/WOA", count), ".png"), path);
+			string filename = string.Format("{0}/WOA" + count + ".png", path);
 			ScreenCapture.CaptureScreenshot(filename, scaleFactor);
 			count++;
 		}

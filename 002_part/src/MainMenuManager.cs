@@ -358,26 +358,20 @@ public class MainMenuManager : MonoBehaviour
 		{
 			var menuCanvAndroid = MainMenu_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler;
 			menuCanvAndroid.matchWidthOrHeight = 0.9f;
-			var menuCanvScreenH = 1550;
-			var tmpV2 = (StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
-			var referenceVector2 = tmpV2;
-			referenceVector2.y = menuCanvScreenH;
-			(StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = referenceVector2;
-			var menuCanvScreenH1 = 1550;
-			var tmpV2_1 = (Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
-			var referenceVector2_1 = tmpV2_1;
-			referenceVector2_1.y = menuCanvScreenH1;
-			(Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = referenceVector2_1;
+			var startGameResolution = (StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
+			startGameResolution.y = 1550;
+			(StartGame_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = startGameResolution;
+			var optionsResolution = (Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution;
+			optionsResolution.y = 1550;
+			(Options_canvasGroup.GetComponent("CanvasScaler") as CanvasScaler).referenceResolution = optionsResolution;
 			for(var i=0; i<enableIfiPhoneX.Length; i++)
 			{
 			    enableIfiPhoneX[i].gameObject.SetActive(true);
 			}
-			var textWSptr = wheelspediaButton.GetComponent("RectTransform") as RectTransform;
-			var desiredAnchoredPosition1 = -46;
-			var tmpV2_2 = textWSptr.anchoredPosition;
-			var referenceVector2_2 = tmpV2_2;
-			referenceVector2_2.y = desiredAnchoredPosition1;
-			textWSptr.anchoredPosition = referenceVector2_2;
+			var wheelspediaButtonRect = wheelspediaButton.GetComponent("RectTransform") as RectTransform;
+			var buttonPosition = wheelspediaButtonRect.anchoredPosition;
+			buttonPosition.y = -46;
+			wheelspediaButtonRect.anchoredPosition = buttonPosition;
 		}
 	}
     
@@ -413,7 +407,7 @@ public class MainMenuManager : MonoBehaviour
        	
        	if(!LanleLia.Save.SaveMap.GetBool("reachedSienaAngelo")) 
        	{
-       		startFromAvailable[5] = false;
+       		startFromAvailable[(int)StartFrom.SienaAngelo] = false;
        		if(startFrom == StartFrom.SienaAngelo)
        		{
        			startFrom = StartFrom.Roma;
@@ -421,7 +415,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedSienaOlga")) 
        	{
-       		startFromAvailable[6] = false;
+       		startFromAvailable[(int)StartFrom.SienaOlga] = false;
        		if(startFrom == StartFrom.SienaOlga)
        		{
        			startFrom = StartFrom.Roma;
@@ -429,7 +423,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedPiombinoAngelo")) 
        	{
-       		startFromAvailable[4] = false;
+       		startFromAvailable[(int)StartFrom.Piombino] = false;
        		if(startFrom == StartFrom.Piombino)
        		{
        			startFrom = StartFrom.Roma;
@@ -437,7 +431,7 @@ public class MainMenuManager : MonoBehaviour
        	}
        	if(!LanleLia.Save.SaveMap.GetBool("reachedBracciano")) 
        	{
-       		startFromAvailable[3] = false;
+       		startFromAvailable[(int)StartFrom.Bracciano] = false;
        		if(startFrom == StartFrom.Bracciano)
        		{
        			startFrom = StartFrom.Roma;
@@ -445,7 +439,7 @@ public class MainMenuManager : MonoBehaviour
        	}
         if(!LanleLia.Save.SaveMap.GetBool("reachedCivitavecchia")) 
         {
-			startFromAvailable[2] = false;
+			startFromAvailable[(int)StartFrom.Civitavecchia] = false;
         	if(startFrom == StartFrom.Civitavecchia)
         	{
 				startFrom = StartFrom.Roma;
@@ -456,7 +450,7 @@ public class MainMenuManager : MonoBehaviour
         {
         	startFrom = StartFrom.Intro;
 			goToPostcard = StartFrom.Intro;
-        	startFromAvailable[1] = false;
+        	startFromAvailable[(int)StartFrom.Roma] = false;
         }
        	
        	if(splash.unlockEverything)
@@ -834,10 +828,8 @@ public class MainMenuManager : MonoBehaviour
 	
 	public virtual void MoveMenu(AxisEventData eventData)
     {
-    	string goName = null;
-    	goName = eventData.selectedObject.name;
-        int moveID;
-        moveID = 0;
+    	string goName = eventData.selectedObject.name;
+        int moveID = 0;
         if (eventData.moveDir == MoveDirection.Left)
         {
             moveID = -1;
@@ -911,8 +903,7 @@ public class MainMenuManager : MonoBehaviour
     	{
     		Sound_clacson[UnityEngine.Random.Range(0, Sound_clacson.Length)].Play();
     	
-	     	int startLocationCont;
-	     	startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_startLocation");
+	     	int startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_startLocation");
 	     	if(LanleLia.Save.SaveMap.GetBool("SAVE_isCutscene") || LanleLia.Save.SaveMap.GetInt("SAVE_isEpilogue", -1) != -1)
 	     	{
 				startLocationCont = LanleLia.Save.SaveMap.GetInt("SAVE_endingLocation");
@@ -1030,8 +1021,7 @@ public class MainMenuManager : MonoBehaviour
     
 	public virtual void StartGame_ChooseYourCarMove(AxisEventData eventData)
     {
-    	int moveID;
-        moveID = 0;
+    	int moveID = 0;
         if (eventData.moveDir == MoveDirection.Left)
         {
             moveID = -1;
