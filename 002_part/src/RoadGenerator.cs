@@ -18,8 +18,8 @@ public partial class RoadGenerator : MonoBehaviour
 	public GameObject[] deg60_road;
 	public GameObject[] deg90_road;
 	public int primary_road_length = 200;
-	public float[] roadStraightness = new float[] { (float)0.8f, (float)0.5f, (float)0.3f };
-	public float forkPosition = (float)0.8f;
+	public float[] roadStraightness = new float[] { 0.8f, 0.5f, 0.3f };
+	public float forkPosition = 0.8f;
 	public Transform[] roadMPoints;
 	public RoadBlock[] mainRoadBlocks;
 	public Transform[] forkRoadMPoints;
@@ -37,7 +37,7 @@ public partial class RoadGenerator : MonoBehaviour
 	[HideInInspector]
 	public float waterStart;
 	[HideInInspector]
-	public float waterEnd = (float)1;
+	public float waterEnd = 1f;
 	public int roadSplitNum = 8;
 	public bool forkedRoad = true;
 	private bool rightFork = true;
@@ -45,8 +45,8 @@ public partial class RoadGenerator : MonoBehaviour
 	private int groundDirection = 1;
 	private int backgroundMeshesWidth = 120;
 	private int backgroundMeshesHeight = 50;
-	public float coastStart = (float)0.2f;
-	public float coastEnd = (float)0.2f;
+	public float coastStart = 0.2f;
+	public float coastEnd = 0.2f;
 	private bool branchAdded;
 	public int secondary_road_length = 20;
 	private GameObject secondary_road_start;
@@ -91,7 +91,7 @@ public partial class RoadGenerator : MonoBehaviour
 	public string forkRoadSequence = string.Empty;
 	[NonSerialized]
 	public static int carNumber;
-	private float landProportion = (float)12;
+	private float landProportion = 12f;
 	public virtual bool IsRightFork() => rightFork;
 	public virtual void Awake()
 	{
@@ -127,8 +127,8 @@ public partial class RoadGenerator : MonoBehaviour
 			rightFork = false;
 			waterHeight = -0.3f;
 			waterDirection = -1;
-			waterStart = (float)1;
-			waterEnd = (float)1;
+			waterStart = 1f;
+			waterEnd = 1f;
 			groundDirection = 1;
 			LevelSelect = LEVEL.Tutorial;
 			decorationsGen.startLocation = LOCATIONS.Rome_l0;
@@ -147,8 +147,8 @@ public partial class RoadGenerator : MonoBehaviour
 				rightFork = true;
 				waterHeight = -0.305f;
 				waterDirection = -1;
-				waterStart = (float)0.3f;
-				waterEnd = (float)1;
+				waterStart = 0.3f;
+				waterEnd = 1f;
 				groundDirection = 1;
 				LevelSelect = LEVEL.One;
 				decorationsGen.startLocation = LOCATIONS.Rome_l0;
@@ -163,8 +163,8 @@ public partial class RoadGenerator : MonoBehaviour
 			rightFork = true;
 			waterHeight = -0.3f;
 			waterDirection = -1;
-			waterStart = (float)0;
-			waterEnd = (float)0.3f;
+			waterStart = 0f;
+			waterEnd = 0.3f;
 			groundDirection = 1;
 			LevelSelect = LEVEL.Two;
 			decorationsGen.startLocation = LOCATIONS.Civitavecchia_l1;
@@ -178,8 +178,8 @@ public partial class RoadGenerator : MonoBehaviour
 			rightFork = false;
 			waterHeight = -0.01f;
 			waterDirection = 1;
-			waterStart = (float)0.1f;
-			waterEnd = (float)0.7f;
+			waterStart = 0.1f;
+			waterEnd = 0.7f;
 			groundDirection = -1;
 			LevelSelect = LEVEL.Two;
 			decorationsGen.startLocation = LOCATIONS.Bracciano_l2;
@@ -193,8 +193,8 @@ public partial class RoadGenerator : MonoBehaviour
 			rightFork = true;
 			waterHeight = -1.5f;
 			waterDirection = -1;
-			waterStart = (float)0;
-			waterEnd = (float)0.81f;
+			waterStart = 0f;
+			waterEnd = 0.81f;
 			groundDirection = 1;
 			LevelSelect = LEVEL.Three;
 			decorationsGen.startLocation = LOCATIONS.Piombino_l3;
@@ -206,10 +206,10 @@ public partial class RoadGenerator : MonoBehaviour
 			coastalRoad = false;
 			forkedRoad = false;
 			rightFork = false;
-			waterHeight = (float)0;
+			waterHeight = 0f;
 			waterDirection = -1;
-			waterStart = (float)1f;
-			waterEnd = (float)1f;
+			waterStart = 1f;
+			waterEnd = 1f;
 			groundDirection = 1;
 			LevelSelect = LEVEL.Three;
 			decorationsGen.startLocation = LOCATIONS.Siena_l4;
@@ -218,7 +218,7 @@ public partial class RoadGenerator : MonoBehaviour
 		}
 		// The challenge value indexes challengeStops directly, so it must be below that array's
 		// length (10 by default).
-		thisChallengeStops = challengeStops[(int)(MissionManager.challenge)].stops;
+		thisChallengeStops = challengeStops[MissionManager.challenge].stops;
 		if (MissionManager.challenge == 9 && mm.ds.linecodeManager.m_gTopicManager.GetTopicValue("helpSiena", false))
 		{
 			// This writes into the shared stops array of challengeStops[9], not into a copy.
@@ -230,7 +230,7 @@ public partial class RoadGenerator : MonoBehaviour
 		{
 			for (int j = 0; j < challengeStops.Length; j++)
 			{
-				if (j != (int)MissionManager.challenge && challengeStops[j].stops.Length > 0)
+				if (j != MissionManager.challenge && challengeStops[j].stops.Length > 0)
 				{
 					GameObject[] stops = challengeStops[j].stops;
 					for (int k = 0; k < stops.Length; k++)
@@ -246,7 +246,7 @@ public partial class RoadGenerator : MonoBehaviour
 			for (int k = 0; k < thisChallengeStops.Length; k++)
 			{
 				RoadBlock stopBlock = (RoadBlock)thisChallengeStops[k].GetComponent(typeof(RoadBlock));
-				if ((bool)stopBlock)
+				if (stopBlock)
 				{
 					mm.addStop(stopBlock);
 				}
@@ -286,7 +286,7 @@ public partial class RoadGenerator : MonoBehaviour
 			{
 				// The fork takes the part of the main road after the fork point; e.g. 200 * (1 -
 				// 0.8) = 40 blocks.
-				secondary_road_length = (int)((float)primary_road_length - (float)primary_road_length * forkPosition);
+				secondary_road_length = (int)(primary_road_length - primary_road_length * forkPosition);
 				GameObject forkRoad = GameObject.Find("NEW_ROAD_BRANCH");
 				forkRoadBlocks = new RoadBlock[forkRoad.transform.childCount];
 				points.Clear();
@@ -332,7 +332,7 @@ public partial class RoadGenerator : MonoBehaviour
 			}
 			if (forkedRoad)
 			{
-				secondary_road_length = (int)((float)primary_road_length - (float)primary_road_length * forkPosition);
+				secondary_road_length = (int)(primary_road_length - primary_road_length * forkPosition);
 				Transform branchStart = secondary_road_start.transform.Find("m0").gameObject.transform;
 				Vector3 position = branchStart.position;
 				Quaternion rotation = branchStart.rotation;
@@ -349,18 +349,18 @@ public partial class RoadGenerator : MonoBehaviour
 					// Values are rounded to 4 decimals, and 1.0 is clamped to 0.999 so that
 					// multiplying by a count later never reaches past the last index.
 					decorationsGen.randomValues[i] = Mathf.Round(UnityEngine.Random.value * 10000f) / 10000f;
-					if ((double)decorationsGen.randomValues[i] == 1.0)
+					if (decorationsGen.randomValues[i] == 1f)
 					{
-						decorationsGen.randomValues[i] = (float)0.999f;
+						decorationsGen.randomValues[i] = 0.999f;
 					}
 				}
 				decorationsGen.randomPercentages = new float[decorationsGen.randomNUMS];
 				for (int j = 0; j < decorationsGen.randomNUMS; j++)
 				{
 					decorationsGen.randomPercentages[j] = Mathf.Round(UnityEngine.Random.value * 10000f) / 10000f;
-					if ((double)decorationsGen.randomPercentages[j] == 1.0)
+					if (decorationsGen.randomPercentages[j] == 1f)
 					{
-						decorationsGen.randomPercentages[j] = (float)0.999f;
+						decorationsGen.randomPercentages[j] = 0.999f;
 					}
 				}
 				if (forkedRoad)
@@ -376,15 +376,15 @@ public partial class RoadGenerator : MonoBehaviour
 		// The traffic coroutine starts before randomValues is filled, but it yields before placing
 		// any car, so the array exists by the time DoTraffic runs.
 		StartCoroutine(SetAllTraffic());
-		if ((double)forkPosition > 1.0 || (double)forkPosition < 0.0)
+		if (forkPosition > 1f || forkPosition < 0f)
 		{
 			Debug.LogError("Fork position needs to be between 0 and 1");
 		}
-		if ((double)coastStart > 1.0 || (double)coastStart < 0.0)
+		if (coastStart > 1f || coastStart < 0f)
 		{
 			Debug.LogError("coastStart needs to be between 0 and 1");
 		}
-		if ((double)coastEnd > 1.0 || (double)coastEnd < 0.0)
+		if (coastEnd > 1f || coastEnd < 0f)
 		{
 			Debug.LogError("coastEnd needs to be between 0 and 1");
 		}
@@ -394,9 +394,9 @@ public partial class RoadGenerator : MonoBehaviour
 		for (int j = 0; j < 20; j++)
 		{
 			randomValues[j] = UnityEngine.Random.value;
-			if ((double)randomValues[j] == 1.0)
+			if (randomValues[j] == 1f)
 			{
-				randomValues[j] = (float)0.999f;
+				randomValues[j] = 0.999f;
 			}
 		}
 	}
@@ -406,7 +406,7 @@ public partial class RoadGenerator : MonoBehaviour
 		// A main road whose end has drifted more than 250 units sideways is thrown away. Awake
 		// retries until one fits, and the stop list and branch flag are cleared so the next
 		// attempt starts fresh.
-		if (mainRoadBlocks[mainRoadBlocks.Length - 1].transform.position.x < (float)-250 || mainRoadBlocks[mainRoadBlocks.Length - 1].transform.position.x > (float)250)
+		if (mainRoadBlocks[mainRoadBlocks.Length - 1].transform.position.x < -250 || mainRoadBlocks[mainRoadBlocks.Length - 1].transform.position.x > 250)
 		{
 			Debug.LogError("Error in creating main road");
 			Destroy(mainRoadBlocks[0].transform.parent.gameObject);
@@ -453,11 +453,11 @@ public partial class RoadGenerator : MonoBehaviour
 		Quaternion rotation = startRotation;
 		// The points of a mirrored block face back along the road (see below), so a road leaving
 		// one is turned round.
-		if ((bool)startBlock && Mathf.Approximately(startBlock.transform.lossyScale.x, -1f))
+		if (startBlock && Mathf.Approximately(startBlock.transform.lossyScale.x, -1f))
 		{
 			rotation = rotation * Quaternion.Euler(0, 180, 0);
 		}
-		int forkIndex = (int)((float)length * forkPosition);
+		int forkIndex = (int)(length * forkPosition);
 		int stopsSpan = (!forkedRoad) ? length : forkIndex;
 		int stopCount = 0;
 		for (int i = 0; i < length; i++)
@@ -485,7 +485,7 @@ public partial class RoadGenerator : MonoBehaviour
 				}
 				else
 				{
-					float along = (float)i / (float)length;
+					float along = (float)i / length;
 					int stretch = (along < coastStart) ? 0 : ((along > 1f - coastEnd) ? 2 : 1);
 					if (UnityEngine.Random.value >= roadStraightness[stretch])
 					{
@@ -495,11 +495,11 @@ public partial class RoadGenerator : MonoBehaviour
 							turn = -turn;
 						}
 						float heading = Mathf.Round(Mathf.DeltaAngle(0, rotation.eulerAngles.y));
-						if (Mathf.Abs(heading + (float)turn) > 90f)
+						if (Mathf.Abs(heading + turn) > 90f)
 						{
 							turn = -turn;
 						}
-						if (Mathf.Abs(heading + (float)turn) > 90f)
+						if (Mathf.Abs(heading + turn) > 90f)
 						{
 							turn = 0;
 						}
@@ -540,7 +540,7 @@ public partial class RoadGenerator : MonoBehaviour
 			{
 				// The branch of a main road thrown away stays until the frame ends; it is switched
 				// off so that CreateSpline finds this one.
-				if ((bool)secondary_road_start)
+				if (secondary_road_start)
 				{
 					secondary_road_start.SetActive(false);
 				}
@@ -599,7 +599,7 @@ public partial class RoadGenerator : MonoBehaviour
 			int i2 = splineSystem1a.pts.Length - 1;
 			for (; i2 >= 0; i2--)
 			{
-				Gizmos.DrawSphere(splineSystem1a.pts[i2], (float)0.01f);
+				Gizmos.DrawSphere(splineSystem1a.pts[i2], 0.01f);
 			}
 		}
 		if (!RuntimeServices.EqualityOperator(splineSystem1b, null))
@@ -613,7 +613,7 @@ public partial class RoadGenerator : MonoBehaviour
 			int i4 = splineSystem1b.pts.Length - 1;
 			for (; i4 >= 0; i4--)
 			{
-				Gizmos.DrawSphere(splineSystem1b.pts[i4], (float)0.01f);
+				Gizmos.DrawSphere(splineSystem1b.pts[i4], 0.01f);
 			}
 		}
 		if (!RuntimeServices.EqualityOperator(splineSystem2a, null))
@@ -627,7 +627,7 @@ public partial class RoadGenerator : MonoBehaviour
 			int i6 = splineSystem2a.pts.Length - 1;
 			for (; i6 >= 0; i6--)
 			{
-				Gizmos.DrawSphere(splineSystem2a.pts[i6], (float)0.01f);
+				Gizmos.DrawSphere(splineSystem2a.pts[i6], 0.01f);
 			}
 		}
 		if (RuntimeServices.EqualityOperator(splineSystem2b, null))
@@ -643,7 +643,7 @@ public partial class RoadGenerator : MonoBehaviour
 		int i8 = splineSystem2b.pts.Length - 1;
 		for (; i8 >= 0; i8--)
 		{
-			Gizmos.DrawSphere(splineSystem2b.pts[i8], (float)0.01f);
+			Gizmos.DrawSphere(splineSystem2b.pts[i8], 0.01f);
 		}
 	}
 	public virtual IEnumerator SetAllTraffic()
@@ -696,7 +696,7 @@ public partial class RoadGenerator : MonoBehaviour
 			}
 			// Fork traffic scales with the fork's share of the road length; e.g. 10 cars * 40 /
 			// 200 gives 2 cars.
-			for (int k = 0; (float)k < 1f * (float)maxTrafficNumber * (float)secondary_road_length / (float)primary_road_length; k++)
+			for (int k = 0; k < 1f * maxTrafficNumber * secondary_road_length / primary_road_length; k++)
 			{
 				yield return null;
 				aiCars2a[k] = DoTraffic(splineSystem2a, 1, secondary_road_length, aiCars2a);
@@ -740,7 +740,7 @@ public partial class RoadGenerator : MonoBehaviour
 		if (direction == -1)
 		{
 			Transform shadowProjector = traffic.transform.Find("CarShadowProjector");
-			if ((bool)shadowProjector)
+			if (shadowProjector)
 			{
 				Vector3 localEulerAngles = shadowProjector.localEulerAngles;
 				localEulerAngles.y = 180;
@@ -757,12 +757,12 @@ public partial class RoadGenerator : MonoBehaviour
 			// The spawn offset ahead of the player lies between 4% and 10% of the main road
 			// length, rescaled to this road's length; e.g. 0.04 * 200 / 40 = 0.2 on a 40-block
 			// fork.
-			float minOffset = 0.04f * (float)primary_road_length / (float)road_length;
-			float maxOffset = 0.1f * (float)primary_road_length / (float)road_length;
+			float minOffset = 0.04f * primary_road_length / road_length;
+			float maxOffset = 0.1f * primary_road_length / road_length;
 			float offset = minOffset + randomValues[currentRandomValue] * (maxOffset - minOffset);
 			// Cycles through the 20 stored random values.
 			currentRandomValue = ++currentRandomValue % 20;
-			position += (double)offset;
+			position += offset;
 		}
 		return (float)position;
 	}
@@ -789,7 +789,7 @@ public partial class RoadGenerator : MonoBehaviour
 	/// Clearance from the road centre runs from 5 units on a road heading along z up to 10 on one
 	/// heading along x, because the offsets are always taken along world x.
 	/// </summary>
-	private float GetRoadMinDistance(Transform mPoint) => (float)5 + (float)5 * Mathf.Abs(Vector3.Dot(mPoint.forward, Vector3.right));
+	private float GetRoadMinDistance(Transform mPoint) => 5 + 5 * Mathf.Abs(Vector3.Dot(mPoint.forward, Vector3.right));
 	public virtual void CreateMesh(int meshHeigth, int meshWidth, float meshYPosition, string meshName, Material meshMat, int meshLayer, bool water)
 	{
 		// Clears coastalRoad. TerrainCreator has already chosen which meshes to build by then, so
@@ -807,21 +807,21 @@ public partial class RoadGenerator : MonoBehaviour
 		for (int i = 0; i < roadSplitNum; i++)
 		{
 			int width = meshWidth;
-			if (water || !forkedRoad || (float)i * 1f / (float)roadSplitNum > 0.4f)
+			if (water || !forkedRoad || i * 1f / roadSplitNum > 0.4f)
 			{
-				width = (int)(0.25f * (float)meshWidth);
+				width = (int)(0.25f * meshWidth);
 			}
-			float sectionEnd = ((float)i >= (float)roadSplitNum - 1f) ? (roadMPoints.Length - 1) : (float)sectionStart + sectionLength;
+			float sectionEnd = (i >= roadSplitNum - 1f) ? (roadMPoints.Length - 1) : sectionStart + sectionLength;
 			// Percent runs backwards along the road: point 0 is 1.0 and the last point is near 0,
 			// which is the scale waterStart and waterEnd are compared against.
-			float startPercent = (float)(roadMPoints.Length - sectionStart) * 1f / (float)roadMPoints.Length;
-			float endPercent = (float)(roadMPoints.Length - sectionEnd) * 1f / (float)roadMPoints.Length;
+			float startPercent = (roadMPoints.Length - sectionStart) * 1f / roadMPoints.Length;
+			float endPercent = (roadMPoints.Length - sectionEnd) * 1f / roadMPoints.Length;
 			// Water is one shape per section. Land near the start of a forked road gets 10 strips,
 			// one edge shape plus nine 10-unit strips. Sections fully inside the water range get 2
 			// shapes, and the rest get 3, covering both sides of the road and the road itself.
 			partCount = water
 				? 1
-				: (forkedRoad && (float)i * 1f / (float)roadSplitNum < 0.4f)
+				: (forkedRoad && i * 1f / roadSplitNum < 0.4f)
 					? 10
 					: ((!(startPercent >= waterStart) || !(endPercent <= waterEnd))
 						? 3
@@ -835,10 +835,10 @@ public partial class RoadGenerator : MonoBehaviour
 				{
 					if (j == 0)
 					{
-						points.Push(roadMPoints[sectionStart].position - (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
+						points.Push(roadMPoints[sectionStart].position - groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
 						points.Push(roadMPoints[sectionStart].position - new Vector3(width, 0, 0));
 						points.Push(roadMPoints[(int)sectionEnd].position - new Vector3(width, 0, 0));
-						points.Push(roadMPoints[(int)sectionEnd].position - (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
+						points.Push(roadMPoints[(int)sectionEnd].position - groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
 					}
 					else if (j == 1)
 					{
@@ -851,57 +851,57 @@ public partial class RoadGenerator : MonoBehaviour
 					}
 					else if (j == 2)
 					{
-						points.Push(roadMPoints[sectionStart].position + (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
+						points.Push(roadMPoints[sectionStart].position + groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
 						points.Push(roadMPoints[sectionStart].position + new Vector3(width, 0, 0));
 						points.Push(roadMPoints[(int)sectionEnd].position + new Vector3(width, 0, 0));
-						points.Push(roadMPoints[(int)sectionEnd].position + (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
+						points.Push(roadMPoints[(int)sectionEnd].position + groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
 					}
 				}
 				else if (j > 0 && partCount > 3)
 				{
-					points.Push(roadMPoints[sectionStart].position - (float)waterDirection * new Vector3(startOffset, 0, 0));
-					points.Push(roadMPoints[sectionStart].position - (float)waterDirection * new Vector3(startOffset + 10, 0, 0));
-					points.Push(roadMPoints[(int)sectionEnd].position - (float)waterDirection * new Vector3(endOffset + 10, 0, 0));
-					points.Push(roadMPoints[(int)sectionEnd].position - (float)waterDirection * new Vector3(endOffset, 0, 0));
-					startOffset += (float)10;
-					endOffset += (float)10;
+					points.Push(roadMPoints[sectionStart].position - waterDirection * new Vector3(startOffset, 0, 0));
+					points.Push(roadMPoints[sectionStart].position - waterDirection * new Vector3(startOffset + 10, 0, 0));
+					points.Push(roadMPoints[(int)sectionEnd].position - waterDirection * new Vector3(endOffset + 10, 0, 0));
+					points.Push(roadMPoints[(int)sectionEnd].position - waterDirection * new Vector3(endOffset, 0, 0));
+					startOffset += 10;
+					endOffset += 10;
 				}
 				else if (j == 1 && partCount == 2)
 				{
-					points.Push(roadMPoints[sectionStart].position + (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
+					points.Push(roadMPoints[sectionStart].position + groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[sectionStart]), 0, 0));
 					points.Push(roadMPoints[sectionStart].position + new Vector3(width, 0, 0));
 					points.Push(roadMPoints[(int)sectionEnd].position + new Vector3(width, 0, 0));
-					points.Push(roadMPoints[(int)sectionEnd].position + (float)groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
+					points.Push(roadMPoints[(int)sectionEnd].position + groundDirection * new Vector3(GetRoadMinDistance(roadMPoints[(int)sectionEnd]), 0, 0));
 				}
 				else
 				{
 					if (partCount > 1)
 					{
 						startOffset = GetRoadMinDistance(roadMPoints[sectionStart]);
-						points.Push(roadMPoints[sectionStart].position + (float)groundDirection * new Vector3(startOffset, 0, 0));
+						points.Push(roadMPoints[sectionStart].position + groundDirection * new Vector3(startOffset, 0, 0));
 					}
 					else
 					{
 						points.Push(roadMPoints[sectionStart].position + new Vector3(width, 0, 0));
 					}
 					int pointIndex = sectionStart;
-					while (((float)i >= (float)roadSplitNum - 1f) ? (pointIndex < roadMPoints.Length) : !((float)pointIndex > (float)sectionStart + sectionLength))
+					while ((i >= roadSplitNum - 1f) ? (pointIndex < roadMPoints.Length) : !(pointIndex > sectionStart + sectionLength))
 					{
 						Vector3 pos = default(Vector3);
-						float percent = (float)(roadMPoints.Length - pointIndex) * 1f / (float)roadMPoints.Length;
+						float percent = (roadMPoints.Length - pointIndex) * 1f / roadMPoints.Length;
 						if (percent < waterStart)
 						{
 							// Before waterStart the edge is pushed landProportion units sideways,
 							// eased in with a cubic over blendDistance so it does not step; e.g.
 							// 0.01 past the blend start pushes 12 * 0.5^3 = 1.5 units.
-							pos = roadMPoints[pointIndex].position + landProportion * (float)waterDirection * ((!(waterStart - percent < blendDistance)) ? 1f : Mathf.Pow((waterStart - percent) / blendDistance, (float)3)) * Vector3.right;
+							pos = roadMPoints[pointIndex].position + landProportion * waterDirection * ((!(waterStart - percent < blendDistance)) ? 1f : Mathf.Pow((waterStart - percent) / blendDistance, 3)) * Vector3.right;
 						}
 						else if (percent > waterEnd && (!water || startLocation == LOCATIONS.Bracciano_l2))
 						{
 							// Past waterEnd the same sideways push is eased with a fifth power.
 							// Water meshes skip it except at Bracciano_l2, whose water lies on the
 							// other side of the road.
-							pos = roadMPoints[pointIndex].position + landProportion * (float)waterDirection * ((!(percent - waterEnd >= blendDistance)) ? Mathf.Pow((percent - waterEnd) / blendDistance, (float)5) : 1f) * Vector3.right;
+							pos = roadMPoints[pointIndex].position + landProportion * waterDirection * ((!(percent - waterEnd >= blendDistance)) ? Mathf.Pow((percent - waterEnd) / blendDistance, 5) : 1f) * Vector3.right;
 						}
 						else
 						{
@@ -919,7 +919,7 @@ public partial class RoadGenerator : MonoBehaviour
 					if (partCount > 1)
 					{
 						endOffset = GetRoadMinDistance(roadMPoints[pointIndex - 1]);
-						points.Push(roadMPoints[pointIndex - 1].position + (float)groundDirection * new Vector3(endOffset, 0, 0));
+						points.Push(roadMPoints[pointIndex - 1].position + groundDirection * new Vector3(endOffset, 0, 0));
 					}
 					else
 					{
@@ -976,13 +976,13 @@ public partial class RoadGenerator : MonoBehaviour
 			// The next section starts one point before this one ended, so neighbouring meshes
 			// share an edge and leave no gap between sections; e.g. with 25 points per section,
 			// section 1 starts at 24.
-			sectionStart = (int)((float)(i + 1) * sectionLength - 1f);
+			sectionStart = (int)((i + 1) * sectionLength - 1f);
 		}
 	}
 	public virtual LTSpline CreateSpline(SplineAsset splineAsset, string splineName, bool isRightLane, bool isFork)
 	{
 		// A stored spline asset with points is reused unless overwriteSpline is set.
-		if (!overwriteSpline && (bool)splineAsset && !RuntimeServices.EqualityOperator(splineAsset.spline, null) && splineAsset.spline.pts.Length > 0)
+		if (!overwriteSpline && splineAsset && !RuntimeServices.EqualityOperator(splineAsset.spline, null) && splineAsset.spline.pts.Length > 0)
 		{
 			return splineAsset.spline;
 		}
@@ -1046,12 +1046,12 @@ public partial class RoadGenerator : MonoBehaviour
 			// A coastal road gets sea on the water side and ground on the other; an inland road
 			// gets ground on both sides.
 			CreateMesh(backgroundMeshesHeight, waterDirection * backgroundMeshesWidth, waterHeight, "SEA", seaMat, 10, true);
-			CreateMesh(backgroundMeshesHeight, groundDirection * backgroundMeshesWidth, (float)(-0.02f), "GROUND", groundMat, 8, false);
+			CreateMesh(backgroundMeshesHeight, groundDirection * backgroundMeshesWidth, -0.02f, "GROUND", groundMat, 8, false);
 		}
 		else
 		{
-			CreateMesh(backgroundMeshesHeight, waterDirection * backgroundMeshesWidth, (float)(-0.02f), "GROUND_LEFT", groundMat, 8, false);
-			CreateMesh(backgroundMeshesHeight, groundDirection * backgroundMeshesWidth, (float)(-0.02f), "GROUND_RIGHT", groundMat, 8, false);
+			CreateMesh(backgroundMeshesHeight, waterDirection * backgroundMeshesWidth, -0.02f, "GROUND_LEFT", groundMat, 8, false);
+			CreateMesh(backgroundMeshesHeight, groundDirection * backgroundMeshesWidth, -0.02f, "GROUND_RIGHT", groundMat, 8, false);
 		}
 	}
 }
