@@ -108,10 +108,10 @@ public partial class RoadGenerator : MonoBehaviour
 			int i = 0;
 			for (; i < challengeStops.Length; i++)
 			{
-				int i2 = 0;
-				for (; i2 < challengeStops[i].stops.Length; i2++)
+				int j = 0;
+				for (; j < challengeStops[i].stops.Length; j++)
 				{
-					if (challengeStops[i].stops[i2] == null)
+					if (challengeStops[i].stops[j] == null)
 					{
 						Debug.LogError("A CHALLENGE STOP IS MISSING");
 					}
@@ -333,7 +333,7 @@ public partial class RoadGenerator : MonoBehaviour
 			if (forkedRoad)
 			{
 				secondary_road_length = (int)(primary_road_length - primary_road_length * forkPosition);
-				Transform branchStart = secondary_road_start.transform.Find("m0").gameObject.transform;
+				Transform branchStart = secondary_road_start.transform.Find("m0");
 				Vector3 position = branchStart.position;
 				Quaternion rotation = branchStart.rotation;
 				while (!TryCreatingForkRoad(position, rotation))
@@ -727,9 +727,8 @@ public partial class RoadGenerator : MonoBehaviour
 			traffic.speed = 0.5f;
 			traffic.maxSpeed = 0.5f;
 		}
-		int number = carNumber;
-		carNumber = number + 1;
-		traffic.name = traffic.name + string.Empty + number;
+		traffic.name = traffic.name + carNumber;
+		carNumber++;
 		traffic.spline = trafficArray;
 		traffic.direction = direction;
 		traffic.roadLength = road_length;
@@ -992,8 +991,7 @@ public partial class RoadGenerator : MonoBehaviour
 		{
 			laneOffset = -laneOffset;
 		}
-		Transform[] mPoints = null;
-		mPoints = ((!isFork) ? roadMPoints : forkRoadMPoints);
+		Transform[] mPoints = (!isFork) ? roadMPoints : forkRoadMPoints;
 		// One extra node goes before the road points: the main road's end block, or for a fork,
 		// the branch block's middle points. A fork's count assumes the branch has exactly two
 		// middle points.
