@@ -77,7 +77,7 @@ public partial class car : MonoBehaviour
 
     public ParticleSystem dust;
 
-    public Int32 dustAngle = 5;
+    public int dustAngle = 5;
 
     public Transform[] collisionPoints;
 
@@ -87,7 +87,7 @@ public partial class car : MonoBehaviour
 
     private RoadBlock prevRoadBlock;
 
-    public Int32 currentRBIndex;
+    public int currentRBIndex;
 
     public bool onBranch = false;
 
@@ -404,8 +404,7 @@ public partial class car : MonoBehaviour
         {
             var point = extents;
             point.Scale(new Vector3((i & 1) != 0 ? -1 : 1, (i & 2) != 0 ? -1 : 1, (i & 4) != 0 ? -1 : 1));
-            var start = center + point;
-            markers[i] = start * thisCarCollider.transform.parent.localScale.x;
+            markers[i] = (center + point) * thisCarCollider.transform.parent.localScale.x;
         }
         var zero = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
         // Point 0 is the front center, pushed out 1.5x, and points 1 to 4 are the four corners.
@@ -620,7 +619,6 @@ public partial class car : MonoBehaviour
                 StartCoroutine(DecreaseSpeed(minSpeed, false));
             }
 
-            var changeLaneOffset = 5.0f / 2f;
             var steer = linkToWoaInput.GetSteer();
             saveSwipe = linkToWoaInput.IsSwipe();
 
@@ -902,8 +900,7 @@ public partial class car : MonoBehaviour
 
     public virtual void RotateGFX()
     {
-        var tempQuatB = Quaternion.LookRotation(desiredDirection);
-        transform.rotation = tempQuatB;
+        transform.rotation = Quaternion.LookRotation(desiredDirection);
     }
 
     public virtual void SteerWheels(Quaternion rotationA, Quaternion rotationB)
@@ -1324,9 +1321,8 @@ public partial class car : MonoBehaviour
             }
         }
 
-        var slowerTurn = 0f;
         // Straight blocks turn at speed / 2 and all others at speed / turnSpeedFactor.
-        slowerTurn = currentSpeed / turnSpeedFactor;
+        var slowerTurn = currentSpeed / turnSpeedFactor;
         if (currentTrack && currentRoadBlock && currentRoadBlock.isStraight)
             slowerTurn = currentSpeed / 2;
 
@@ -1356,14 +1352,12 @@ public partial class car : MonoBehaviour
     /// </summary>
     public virtual System.Collections.IEnumerator IncreaseSpeed(float targetSpeed)
     {
-        var localTopSpeed = targetSpeed;
-
-        if (localTopSpeed > currentSpeed && !mustBrake && !increasingSpeed)
+        if (targetSpeed > currentSpeed && !mustBrake && !increasingSpeed)
         {
             increasingSpeed = true;
 
-            var speedDelta = localTopSpeed - currentSpeed;
-            var lerpTime = accelTime * speedDelta / localTopSpeed;
+            var speedDelta = targetSpeed - currentSpeed;
+            var lerpTime = accelTime * speedDelta / targetSpeed;
 
             var startSpeed = currentSpeed;
             float t = 0;
@@ -1381,12 +1375,12 @@ public partial class car : MonoBehaviour
                         yield break;
                     }
                 }
-                currentSpeed = Mathf.Lerp(startSpeed, localTopSpeed, t / lerpTime);
+                currentSpeed = Mathf.Lerp(startSpeed, targetSpeed, t / lerpTime);
                 yield return null;
                 t += Time.deltaTime;
             }
 
-            currentSpeed = localTopSpeed;
+            currentSpeed = targetSpeed;
             increasingSpeed = false;
         }
     }
@@ -1425,12 +1419,11 @@ public partial class car : MonoBehaviour
     public virtual System.Collections.IEnumerator StopForCutscene(float timeToStop)
     {
         aiCar = true;
-        var lerpTime = timeToStop;
         var startSpeed = currentSpeed;
         float t = 0;
-        while (t < lerpTime)
+        while (t < timeToStop)
         {
-            currentSpeed = Mathf.Lerp(startSpeed, 0, t / lerpTime);
+            currentSpeed = Mathf.Lerp(startSpeed, 0, t / timeToStop);
             yield return null;
             t += Time.deltaTime;
         }
