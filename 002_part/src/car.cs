@@ -406,16 +406,16 @@ public partial class car : MonoBehaviour
             point.Scale(new Vector3((i & 1) != 0 ? -1 : 1, (i & 2) != 0 ? -1 : 1, (i & 4) != 0 ? -1 : 1));
             markers[i] = (center + point) * thisCarCollider.transform.parent.localScale.x;
         }
-        var zero = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
+        var colliderOffset = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
         // Point 0 is the front center, pushed out 1.5x, and points 1 to 4 are the four corners.
         // Point 5 is the rear center. All are raised to 0.5 and then pushed out by 1.2 (AI) or
         // 1.3.
-        collisionPoints[0].localPosition = new Vector3(0, 0.5f, markers[0].z * 1.5f) + zero;
-        collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + zero;
-        collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + zero;
-        collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + zero;
-        collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + zero;
-        collisionPoints[5].localPosition = new Vector3(0, 0.5f, markers[5].z) + zero;
+        collisionPoints[0].localPosition = new Vector3(0, 0.5f, markers[0].z * 1.5f) + colliderOffset;
+        collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + colliderOffset;
+        collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + colliderOffset;
+        collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + colliderOffset;
+        collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + colliderOffset;
+        collisionPoints[5].localPosition = new Vector3(0, 0.5f, markers[5].z) + colliderOffset;
         for (var i = 0; i < collisionPoints.Length; i++)
             if (aiCar)
                 collisionPoints[i].localPosition = Vector3.Scale(collisionPoints[i].localPosition,
@@ -855,10 +855,10 @@ public partial class car : MonoBehaviour
         var emissionModule = dust.emission;
         if (!areOff)
         {
-            var dustSize = Vector3.Angle(desiredDirection, realDirection);
+            var slipAngle = Vector3.Angle(desiredDirection, realDirection);
             // Dust starts above dustAngle degrees of slip and scales up to 1000 at 90 degrees and
             // top speed.
-            var actualDust = 1000 * (dustSize - dustAngle) / (90 - dustAngle) * currentSpeed / topSpeed;
+            var actualDust = 1000 * (slipAngle - dustAngle) / (90 - dustAngle) * currentSpeed / topSpeed;
             if (actualDust > 0 && !stoppingCar)
             {
                 if (!PaletteManager.isNightTime)
@@ -867,7 +867,7 @@ public partial class car : MonoBehaviour
                 if (!breaksSound.IsPlaying() && !aiCar)
                     breaksSound.Play();
 
-                var load = Mathf.Abs(dustSize / 90); // -> 0-1
+                var load = Mathf.Abs(slipAngle / 90); // -> 0-1
                 breaksSound.SetParameter("load", load);
             }
             else
@@ -905,10 +905,10 @@ public partial class car : MonoBehaviour
 
     public virtual void SteerWheels(Quaternion rotationA, Quaternion rotationB)
     {
-        var vec3A = rotationA * Vector3.forward;
-        var vec3B = rotationB * Vector3.forward;
-        var angleBegin = Mathf.Atan2(vec3A.x, vec3A.z) * Mathf.Rad2Deg;
-        var angleDesired = Mathf.Atan2(vec3B.x, vec3B.z) * Mathf.Rad2Deg;
+        var forwardA = rotationA * Vector3.forward;
+        var forwardB = rotationB * Vector3.forward;
+        var angleBegin = Mathf.Atan2(forwardA.x, forwardA.z) * Mathf.Rad2Deg;
+        var angleDesired = Mathf.Atan2(forwardB.x, forwardB.z) * Mathf.Rad2Deg;
         var angleDiff = 10 * Mathf.DeltaAngle(angleBegin, angleDesired);
         // Wheels turn at most 120 degrees per second toward ten times the heading difference.
         var maxRotThisFrame = 12 * 10 * Time.deltaTime;
@@ -938,21 +938,21 @@ public partial class car : MonoBehaviour
     {
         lastDirection = toLeft;
         LeanTween.cancel(currentTween);
-        var cpLength = float.MaxValue; // some high value
+        var changeLaneTime = float.MaxValue; // some high value
 
         // Faster speed when we're going slower = better handling!
         if (!aiCar)
-            cpLength = Mathf.Max(0.4f, Mathf.Min(0.7f, 0.8f / currentSpeed));
+            changeLaneTime = Mathf.Max(0.4f, Mathf.Min(0.7f, 0.8f / currentSpeed));
         if (aiCar)
-            cpLength = 0.75f;
+            changeLaneTime = 0.75f;
 
         startOffset = currentOffset;
         targetValue = toLeft ? 2 : 0;
 
         // faster when just a small offset has to be corrected
-        cpLength = cpLength * (Mathf.Abs(targetValue - startOffset) / 2);
+        changeLaneTime = changeLaneTime * (Mathf.Abs(targetValue - startOffset) / 2);
         currentTween =
-            LeanTween.value(gameObject, startOffset, targetValue, cpLength).setEase(LeanTweenType.easeOutQuad)
+            LeanTween.value(gameObject, startOffset, targetValue, changeLaneTime).setEase(LeanTweenType.easeOutQuad)
                      .setOnUpdate((float val) => currentOffset = val).id;
 
         // When a lane change escapes a forced brake, the car ahead is slowed by 20%. For the
