@@ -74,7 +74,7 @@ public class Traffic : MonoBehaviour
                     spline.place(transform, (float)currentPathPercent);
                     transform.LookAt(spline.point(lookatpoint));
                 }
-                fakeUpdateCounter = (fakeUpdateCounter+=1) % updatesToSkip;
+                fakeUpdateCounter = (fakeUpdateCounter + 1) % updatesToSkip;
             }
 
         }
@@ -124,20 +124,20 @@ public class Traffic : MonoBehaviour
             bool clear = true;
             for (int n = 0; n < localTraffic.Length; n++)
             {
-                BoxCollider c1 = carSystem.carCollider as BoxCollider;
-                BoxCollider c2;
+                BoxCollider ownCollider = carSystem.carCollider;
+                BoxCollider otherCollider;
                 if (localTraffic[n] != null)
                 {
-                    c2 = localTraffic[n].carSystem.carCollider as BoxCollider;
+                    otherCollider = localTraffic[n].carSystem.carCollider;
                 } else
                 {
                     // Entries after the first null are not checked.
                     break;
                 }
-                if (c1 != null && c2 != null)
+                if (ownCollider != null && otherCollider != null)
                 {
-                    // c1 != c2 stops the car from blocking itself.
-                    if (c1.bounds.Intersects(c2.bounds) && c1 != c2) clear = false;
+                    // ownCollider != otherCollider stops the car from blocking itself.
+                    if (ownCollider.bounds.Intersects(otherCollider.bounds) && ownCollider != otherCollider) clear = false;
                 } else
                 {
                     Debug.LogError("Car is missing a collider");
