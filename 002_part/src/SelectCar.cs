@@ -58,7 +58,7 @@ public class SelectCar : MonoBehaviour {
 		// strings used in UnlockCars and DebugUnlockCars.
 		for (int index = 0; index < 13; index++){
 			if ( LanleLia.Save.SaveMap.GetString ( System.Enum.GetName( typeof(CARS) ,(CARS) index  ) , "locked" ) == "unlocked" || splash.unlockEverything == true) {
-				car newCar = Instantiate ( defaultCar , Vector3.zero, Quaternion.identity) as car;
+				car newCar = Instantiate ( defaultCar , Vector3.zero, Quaternion.identity);
 				unlockedCars.Add (newCar);
 
 				newCar.transform.parent = transform;
@@ -164,22 +164,22 @@ public class SelectCar : MonoBehaviour {
 	/// clamping of newSelection has no effect on the result.
 	/// </summary>
 	public virtual bool CanChangeSelection ( int  direction ){
-		bool condition;
-		if (changingSelection) condition = false;
+		bool canChange;
+		if (changingSelection) canChange = false;
 		else {
 			int newSelection = currentSelection + direction;
 			if (newSelection > unlockedCars.Count - 1) {
 				newSelection = unlockedCars.Count - 1;
-				condition = false;
+				canChange = false;
 			}
 			else if (newSelection < 0) {
 				newSelection = 0;
-				condition = false;
+				canChange = false;
 			}
-			else condition = true;
+			else canChange = true;
 		}
 
-		return condition;	
+		return canChange;	
 	}
 
 	public virtual IEnumerator ChangeSelection ( int  direction , GameObject  dialogue  ){
@@ -200,8 +200,8 @@ public class SelectCar : MonoBehaviour {
 			// The interpolation factor runs from 1 down to 0, so the position moves from the
 			// current slot towards the new one. For example, at half time, going from 0 to 1 with
 			// 0.8 gives x = -0.4.
-			float newTransform = Mathf.Lerp (-newSelection, -currentSelection, animTime / maxAnimTime) * carDistance;
-			transform.localPosition = new Vector3 (newTransform, transform.localPosition.y, transform.localPosition.z);
+			float positionX = Mathf.Lerp (-newSelection, -currentSelection, animTime / maxAnimTime) * carDistance;
+			transform.localPosition = new Vector3 (positionX, transform.localPosition.y, transform.localPosition.z);
 			yield return null;
 		}
 
@@ -211,8 +211,8 @@ public class SelectCar : MonoBehaviour {
 
 	public virtual void MoveSelection ( float position  ){
 		// Takes a fractional slot index, so dragging can place the row between two cars.
-		float newTransform = -position * carDistance;
-		transform.localPosition = new Vector3 (newTransform, transform.localPosition.y, transform.localPosition.z);
+		float positionX = -position * carDistance;
+		transform.localPosition = new Vector3 (positionX, transform.localPosition.y, transform.localPosition.z);
 	}
 
 	public virtual void Main (){}
