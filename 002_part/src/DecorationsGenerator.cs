@@ -242,15 +242,15 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
                 }
                 else return;
                 // Pick decoration
-                bool startLocation=PickDecorationArray(decorationsArray, decorationsArray2, index, roadLength);
+                bool fromStartLocation=PickDecorationArray(decorationsArray, decorationsArray2, index, roadLength);
                 variant=0;
                 variants=null;
-                if (startLocation){
-                    variant=PickDecorationIndex(decorationsArray, index, roadLength, right, startLocation, row);
+                if (fromStartLocation){
+                    variant=PickDecorationIndex(decorationsArray, index, roadLength, right, fromStartLocation, row);
                     variants=decorationsArray;
                 }
                 else{
-                    variant=PickDecorationIndex(decorationsArray2, index, roadLength, right, startLocation, row);
+                    variant=PickDecorationIndex(decorationsArray2, index, roadLength, right, fromStartLocation, row);
                     variants=decorationsArray2;
                 }
                 decoration=variants[variant] as Decoration;
@@ -337,14 +337,14 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
             
             // COMPARE COLLISIONERS TO SEE IF TOO CLOSE
             int nDecorationsToCheck=Mathf.Min(10*decorationRows, placedDecorationsArray.length);
-            BoxCollider tempCollider=clone.GetComponent<Decoration>().decorationMeshes[0].gameObject.GetComponent<Collider>() as BoxCollider;
+            BoxCollider cloneCollider=clone.GetComponent<Decoration>().decorationMeshes[0].gameObject.GetComponent<Collider>() as BoxCollider;
             for(int st=0; st<nDecorationsToCheck; st++){
                 int selection=placedDecorationsArray.length-1-st;
                 GameObject placedClone= placedDecorationsArray[selection] as GameObject;
                 BoxCollider placedCollider=placedClone.GetComponent<Decoration>().decorationMeshes[0].gameObject.GetComponent<Collider>() as BoxCollider;
 
-                if(tempCollider!=null && placedCollider!=null){
-                    if(tempCollider.bounds.Intersects(placedCollider.bounds)){
+                if(cloneCollider!=null && placedCollider!=null){
+                    if(cloneCollider.bounds.Intersects(placedCollider.bounds)){
                         // An overlapping ordinary piece is dropped. An overlapping unique piece is
                         // held back and tried again at a later point in the same row.
                         if(!decoration.unique){Destroy(clone);return;}
@@ -406,7 +406,7 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
             
             // hide decoration if far
             if(dynamicDecorations){
-                DecorationVisibility decVis=(DecorationVisibility)clone.gameObject.AddComponent(typeof (DecorationVisibility));
+                DecorationVisibility decVis=(DecorationVisibility)clone.AddComponent(typeof (DecorationVisibility));
                 // Uses the same reversed index as the per-point arrays, so a piece sits in the
                 // slot of the point it was placed at.
                 int invertedIndex=roadMPoints.Length-index;
@@ -421,7 +421,7 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
             // Is handled after the Push, so a hidden piece still blocks overlaps and appears in
             // placedDecorations.
             if(MissionManager.challenge==8 && clone.name.StartsWith("viareggioDeco")){ // deactivate decorations for viareggio 2 by default
-                clone.gameObject.SetActive(false);
+                clone.SetActive(false);
             }
         }   
 }
@@ -431,7 +431,7 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
 /// road, so the two pools blend around the middle.
 /// </summary>
 public bool PickDecorationArray(Array startDecorationsArray, Array endDecorationsArray, int distanceIndex, int roadLength){
-    bool startLocation=false;
+    bool fromStartLocation=false;
     currentRandomValue=(currentRandomValue+1)%randomNUMS;
     float threshold=0;
     if(firstTime)threshold=0.5f+Random.Range(-0.25f,0.25f);
@@ -441,20 +441,20 @@ public bool PickDecorationArray(Array startDecorationsArray, Array endDecoration
     distanceIndex = roadLength - distanceIndex;
 
     if((distanceIndex*1.0f/roadLength) < threshold) 
-        startLocation=true;
-    return startLocation;
+        fromStartLocation=true;
+    return fromStartLocation;
 }
 
-public int PickDecorationIndex(Array chosenDecorationArray, int distanceIndex, int roadLength, bool right, bool startLocation, int row){
+public int PickDecorationIndex(Array chosenDecorationArray, int distanceIndex, int roadLength, bool right, bool fromStartLocation, int row){
 
     int maxPicks=150;
     int picksCounter=0;
     int selection=0;
     float slotPercentage=0;
     distanceIndex = roadLength - distanceIndex;
-    // With startLocation true, the share used is distance done; otherwise it is distance left, for
+    // With fromStartLocation true, the share used is distance done; otherwise it is distance left, for
     // the end location's distanceFromStart ranges.
-    if (startLocation)slotPercentage = (distanceIndex*1.0f/roadLength);
+    if (fromStartLocation)slotPercentage = (distanceIndex*1.0f/roadLength);
     else slotPercentage = 1-(distanceIndex*1.0f/roadLength);
 
     // After 150 failed tries the last draw is returned even if it breaks rarity, row or distance
