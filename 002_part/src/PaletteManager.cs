@@ -46,7 +46,7 @@ public class PaletteManager : MonoBehaviour
         else
             kuw.Radius = GameClass.kuwahara;
         MonoBehaviour dof = (MonoBehaviour)Camera.main.GetComponent("DOFBlur");
-        dof.enabled = GameClass.dof == 1 ? true : false;
+        dof.enabled = GameClass.dof == 1;
 
 
         if (PaletteManager.isNightTime)
@@ -193,8 +193,6 @@ public class PaletteManager : MonoBehaviour
         //Rendertexture
         if (this.useRenderTexture)
         {
-            int width = Screen.currentResolution.width;
-            int height = Screen.currentResolution.height;
             // The target is reassigned every frame, and the logo camera, if present, draws into
             // the same texture.
             Camera.main.targetTexture = this.rendertexture; // set the cameras target texture
