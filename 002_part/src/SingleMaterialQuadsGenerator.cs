@@ -29,7 +29,7 @@ public class SingleMaterialQuadsGenerator : MonoBehaviour {
 	public virtual void Start (  ){
 		quadsNumber = gridSize * gridSize;
 		
-		mf = GetComponent<MeshFilter>() as MeshFilter;
+		mf = GetComponent<MeshFilter>();
 		
 		allQuads = new Mesh[quadsNumber];
 		for (int i = 0; i < gridSize; i++){
