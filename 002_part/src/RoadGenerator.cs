@@ -588,7 +588,7 @@ public partial class RoadGenerator : MonoBehaviour
 	}
 	public virtual void OnDrawGizmosSelected()
 	{
-		if (!RuntimeServices.EqualityOperator(splineSystem1a, null))
+		if (splineSystem1a != null)
 		{
 			Gizmos.color = Color.blue;
 			int i = splineSystem1a.pts.Length - 2;
@@ -602,7 +602,7 @@ public partial class RoadGenerator : MonoBehaviour
 				Gizmos.DrawSphere(splineSystem1a.pts[i2], 0.01f);
 			}
 		}
-		if (!RuntimeServices.EqualityOperator(splineSystem1b, null))
+		if (splineSystem1b != null)
 		{
 			Gizmos.color = Color.magenta;
 			int i3 = splineSystem1b.pts.Length - 2;
@@ -616,7 +616,7 @@ public partial class RoadGenerator : MonoBehaviour
 				Gizmos.DrawSphere(splineSystem1b.pts[i4], 0.01f);
 			}
 		}
-		if (!RuntimeServices.EqualityOperator(splineSystem2a, null))
+		if (splineSystem2a != null)
 		{
 			Gizmos.color = Color.blue;
 			int i5 = splineSystem2a.pts.Length - 2;
@@ -630,7 +630,7 @@ public partial class RoadGenerator : MonoBehaviour
 				Gizmos.DrawSphere(splineSystem2a.pts[i6], 0.01f);
 			}
 		}
-		if (RuntimeServices.EqualityOperator(splineSystem2b, null))
+		if (splineSystem2b == null)
 		{
 			return;
 		}
@@ -981,7 +981,7 @@ public partial class RoadGenerator : MonoBehaviour
 	public virtual LTSpline CreateSpline(SplineAsset splineAsset, string splineName, bool isRightLane, bool isFork)
 	{
 		// A stored spline asset with points is reused unless overwriteSpline is set.
-		if (!overwriteSpline && splineAsset && !RuntimeServices.EqualityOperator(splineAsset.spline, null) && splineAsset.spline.pts.Length > 0)
+		if (!overwriteSpline && splineAsset && splineAsset.spline != null && splineAsset.spline.pts.Length > 0)
 		{
 			return splineAsset.spline;
 		}

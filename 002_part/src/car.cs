@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using FMODUnity;
 using UnityEngine;
 
@@ -1093,8 +1092,8 @@ public partial class car : MonoBehaviour
 
     public virtual void OnDrawGizmosSelected()
     {
-        if (!RuntimeServices.EqualityOperator(moveToBranchSpline, null) &&
-            !RuntimeServices.EqualityOperator(moveToBranchSpline.pts, null))
+        if (moveToBranchSpline != null &&
+            moveToBranchSpline.pts != null)
             if (Application.isPlaying)
             {
                 Gizmos.color = Color.yellow;
