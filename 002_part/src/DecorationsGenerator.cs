@@ -116,8 +116,8 @@ public void GenerateDecArrays(){
 public Array AssignDecorationsArray(Decoration[] DecArray, bool ground){
     Array usedDecorations=DecArray;
     
-    if(ground) usedDecorations=usedDecorations.Concat(locations[6].groundDecorations);
-    else usedDecorations=usedDecorations.Concat(locations[6].seaDecorations);
+    if(ground) usedDecorations=usedDecorations.Concat(locations[(int)LOCATIONS.All_l6].groundDecorations);
+    else usedDecorations=usedDecorations.Concat(locations[(int)LOCATIONS.All_l6].seaDecorations);
     return usedDecorations;
 }
 

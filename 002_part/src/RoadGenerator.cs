@@ -391,7 +391,7 @@ public partial class RoadGenerator : MonoBehaviour
 		// Twenty stored values, with 1.0 clamped below 1, give the offsets used by
 		// GetTrafficPosition.
 		randomValues = new float[20];
-		for (int j = 0; j < 20; j++)
+		for (int j = 0; j < randomValues.Length; j++)
 		{
 			randomValues[j] = UnityEngine.Random.value;
 			if (randomValues[j] == 1f)
@@ -760,7 +760,7 @@ public partial class RoadGenerator : MonoBehaviour
 			float maxOffset = 0.1f * primary_road_length / road_length;
 			float offset = minOffset + randomValues[currentRandomValue] * (maxOffset - minOffset);
 			// Cycles through the 20 stored random values.
-			currentRandomValue = ++currentRandomValue % 20;
+			currentRandomValue = (currentRandomValue + 1) % randomValues.Length;
 			position += offset;
 		}
 		return (float)position;
