@@ -267,8 +267,8 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
                         ongoingRSeriesRow=row;                            
                     } else if(ongoingRSeries>0 && row==ongoingRSeriesRow){
                         currentRandomValue=(currentRandomValue+1)%randomNUMS;
-                        if(firstTime) decoration=rSeriesDecorations[Random.Range(0, rSeriesDecorations.Length)] as Decoration;
-                        else decoration=rSeriesDecorations[Mathf.FloorToInt(randomValues[currentRandomValue]*rSeriesDecorations.Length)] as Decoration;
+                        if(firstTime) decoration=rSeriesDecorations[Random.Range(0, rSeriesDecorations.Length)];
+                        else decoration=rSeriesDecorations[Mathf.FloorToInt(randomValues[currentRandomValue]*rSeriesDecorations.Length)];
                         if(decoration.unique)
                             Debug.LogError("Unique decorations cannot be part of a series!");
                         ongoingRSeries--;
@@ -291,8 +291,8 @@ public void Decorate(Vector3 randomPoint, Transform point, int reverse, int inde
                          
                     } else if(ongoingLSeries>0 && row==ongoingLSeriesRow){
                         currentRandomValue=(currentRandomValue+1)%randomNUMS;
-                        if(firstTime)decoration=lSeriesDecorations[Random.Range(0, lSeriesDecorations.Length)] as Decoration;
-                        else decoration=lSeriesDecorations[Mathf.FloorToInt(randomValues[currentRandomValue]*lSeriesDecorations.Length)] as Decoration;
+                        if(firstTime)decoration=lSeriesDecorations[Random.Range(0, lSeriesDecorations.Length)];
+                        else decoration=lSeriesDecorations[Mathf.FloorToInt(randomValues[currentRandomValue]*lSeriesDecorations.Length)];
                         if(decoration.unique)
                             Debug.LogError("Unique decorations cannot be part of a series!");
                         ongoingLSeries--;
