@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using FMODUnity;
 using UnityEngine;
 
@@ -77,7 +76,7 @@ public partial class car : MonoBehaviour
 
     public ParticleSystem dust;
 
-    public Int32 dustAngle = 5;
+    public int dustAngle = 5;
 
     public Transform[] collisionPoints;
 
@@ -87,7 +86,7 @@ public partial class car : MonoBehaviour
 
     private RoadBlock prevRoadBlock;
 
-    public Int32 currentRBIndex;
+    public int currentRBIndex;
 
     public bool onBranch = false;
 
@@ -404,19 +403,18 @@ public partial class car : MonoBehaviour
         {
             var point = extents;
             point.Scale(new Vector3((i & 1) != 0 ? -1 : 1, (i & 2) != 0 ? -1 : 1, (i & 4) != 0 ? -1 : 1));
-            var start = center + point;
-            markers[i] = start * thisCarCollider.transform.parent.localScale.x;
+            markers[i] = (center + point) * thisCarCollider.transform.parent.localScale.x;
         }
-        var zero = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
+        var colliderOffset = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
         // Point 0 is the front center, pushed out 1.5x, and points 1 to 4 are the four corners.
         // Point 5 is the rear center. All are raised to 0.5 and then pushed out by 1.2 (AI) or
         // 1.3.
-        collisionPoints[0].localPosition = new Vector3(0, 0.5f, markers[0].z * 1.5f) + zero;
-        collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + zero;
-        collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + zero;
-        collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + zero;
-        collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + zero;
-        collisionPoints[5].localPosition = new Vector3(0, 0.5f, markers[5].z) + zero;
+        collisionPoints[0].localPosition = new Vector3(0, 0.5f, markers[0].z * 1.5f) + colliderOffset;
+        collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + colliderOffset;
+        collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + colliderOffset;
+        collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + colliderOffset;
+        collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + colliderOffset;
+        collisionPoints[5].localPosition = new Vector3(0, 0.5f, markers[5].z) + colliderOffset;
         for (var i = 0; i < collisionPoints.Length; i++)
             if (aiCar)
                 collisionPoints[i].localPosition = Vector3.Scale(collisionPoints[i].localPosition,
@@ -620,7 +618,6 @@ public partial class car : MonoBehaviour
                 StartCoroutine(DecreaseSpeed(minSpeed, false));
             }
 
-            var changeLaneOffset = 5.0f / 2f;
             var steer = linkToWoaInput.GetSteer();
             saveSwipe = linkToWoaInput.IsSwipe();
 
@@ -857,10 +854,10 @@ public partial class car : MonoBehaviour
         var emissionModule = dust.emission;
         if (!areOff)
         {
-            var dustSize = Vector3.Angle(desiredDirection, realDirection);
+            var slipAngle = Vector3.Angle(desiredDirection, realDirection);
             // Dust starts above dustAngle degrees of slip and scales up to 1000 at 90 degrees and
             // top speed.
-            var actualDust = 1000 * (dustSize - dustAngle) / (90 - dustAngle) * currentSpeed / topSpeed;
+            var actualDust = 1000 * (slipAngle - dustAngle) / (90 - dustAngle) * currentSpeed / topSpeed;
             if (actualDust > 0 && !stoppingCar)
             {
                 if (!PaletteManager.isNightTime)
@@ -869,7 +866,7 @@ public partial class car : MonoBehaviour
                 if (!breaksSound.IsPlaying() && !aiCar)
                     breaksSound.Play();
 
-                var load = Mathf.Abs(dustSize / 90); // -> 0-1
+                var load = Mathf.Abs(slipAngle / 90); // -> 0-1
                 breaksSound.SetParameter("load", load);
             }
             else
@@ -902,16 +899,15 @@ public partial class car : MonoBehaviour
 
     public virtual void RotateGFX()
     {
-        var tempQuatB = Quaternion.LookRotation(desiredDirection);
-        transform.rotation = tempQuatB;
+        transform.rotation = Quaternion.LookRotation(desiredDirection);
     }
 
     public virtual void SteerWheels(Quaternion rotationA, Quaternion rotationB)
     {
-        var vec3A = rotationA * Vector3.forward;
-        var vec3B = rotationB * Vector3.forward;
-        var angleBegin = Mathf.Atan2(vec3A.x, vec3A.z) * Mathf.Rad2Deg;
-        var angleDesired = Mathf.Atan2(vec3B.x, vec3B.z) * Mathf.Rad2Deg;
+        var forwardA = rotationA * Vector3.forward;
+        var forwardB = rotationB * Vector3.forward;
+        var angleBegin = Mathf.Atan2(forwardA.x, forwardA.z) * Mathf.Rad2Deg;
+        var angleDesired = Mathf.Atan2(forwardB.x, forwardB.z) * Mathf.Rad2Deg;
         var angleDiff = 10 * Mathf.DeltaAngle(angleBegin, angleDesired);
         // Wheels turn at most 120 degrees per second toward ten times the heading difference.
         var maxRotThisFrame = 12 * 10 * Time.deltaTime;
@@ -941,21 +937,21 @@ public partial class car : MonoBehaviour
     {
         lastDirection = toLeft;
         LeanTween.cancel(currentTween);
-        var cpLength = float.MaxValue; // some high value
+        var changeLaneTime = float.MaxValue; // some high value
 
         // Faster speed when we're going slower = better handling!
         if (!aiCar)
-            cpLength = Mathf.Max(0.4f, Mathf.Min(0.7f, 0.8f / currentSpeed));
+            changeLaneTime = Mathf.Max(0.4f, Mathf.Min(0.7f, 0.8f / currentSpeed));
         if (aiCar)
-            cpLength = 0.75f;
+            changeLaneTime = 0.75f;
 
         startOffset = currentOffset;
         targetValue = toLeft ? 2 : 0;
 
         // faster when just a small offset has to be corrected
-        cpLength = cpLength * (Mathf.Abs(targetValue - startOffset) / 2);
+        changeLaneTime = changeLaneTime * (Mathf.Abs(targetValue - startOffset) / 2);
         currentTween =
-            LeanTween.value(gameObject, startOffset, targetValue, cpLength).setEase(LeanTweenType.easeOutQuad)
+            LeanTween.value(gameObject, startOffset, targetValue, changeLaneTime).setEase(LeanTweenType.easeOutQuad)
                      .setOnUpdate((float val) => currentOffset = val).id;
 
         // When a lane change escapes a forced brake, the car ahead is slowed by 20%. For the
@@ -1096,8 +1092,8 @@ public partial class car : MonoBehaviour
 
     public virtual void OnDrawGizmosSelected()
     {
-        if (!RuntimeServices.EqualityOperator(moveToBranchSpline, null) &&
-            !RuntimeServices.EqualityOperator(moveToBranchSpline.pts, null))
+        if (moveToBranchSpline != null &&
+            moveToBranchSpline.pts != null)
             if (Application.isPlaying)
             {
                 Gizmos.color = Color.yellow;
@@ -1324,9 +1320,8 @@ public partial class car : MonoBehaviour
             }
         }
 
-        var slowerTurn = 0f;
         // Straight blocks turn at speed / 2 and all others at speed / turnSpeedFactor.
-        slowerTurn = currentSpeed / turnSpeedFactor;
+        var slowerTurn = currentSpeed / turnSpeedFactor;
         if (currentTrack && currentRoadBlock && currentRoadBlock.isStraight)
             slowerTurn = currentSpeed / 2;
 
@@ -1356,14 +1351,12 @@ public partial class car : MonoBehaviour
     /// </summary>
     public virtual System.Collections.IEnumerator IncreaseSpeed(float targetSpeed)
     {
-        var localTopSpeed = targetSpeed;
-
-        if (localTopSpeed > currentSpeed && !mustBrake && !increasingSpeed)
+        if (targetSpeed > currentSpeed && !mustBrake && !increasingSpeed)
         {
             increasingSpeed = true;
 
-            var speedDelta = localTopSpeed - currentSpeed;
-            var lerpTime = accelTime * speedDelta / localTopSpeed;
+            var speedDelta = targetSpeed - currentSpeed;
+            var lerpTime = accelTime * speedDelta / targetSpeed;
 
             var startSpeed = currentSpeed;
             float t = 0;
@@ -1381,12 +1374,12 @@ public partial class car : MonoBehaviour
                         yield break;
                     }
                 }
-                currentSpeed = Mathf.Lerp(startSpeed, localTopSpeed, t / lerpTime);
+                currentSpeed = Mathf.Lerp(startSpeed, targetSpeed, t / lerpTime);
                 yield return null;
                 t += Time.deltaTime;
             }
 
-            currentSpeed = localTopSpeed;
+            currentSpeed = targetSpeed;
             increasingSpeed = false;
         }
     }
@@ -1425,12 +1418,11 @@ public partial class car : MonoBehaviour
     public virtual System.Collections.IEnumerator StopForCutscene(float timeToStop)
     {
         aiCar = true;
-        var lerpTime = timeToStop;
         var startSpeed = currentSpeed;
         float t = 0;
-        while (t < lerpTime)
+        while (t < timeToStop)
         {
-            currentSpeed = Mathf.Lerp(startSpeed, 0, t / lerpTime);
+            currentSpeed = Mathf.Lerp(startSpeed, 0, t / timeToStop);
             yield return null;
             t += Time.deltaTime;
         }
